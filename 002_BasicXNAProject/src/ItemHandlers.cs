@@ -1,0 +1,3 @@
+public delegate void ItemSelectedHandler(object sender, ItemSelectedEventArgs e);
+
+public delegate void ItemActivatedHandler(object sender, KeyPressedEventArgs e);
