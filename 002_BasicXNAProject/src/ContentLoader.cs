@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Media;
+using BossId = BossController.BossId;
 
 public sealed class ContentLoader
 {
@@ -87,6 +88,15 @@ public sealed class ContentLoader
 		Credits,
 		AbandonQuest,
 		NumMenuOptions
+	}
+
+	public enum MotionState
+	{
+		Idle = 0,
+		Death = 1,
+		Attack = 2,
+		Hit = 3,
+		SpecialPowerActivate = 5
 	}
 
 	public enum PartyRole
