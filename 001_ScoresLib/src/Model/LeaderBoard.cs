@@ -43,11 +43,11 @@ namespace ScoresLib.Model
                     if(s.UserId == item.UserId)
                     {
                         s.Value = item.Value;
-                        ++Count;
                         return;
                     }
                 }
                 _scores.Add(item);
+                ++Count;
             }
         }
 
@@ -96,11 +96,11 @@ namespace ScoresLib.Model
                     return -1;
                 }
 
-                if ((int)(x.Value) < (int)(y.Value))
+                if (Convert.ToInt32(x.Value) < Convert.ToInt32(y.Value))
                 {
                     return 1;
                 }
-                else if ((int)(x.Value) == (int)(y.Value))
+                else if (Convert.ToInt32(x.Value) == Convert.ToInt32(y.Value))
                 {
                     return 0;
                 }
@@ -150,6 +150,7 @@ namespace ScoresLib.Model
                 if (_scores[i].UserId == item.UserId)
                 {
                     _scores.RemoveAt(i);
+                    --Count;
                     return true;
                 }
             }

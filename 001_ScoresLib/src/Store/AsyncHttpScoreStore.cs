@@ -136,7 +136,7 @@ namespace ScoresLib.Store
         {
             var sb = new StringBuilder();
             sb.Append(this.ServerUrl);
-            sb.AppendFormat("board/", 0, 0);
+            sb.AppendFormat("/board/", 0, 0);
             var req = WebRequest.Create(sb.ToString());
             var res = req.GetResponse();
             collection.FromJson(new JsonTextReader(new StreamReader(res.GetResponseStream())));

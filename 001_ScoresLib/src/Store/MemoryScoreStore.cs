@@ -26,6 +26,7 @@ namespace ScoresLib.Store
                 }
             }
             _leaderBoards[boardName].Add(score);
+            _leaderBoards[boardName].SortAndRank();
         }
         public LeaderBoard GetBoard (string boardId, int pageNo, int count)
         {
