@@ -347,7 +347,7 @@ public sealed class ContentLoader
 	public void StartSequenceThread()
 	{
 		Console.Out.WriteLine(StringTable.GetString(409029396));
-		SequenceThread = new Thread(LoadSequence);
+		SequenceThread = new Thread(LoadSequence) { IsBackground = true };
 		SequenceThread.Start();
 		game.Exiting += OnExitingAbortSequence;
 	}
@@ -604,7 +604,7 @@ public sealed class ContentLoader
 
 	public void BeginBossLoad(BossId boss)
 	{
-		EventHandler<EventArgs> abortHandler = null;
+		EventHandler<ExitingEventArgs> abortHandler = null;
 		if (BossDefeated[(int)boss])
 		{
 			return;
@@ -614,7 +614,7 @@ public sealed class ContentLoader
 		{
 			currentBoss = boss;
 			Console.Out.WriteLine(StringTable.GetString(409042739));
-			BossLoadThread = new Thread(LoadBossAssets);
+			BossLoadThread = new Thread(LoadBossAssets) { IsBackground = true };
 			BossLoadThread.Start();
 			GameContext context = game;
 			if (abortHandler == null)
@@ -628,11 +628,11 @@ public sealed class ContentLoader
 
 	public void BeginRosterLoad()
 	{
-		EventHandler<EventArgs> abortHandler = null;
+		EventHandler<ExitingEventArgs> abortHandler = null;
 		if (MenuLoadThread == null)
 		{
 			Console.Out.WriteLine(StringTable.GetString(409042910));
-			MenuLoadThread = new Thread(LoadRosterAssets);
+			MenuLoadThread = new Thread(LoadRosterAssets) { IsBackground = true };
 			MenuLoadThread.Start();
 			GameContext context = game;
 			if (abortHandler == null)
@@ -979,8 +979,8 @@ public sealed class ContentLoader
 	public void DrawSparkles()
 	{
 		game.el.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
-		var sourceRect = new Rectangle(game.fu.Next(0, 20), game.fu.Next(0, 20), game.fu.Next(game.fl - 20, game.fl),
-			game.fu.Next(game.fm - 20, game.fm));
+		var sourceRect = new Rectangle(game.fu.Next(0, 20), game.fu.Next(0, 20), game.fu.Next(game.screenWidth - 20, game.screenWidth),
+			game.fu.Next(game.screenHeight - 20, game.screenHeight));
 		float brightness = (float)game.fu.NextDouble();
 		brightness /= 2f;
 		brightness += 0.5f;
@@ -994,7 +994,7 @@ public sealed class ContentLoader
 		{
 			flip = SpriteEffects.FlipVertically;
 		}
-		game.el.Draw(ParticleTexture, new Rectangle(0, 0, game.fl, game.fm), sourceRect, tint, 0f, Vector2.Zero, flip, 0f);
+		game.el.Draw(ParticleTexture, new Rectangle(0, 0, game.screenWidth, game.screenHeight), sourceRect, tint, 0f, Vector2.Zero, flip, 0f);
 		game.el.End();
 	}
 
@@ -1035,14 +1035,10 @@ public sealed class ContentLoader
 		}
 		IsTitleLoading = true;
 		Console.Out.WriteLine(StringTable.GetString(409038317));
-		var titleThread = new Thread(LoadTitleCards);
+		var titleThread = new Thread(LoadTitleCards) { IsBackground = true };
 		titleThread.Start();
 		game.Exiting += delegate
 		{
-			if (titleThread != null)
-			{
-				titleThread.Abort();
-			}
 		};
 	}
 
@@ -1058,38 +1054,22 @@ public sealed class ContentLoader
 		}
 		IsEndScreenQueued = true;
 		Console.Out.WriteLine(StringTable.GetString(409038262));
-		var endScreenThread = new Thread(LoadEndScreens);
+		var endScreenThread = new Thread(LoadEndScreens) { IsBackground = true };
 		endScreenThread.Start();
 		game.Exiting += delegate
 		{
-			if (endScreenThread != null)
-			{
-				endScreenThread.Abort();
-			}
 		};
 	}
 
 	private void OnExitingAbortSequence(object sender, EventArgs e)
 	{
-		if (SequenceThread != null)
-		{
-			SequenceThread.Abort();
-		}
 	}
 
 	private void OnExitingAbortBossLoad(object sender, EventArgs e)
 	{
-		if (BossLoadThread != null)
-		{
-			BossLoadThread.Abort();
-		}
 	}
 
 	private void OnExitingAbortRosterLoad(object sender, EventArgs e)
 	{
-		if (MenuLoadThread != null)
-		{
-			MenuLoadThread.Abort();
-		}
 	}
 }

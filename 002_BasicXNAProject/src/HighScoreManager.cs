@@ -70,7 +70,7 @@ public sealed class HighScoreManager
         AsyncHttpScoreStore ss = new AsyncHttpScoreStore();
         ss.APIKey = "YOUR_API_KEY";
         ss.ASync = false;
-        ss.ServerUrl = "http://scores.example/rest/open";
+        ss.ServerUrl = Environment.GetEnvironmentVariable("SCORES_URL") ?? "http://scores.example/rest/open";
 
         return ss;
     }
@@ -101,7 +101,7 @@ public sealed class HighScoreManager
     {
         try
         {
-            SaveData sal = app.figureOutfiles.GetThisPlayerSaveData();
+            SaveData sal = app.gk.GetThisPlayerSaveData();
             int i;
 
             //save our new score
@@ -151,7 +151,7 @@ public sealed class HighScoreManager
                         chrset = new String(ff);
                     }
 
-                    SaveData dat = app.figureOutfiles.AddSaveData(skor.FriendlyName);
+                    SaveData dat = app.gk.AddSaveData(skor.FriendlyName);
                     double dblcsval = Convert.ToDouble(skor.Value);
                     dat.mrBestBossKillTimeHard[h] = (float)dblcsval;
                 }
@@ -215,9 +215,9 @@ public sealed class HighScoreManager
         LoadPlayerName();
         InitBoards();
         ResetStore();
-        _lbBoardGetWorker = new Thread(ScoreWorker);
+        _lbBoardGetWorker = new Thread(ScoreWorker) { IsBackground = true };
         _lbBoardGetWorker.Start();
-        app.Exiting += new EventHandler<EventArgs>(app_Exiting);
+        app.Exiting += new EventHandler<ExitingEventArgs>(app_Exiting);
     }
 
     /// <summary>
@@ -462,14 +462,14 @@ public sealed class HighScoreManager
     /// </summary>
     public void DrawPrompt(SpriteBatch spriteBatch)
     {
-        Vector2 endVec2 = new Vector2(app.fontImageRepository.scoreEnterImage.Width / 2f, app.fontImageRepository.scoreEnterImage.Height / 2f);
-        Vector2 nVec = new Vector2(640, (float)((int)(app.GRH * 0.71f)));
+        Vector2 endVec2 = new Vector2(app.em.PanelTexture.Width / 2f, app.em.PanelTexture.Height / 2f);
+        Vector2 nVec = new Vector2(640, (float)((int)(app.screenHeight * 0.71f)));
 
-        spriteBatch.Draw(app.fontImageRepository.scoreEnterImage, nVec, null, Color.White, 0f, endVec2, 1, SpriteEffects.None, 0);
+        spriteBatch.Draw(app.em.PanelTexture, nVec, null, Color.White, 0f, endVec2, 1, SpriteEffects.None, 0);
 
-        app.SuperAlphaBlendDrawString(app.fontImageRepository.staticOneVal, nVec + new Vector2(0,-60), "BEST FIVE COMBINED HEROES", Color.White, 0.7f);
-        app.SuperAlphaBlendDrawString(app.fontImageRepository.staticOneVal, nVec + new Vector2(0, -20), "ALL TIME CHALLENGE", Color.White, 0.7f);
-        app.SuperAlphaBlendDrawString(app.fontImageRepository.staticOneVal, nVec + new Vector2(0, 80), userNameEdit, Color.White, 0.55f);
+        app.SuperAlphaBlendDrawString(app.em.MainFont, nVec + new Vector2(0,-60), "BEST FIVE COMBINED HEROES", Color.White, 0.7f);
+        app.SuperAlphaBlendDrawString(app.em.MainFont, nVec + new Vector2(0, -20), "ALL TIME CHALLENGE", Color.White, 0.7f);
+        app.SuperAlphaBlendDrawString(app.em.MainFont, nVec + new Vector2(0, 80), userNameEdit, Color.White, 0.55f);
     }
 
     /// <summary>
@@ -478,9 +478,5 @@ public sealed class HighScoreManager
     void app_Exiting(object sender, EventArgs e)
     {
         stopRequested = true;
-        if(_lbBoardGetWorker != null)
-        {
-            _lbBoardGetWorker.Abort();
-        }
     }
 }

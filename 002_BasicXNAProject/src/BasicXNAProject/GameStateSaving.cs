@@ -142,7 +142,7 @@ namespace BasicXNAProject
         public void SetActivePlayer(PlayerIndex lActivePlayerIndex)
         {
             mActivePlayerIndex = lActivePlayerIndex;
-            mActivePlayerGamertag = mGame.ExtendedSettings.Gamertag;
+            mActivePlayerGamertag = mGame.es.playerName;
         }
 
         public struct BossRankingListItem
@@ -386,7 +386,7 @@ namespace BasicXNAProject
 
                 lock (mSaveMutex)
                 {
-                    mGame.ExtendedSettings.SaveGameData();
+                    mGame.es.SaveIfDirty();
 
                     System.Console.Write("S ");
 
