@@ -22,7 +22,7 @@ namespace ScoresLib.Store
 
         public void Put(string boardId, Score score)
         {
-            this.PutBoard(boardId, boardId);
+            if (_server["LeaderBoardData"]["metadata"].FindOneAs<BsonDocument>(Query.EQ("_id", boardId)) == null) this.PutBoard(boardId, boardId);
             var coll = _server["LeaderBoardData"][boardId];
             var doc = scoreToDocument(score);
             coll.Update(Query.EQ("_id",score.UserId), Update.Replace(doc), new MongoUpdateOptions() { Flags = UpdateFlags.Upsert });
@@ -155,6 +155,7 @@ namespace ScoresLib.Store
 		public void RemoveBoard (string boardid)
 		{
 			_server["LeaderBoardData"].DropCollection(boardid);
+			_server["LeaderBoardData"]["metadata"].Remove(Query.EQ("_id", boardid));
 		}
 		
 		public Score FindScore(string boardId, string userid)
