@@ -98,7 +98,6 @@ namespace ScoresLib.Store
             var lboard = iterator.Current;
             if (lboard.GetAttribute("boardid", "") != board.BoardId) return;
             board.BoardName = lboard.GetAttribute("boardname", "");
-            board.Count = Convert.ToInt32(lboard.GetAttribute("count", ""));
             var scoreIt = lboard.Select("scores/score");
             foreach (XPathNavigator score in scoreIt)
             {
@@ -110,6 +109,7 @@ namespace ScoresLib.Store
                     Value = score.GetAttribute("value", "")
                 });
             }
+            board.Count = Convert.ToInt32(lboard.GetAttribute("count", ""));
         }
 
         public LeaderBoardCollection GetBoards()

@@ -40,17 +40,6 @@ namespace ScoresLib.Store
         public LeaderBoard GetBoard (string boardId, int pageNo, int count)
         {
             var lb = new LeaderBoard();
-            using (IDataReader reader = Read(GetBoardDetailsQuery,
-                _parameter("@p_boardid", boardId)))
-            {
-                if (reader.Read())
-                {
-                    lb.BoardId = boardId;
-                    lb.BoardName = Convert.ToString(reader["BoardName"]);
-                    lb.Count = Convert.ToInt32((long)reader["Count"]);
-                }
-            }
-
             using (IDataReader reader = Read(GetBoardQuery,
                 _parameter("@p_boardId", boardId),
                 _parameter("@p_pageNo", pageNo),
@@ -61,6 +50,17 @@ namespace ScoresLib.Store
                 {
                     var score = readScore(reader);
                     lb.Add(score);
+                }
+            }
+
+            using (IDataReader reader = Read(GetBoardDetailsQuery,
+                _parameter("@p_boardid", boardId)))
+            {
+                if (reader.Read())
+                {
+                    lb.BoardId = boardId;
+                    lb.BoardName = Convert.ToString(reader["BoardName"]);
+                    lb.Count = Convert.ToInt32((long)reader["Count"]);
                 }
             }
             return lb;
