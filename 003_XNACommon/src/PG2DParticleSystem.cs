@@ -599,7 +599,8 @@ namespace XNACommon
                 {
                     if (thread != null)
                     {
-                        thread.Abort();
+                        mbQuit = true;
+                        ewh.Set();
                     }
                 };
                 thread.Start();
