@@ -64,7 +64,7 @@ class MenuItem
 
         if (selected)
         {
-            if (_framesActive > 0 && game.inputDataRef.wasButtonPressed(XNAInputController.XNAInputData.InputDataButtons.Enter, (int)screen.ControllerSlot))
+            if (_framesActive > 0 && game.inputController.wasButtonPressed(XNAInputController.XNAInputData.InputDataButtons.Enter, (int)screen.ControllerSlot))
                 Activate();
         }
         _framesActive++;
@@ -88,8 +88,8 @@ class MenuItem
         c.A = (byte)(255f * alpha); 
 
         if(selected)
-            game.SuperAlphaBlendDrawString(game.fontImageRepository.staticOneVal, position, Text, c, scale);
+            game.SuperAlphaBlendDrawString(game.em.MainFont, position, Text, c, scale);
         else
-            game.SuperAlphaBlendDrawString(game.fontImageRepository.staticOneVal, position, Text, c, scale);
+            game.SuperAlphaBlendDrawString(game.em.MainFont, position, Text, c, scale);
     }
 }

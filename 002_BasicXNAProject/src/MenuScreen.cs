@@ -77,6 +77,11 @@ public sealed class MenuScreen
         menuEntries.Add(entry);
         assignPositions();
     }
+    internal void AddMenuItem(MenuItem entry)
+    {
+        menuEntries.Add(entry);
+        assignPositions();
+    }
     public void AddToggleItem(string name)
     {
         MenuItem entry = new ToggleMenuItem(this, game, name, menuEntries.Count() == 0, null);
@@ -203,12 +208,28 @@ public sealed class MenuScreen
     public void Reset()
     {
     }
+    public void Draw()
+    {
+        if (IsOpen)
+        {
+            drawHeader(1f);
+            game.SuperAlphaBlendDrawString(game.em.MainFont, goalTitle, displayText, Color.White, 1f);
+            foreach (MenuItem entry in menuEntries)
+                entry.Draw(1f);
+        }
+        if (fadeTimer > 0)
+        {
+            Color fade = Color.Black;
+            fade.A = (byte)(255 * (fadeTimer / fadeDuration));
+            game.el.Draw(whiteTexture, new Rectangle(0, 0, game.screenWidth, game.screenHeight), fade);
+        }
+    }
     private void drawHeader(float prog)
     {
         int height = game.screenHeight / 6;
         int shadowHeight = game.screenHeight / 9;
         Rectangle rect = new Rectangle(0, (-height) + (int)(height * prog), game.screenWidth, height);
-        game.spriteBatch.Draw(whiteTexture, rect, Color.Black);
+        game.el.Draw(whiteTexture, rect, Color.Black);
         if (UsesSlideIn)
         {
             Color colfooter = Color.Black;
@@ -219,13 +240,13 @@ public sealed class MenuScreen
             game.screenWidth,
                 height - shadowHeight);
 
-            game.spriteBatch.Draw(whiteTexture, rectfooter, colfooter);
+            game.el.Draw(whiteTexture, rectfooter, colfooter);
             Color textCol = Color.White;
             textCol.A = (byte)(255 * prog);
             Vector2 foot = new Vector2(slideX, 25 + game.screenHeight - height + shadowHeight - (int)(shadowHeight * prog));
         }
         Rectangle rectbottom = new Rectangle(0, shadowHeight - (int)(shadowHeight * prog) + game.screenHeight - shadowHeight, game.screenWidth, shadowHeight);
-        game.spriteBatch.Draw(whiteTexture, rectbottom, Color.Black);
+        game.el.Draw(whiteTexture, rectbottom, Color.Black);
     }
     private void assignPositions()
     {

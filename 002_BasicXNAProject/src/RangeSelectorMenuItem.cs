@@ -36,6 +36,6 @@ sealed class RangeSelectorMenuItem : SelectorMenuItem
 
        c.A = (byte) (255f * alpha);
        
-       game.SuperAlphaBlendDrawString(game.fontImageRepository.staticOneVal, position, Text + ":"+ _options[selectedIndex], c, scale);
+       game.SuperAlphaBlendDrawString(game.em.MainFont, position, Text + ":"+ _options[selectedIndex], c, scale);
    }
 }

@@ -27,11 +27,11 @@ class SelectorMenuItem : MenuItem
 
         if (selected)
         {
-            if (game.inputDataRef.wasButtonPressed(XNAInputController.XNAInputData.InputDataButtons.Left, (int)screen.ControllerSlot))
+            if (game.inputController.wasButtonPressed(XNAInputController.XNAInputData.InputDataButtons.Left, (int)screen.ControllerSlot))
             {
                 selectedIndex--;
             }
-            else if (game.inputDataRef.wasButtonPressed(XNAInputController.XNAInputData.InputDataButtons.Right, (int)screen.ControllerSlot))
+            else if (game.inputController.wasButtonPressed(XNAInputController.XNAInputData.InputDataButtons.Right, (int)screen.ControllerSlot))
             {
                 selectedIndex++;
             }

@@ -9,50 +9,50 @@ namespace XNACommon
     /// <summary>
     /// Class allows for a string to be selected in menus, instead of ints only
     /// </summary>
-    public class MenuStringSelectItem : MenuHorizontalSelectItem
+    class MenuStringSelectItem : SelectorMenuItem
     {
         List<String> mStrings;
 
-        public MenuStringSelectItem(Menu parentMenu, String title, bool selected, Menu.SetIntegerValue callback) : base(parentMenu, title, selected, callback) 
+        public MenuStringSelectItem(MenuScreen parentMenu, GameContext gameInstance, String title, bool selected, GameContext.MenuOptionCallBack callback) : base(parentMenu, gameInstance, title, selected, callback) 
         {
-            mCurrentOptionIndex = 0;
+            selectedIndex = 0;
             mStrings = new List<String>();
         }
 
         public void addString(String newString)
         {
             mStrings.Add(newString);
-            mNumOptions = mStrings.Count();
+            optionCount = mStrings.Count();
         }
 
         public override void Draw(float alphaFraction)
         {
-            if (mNumOptions == 0)
+            if (optionCount == 0)
                 return;
 
             // default to white
             Color C = Color.White;
             // unless this item is selected, in which case it's red
-            if (mSelected)
+            if (selected)
                 C = Color.Red;
 
             C.A = (byte)(255.0f * alphaFraction);
 
             //draw the string thats selected on this item
-            if (mCurrentOptionIndex == 0)
+            if (selectedIndex == 0)
             {
-                mParentMenu.DrawString(mPosition, mTitle + ": " + mStrings[mCurrentOptionIndex], C, mFontScale, mParentMenu.mItemAlignment, true);
+                game.SuperAlphaBlendDrawString(game.em.MainFont, position, Text + ": " + mStrings[selectedIndex], C, scale);
             }
             else
             {
-                mParentMenu.DrawString(mPosition, mTitle + ": " + mStrings[mCurrentOptionIndex], C, mFontScale, mParentMenu.mItemAlignment, true);
+                game.SuperAlphaBlendDrawString(game.em.MainFont, position, Text + ": " + mStrings[selectedIndex], C, scale);
             }
         }
 
-        public override void onItemChange()
+        public override void OnSelectionChanged()
         {
-            if( mIntegerValueCallback != null )
-                mIntegerValueCallback(mCurrentOptionIndex);
+            if( onChanged != null )
+                onChanged(selectedIndex);
         }
     }
 }
