@@ -58,12 +58,12 @@ public sealed class ParticlePool
                 if (_Particles[i].Position.X >= 0 && _Particles[i].Position.Y >= 0 && _Particles[i].Position.X <= 1280 && _Particles[i].Position.Y <= 720 && !(_gameInstance.gameRunning > 0) && (_CurrentTime + i) % 4 == 0)
                 {
                     // Generate a random Vector2 component.
-                    Vector2 pp = new Vector2(_gameInstance.randomGen.Next(-25, 25), _gameInstance.randomGen.Next(-25, 25));
+                    Vector2 pp = new Vector2(_gameInstance.fu.Next(-25, 25), _gameInstance.fu.Next(-25, 25));
                     // Based on the direction the particle Is heading In, we Change tHe posiTion Of the "random" Component.
                     pp.X -= p.Size.X / 10f;
                     pp.Y -= p.Size.Y / 10f;
                     // Add the new particle.
-                    _gameInstance.particleEngine.AddDirectionalExpandingParticle(p.Position, pp, _gameInstance.fontImageRepository.particle, false, true, 2.5E-03f, 1f, p.Tint, 0f, 0.35f, 1.1f, 0f);
+                    _gameInstance.er.AddDirectionalExpandingParticle(p.Position, pp, _gameInstance.em.ParticleTexture, false, true, 2.5E-03f, 1f, p.Tint, 0f, 0.35f, 1.1f, 0f);
                 }
             }
         }

@@ -52,9 +52,9 @@ public sealed class TexturedParticlePool
                 p.position.X += p.velocity.X * p.speed * deltaTime;
                 p.position.Y += p.velocity.Y * p.speed * deltaTime;
                 // Generate a random Vector2 component.
-                Vector2 pp = new Vector2(_gInst.randomGen.Next(-25, 25), _gInst.randomGen.Next(-25, 25));
+                Vector2 pp = new Vector2(_gInst.fu.Next(-25, 25), _gInst.fu.Next(-25, 25));
                 // Add the new particle.
-                _gInst.particleEngine.AddDirectionalExpandingParticle(p.position, pp, _gInst.fontImageRepository.particle, false, true, 0.1f, 1f, p.tint, 0f, 10f, 0.01f, 0f);
+                _gInst.er.AddDirectionalExpandingParticle(p.position, pp, _gInst.em.ParticleTexture, false, true, 0.1f, 1f, p.tint, 0f, 10f, 0.01f, 0f);
                 // Handle Kills
                 if ((p.position - p.target).Length() < 16)
                 {
@@ -73,7 +73,7 @@ public sealed class TexturedParticlePool
         {
             if (_Particles[i].isActive == true)
             {
-                _gInst.spriteBatch.Draw(_Particles[i].texture, _Particles[i].position, Color.White);
+                _gInst.el.Draw(_Particles[i].texture, _Particles[i].position, Color.White);
             }
         }
     }
