@@ -85,7 +85,7 @@ public sealed class BossController
     /// </summary>
     private Controller dpsTarget;
     private Player tankTarget;
-    private HealerFighter supportTarget;
+    private SpawnerMinerals supportTarget;
     /// <summary>
     /// The MonsterStats entry taken from Monsters by SelectMonster. Its mrHealth is what TakeDamage
     /// lowers, what Archweld and Scavenger raise, and what the health bar draws.
@@ -317,34 +317,34 @@ public sealed class BossController
         }
         if (this.supportTarget != null)
         {
-            mostDPSoutput = this.supportTarget.kk;
+            mostDPSoutput = this.supportTarget.distance;
         }
         // The checks run in a fixed order and use strict comparisons, so a tie keeps the earlier
         // choice and a later check wins if it beats the new bar. For example, with the tank held
-        // at Score 40, speed 55 and kk 30: 55 beats 40, so the Controller is taken and the bar
+        // at Score 40, speed 55 and distance 30: 55 beats 40, so the Controller is taken and the bar
         // becomes 55, and 30 fails. Each switch logs and stores its message in game.gf.
-        if (this.game.gb.ajy().speed > mostDPSoutput)
+        if (this.game.gb.GetFurthestWalker().speed > mostDPSoutput)
         {
-            this.dpsTarget = this.game.gb.ajy();
+            this.dpsTarget = this.game.gb.GetFurthestWalker();
             mostDPSoutput = this.dpsTarget.speed;
             this.tankTarget = null;
             this.supportTarget = null;
             Console.WriteLine(currentStats.Name + " is prepared to take on our DPS player first!");
             this.game.gf = currentStats.Name + " is prepared to take on our DPS player first!";
         }
-        if (this.game.gb.akb().Score > mostDPSoutput)
+        if (this.game.gb.GetFurthestJumper().Score > mostDPSoutput)
         {
-            this.tankTarget = this.game.gb.akb();
+            this.tankTarget = this.game.gb.GetFurthestJumper();
             mostDPSoutput = this.tankTarget.Score;
             this.dpsTarget = null;
             this.supportTarget = null;
             Console.WriteLine(currentStats.Name + " is prepared to take on our tank player first!");
             this.game.gf = currentStats.Name + " is prepared to take on our tank player first!";
         }
-        if (this.game.gb.ajz().kk > mostDPSoutput)
+        if (this.game.gb.GetFurthestRider().distance > mostDPSoutput)
         {
-            this.supportTarget = this.game.gb.ajz();
-            mostDPSoutput = this.supportTarget.kk;
+            this.supportTarget = this.game.gb.GetFurthestRider();
+            mostDPSoutput = this.supportTarget.distance;
             this.tankTarget = null;
             this.dpsTarget = null;
             Console.WriteLine(currentStats.Name + " is prepared to take on our support player first!");
@@ -385,11 +385,11 @@ public sealed class BossController
         {
             this.mrTimeWhenNextAttackTriggers = currentStats.SwingTime;
             this.mbSwingWarningPlayed = false;
-            // The swing always goes to the Player from game.gb.akb(), whoever the current target
+            // The swing always goes to the Player from game.gb.GetFurthestJumper(), whoever the current target
             // is. ChargeSpecial gets Damage, multiplied by four while the Controller or
-            // HealerFighter is targeted, so Damage 20 becomes 80. If akb() returns null, the timer
+            // SpawnerMinerals is targeted, so Damage 20 becomes 80. If GetFurthestJumper() returns null, the timer
             // is still reloaded and nothing else happens.
-            Player tank = this.game.gb.akb();
+            Player tank = this.game.gb.GetFurthestJumper();
             if (tank != null)
             {
                 float DhealingNow = currentStats.Damage;
@@ -408,10 +408,10 @@ public sealed class BossController
                 PendingNPCSkyViewAttackWarning();
             }
         }
-        // While game.gw is true and Archweld is at or below 30% health, the cooldown is multiplied
+        // While game.gq is true and Archweld is at or below 30% health, the cooldown is multiplied
         // by 0.85 every tick, so a 10-second wait drops to about 1.97 after ten ticks. The tweak
         // scalar becomes 9000, which Archweld's ability adds as health per second.
-        if (this.game.gw && this.MonsterIndex == (int)BossId.Archweld)
+        if (this.game.gq && this.MonsterIndex == (int)BossId.Archweld)
         {
             float mrpercentHealthNow = (currentStats.mrHealth / currentStats.MaxHealth);
             if (mrpercentHealthNow <= 0.3f)
@@ -609,7 +609,7 @@ public sealed class BossController
     }
 
     /// <summary>
-    /// Called from Update once per landed swing, and only when akb() returned a Player. It adds the
+    /// Called from Update once per landed swing, and only when GetFurthestJumper() returned a Player. It adds the
     /// boss-specific swing visual: falling bolts for GearBoltGiant, a shock wave plus smoke for
     /// BaronVonSmog, and smoke for WrenchBot.
     /// </summary>
@@ -878,7 +878,7 @@ public sealed class BossController
 
                     this.mrTimeForActiveAbility = this.currentStats.SpecialAbilityLength;
                     this.game.jd(GameContext.GameEvent.BossSpecialAbility);
-                    if (this.game.gw && this.MonsterIndex == (int)BossId.Archweld && this.mrTimeInSpecialAbility == 0)
+                    if (this.game.gq && this.MonsterIndex == (int)BossId.Archweld && this.mrTimeInSpecialAbility == 0)
                     {
                         this.game.jd(GameContext.GameEvent.HardModeArchweldRage);
                     }
@@ -889,10 +889,10 @@ public sealed class BossController
                         this.mrTimeForActiveAbility = 5f;
                     }
                     // SteamVillains calls ChargeSpecial with 999999 on the first entry of
-                    // game.gb.afy on activation.
+                    // game.gb.Jumpers on activation.
                     if (this.MonsterIndex == (int)BossId.SteamVillains)
                     {
-                        this.game.gb.afy[0].ChargeSpecial(999999);
+                        this.game.gb.Jumpers[0].ChargeSpecial(999999);
                     }
                 }
                 // Bosses below that call EndSpecialAbility apply their effect on this single tick.
@@ -1106,22 +1106,22 @@ public sealed class BossController
     /// <summary>
     /// The role comes from game.fu.Next(0, 3) cast to PartyRole. Each branch hands
     /// SpecialAbilityTweakScalar to one member method: dt on the Controller, StartFlash on the
-    /// Player, lf on the HealerFighter. A value that matches no branch does nothing.
+    /// Player, lf on the SpawnerMinerals. A value that matches no branch does nothing.
     /// </summary>
     private void BuffRandomPartyMember()
     {
         ContentLoader.PartyRole role = (ContentLoader.PartyRole)this.game.fu.Next(0, 3);
         if (role == ContentLoader.PartyRole.DPS)
         {
-            this.game.gb.ajy().dt(currentStats.SpecialAbilityTweakScalar);
+            this.game.gb.GetFurthestWalker().dt(currentStats.SpecialAbilityTweakScalar);
         }
         if (role == ContentLoader.PartyRole.Tank)
         {
-            this.game.gb.akb().StartFlash(currentStats.SpecialAbilityTweakScalar);
+            this.game.gb.GetFurthestJumper().StartFlash(currentStats.SpecialAbilityTweakScalar);
         }
-        if (role == ContentLoader.PartyRole.Support)
+        if (role == ContentLoader.PartyRole.Healer)
         {
-            this.game.gb.ajz().lf(currentStats.SpecialAbilityTweakScalar);
+            this.game.gb.GetFurthestRider().lf(currentStats.SpecialAbilityTweakScalar);
         }
     }
 
@@ -1165,9 +1165,9 @@ public sealed class BossController
     /// </summary>
     public void TakeDamage(float damage)
     {
-        // When game.gb.akc() is true and game.gg is 11, damage is scaled by the
+        // When game.gb.HasActivity() is true and game.gg is 11, damage is scaled by the
         // SpecialAbilityTweakScalar from game.ga.GetStats().
-        if (this.game.gb.akc() && this.game.gg == 11)
+        if (this.game.gb.HasActivity() && this.game.gg == 11)
         {
             damage *= this.game.ga.GetStats().SpecialAbilityTweakScalar;
         }
@@ -1199,11 +1199,11 @@ public sealed class BossController
             this.game.gf = string.Concat(StringTable.GetString(409029721), this.currentStats.Name, StringTable.GetString(409029708), this.FightTime.ToString("0.00"), StringTable.GetString(409029732));
             this.SetAnimState(ContentLoader.MotionState.Death, true);
             // game.gq chooses the hard best-time table and also reports the time through
-            // game.es.abj. Either table is updated only for a strictly faster time. For example,
+            // game.es.PutScoreAsync. Either table is updated only for a strictly faster time. For example,
             // 41.20 beats a stored 45.00, while an equal time leaves it.
             if (this.game.gq)
             {
-                this.game.es.abj(this.MonsterIndex, (double)this.FightTime);
+                this.game.es.PutScoreAsync(this.MonsterIndex, (double)this.FightTime);
                 if (this.FightTime < this.game.gk.GetThisPlayerSaveData().mrBestBossKillTimeHard[this.MonsterIndex])
                 {
                     this.game.gk.GetThisPlayerSaveData().mrBestBossKillTimeHard[this.MonsterIndex] = this.FightTime;
@@ -1318,13 +1318,13 @@ public sealed class BossController
         this.BackgroundNormal();
         // The left dial shows the Player's Score as a share of the three members' combined values.
         // The total is floored at 1 so the shares never divide by zero.
-        float totalOutput = this.game.gb.ajy().speed + this.game.gb.akb().Score + this.game.gb.ajz().kk;
+        float totalOutput = this.game.gb.GetFurthestWalker().speed + this.game.gb.GetFurthestJumper().Score + this.game.gb.GetFurthestRider().distance;
         if (totalOutput < 1f)
         {
             totalOutput = 1f;
         }
-        float tankShare = this.game.gb.akb().Score / totalOutput;
-        float dpsShare = this.game.gb.ajy().speed / totalOutput;
+        float tankShare = this.game.gb.GetFurthestJumper().Score / totalOutput;
+        float dpsShare = this.game.gb.GetFurthestWalker().speed / totalOutput;
         // Each frame moves the smoothed value a tenth of the way to the current share. For
         // example, 0.5 toward 0.7 becomes 0.52.
         this.smoothedTankHealth -= (this.smoothedTankHealth - tankShare) / 10f;

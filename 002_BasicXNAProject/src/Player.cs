@@ -80,7 +80,7 @@ public sealed class Player
             float amount = Stats.Reserve * elapsed;
             if (amount + Stats.MinLimit > Stats.Reserve)
                 amount = Stats.Reserve - Stats.MinLimit;
-            gained = game.tweener.Ease(amount, EasingMode.Linear);
+            gained = game.fz.ajk(amount, p.EasingMode.Linear);
             Stats.MinLimit += gained;
             if (Stats.MinLimit > Stats.Reserve)
                 throw new Exception(StringTable.GetString(409034210));
@@ -100,7 +100,7 @@ public sealed class Player
         {
             if (Stats.MinLimit >= Stats.Lifetime)
             {
-                game.boss.TakeDamage(Stats.JumpForce);
+                game.ga.TakeDamage(Stats.JumpForce);
                 Stats.DefaultDamping = Stats.Damping;
                 Stats.MinLimit -= Stats.Lifetime;
                 Score += Stats.JumpForce * Stats.Multiplier;
@@ -120,7 +120,7 @@ public sealed class Player
             swayOffset -= swayRange / 90f;
             if (swayOffset <= -swayRange)
             {
-                swayRange = game.random.Next(5, 64);
+                swayRange = game.fu.Next(5, 64);
                 swayingRight = true;
             }
         }
@@ -137,10 +137,10 @@ public sealed class Player
         int row = 2;
         int state = (int)motionState;
         Rectangle dest = new Rectangle((int)(baseX + swayOffset / 8f), 340, 240, 240);
-        if (game.boss.IsDefeated())
-            game.spriteBatch.Draw(game.content.PartyMemberThumbnails[2], dest, Color.White);
+        if (game.ga.IsDead())
+            game.el.Draw(game.em.PartyMemberThumbnails[2], dest, Color.White);
         else
-            game.spriteBatch.Draw(game.content.BossAttackFrames[row, state, frame], dest, Color.White);
+            game.el.Draw(game.em.BossAttackFrames[row, state, frame], dest, Color.White);
         if (flashTimer > 0f)
         {
             float flashElapsed = flashDuration - flashTimer;
@@ -150,7 +150,7 @@ public sealed class Player
                 tick %= 3;
                 tick += 2;
             }
-            game.spriteBatch.Draw(game.content.TickFrames[tick], new Rectangle((int)(baseX + swayOffset), 340, 240, 240), new Color(1f, 1f, 1f, 0.75f));
+            game.el.Draw(game.em.TickFrames[tick], new Rectangle((int)(baseX + swayOffset), 340, 240, 240), new Color(1f, 1f, 1f, 0.75f));
         }
         if (OrbitTimer > 0f)
         {
@@ -169,15 +169,15 @@ public sealed class Player
                 if (scale < 0f)
                     scale = -scale;
                 Color color = new Color(1f, 1f, 1f, alpha);
-                game.spriteBatch.Draw(game.content.ScrollbarTexture, offset + origin, null, color, 0f, Vector2.Zero, scale * 0.5f, SpriteEffects.None, 0f);
+                game.el.Draw(game.em.ScrollbarTexture, offset + origin, null, color, 0f, Vector2.Zero, scale * 0.5f, SpriteEffects.None, 0f);
             }
         }
     }
 
     public void ChargeSpecial(float amount)
     {
-        if (game.modifiers.IsEnabled() && game.currentMode == 11)
-            amount *= game.boss.GetTweaks().SpecialAbilityTweakScalar;
+        if (game.gb.HasActivity() && game.gg == 11)
+            amount *= game.ga.GetStats().SpecialAbilityTweakScalar;
         if (!IsAlive)
             return;
         if (OrbitTimer > 0f)
@@ -222,8 +222,8 @@ public sealed class Player
         {
             if (IsAlive)
                 SetState(ContentLoader.MotionState.Idle, false);
-            else if (motionState != ContentLoader.MotionState.Defeated)
-                SetState(ContentLoader.MotionState.Defeated, true);
+            else if (motionState != ContentLoader.MotionState.Death)
+                SetState(ContentLoader.MotionState.Death, true);
             stateLockTimer = 0f;
         }
         if (motionState == ContentLoader.MotionState.Idle && animationTimer < 0f && IsAlive)

@@ -34,31 +34,31 @@ public sealed class Encounter
         for (var i = 0; i < Jumpers.Count(); i++) Jumpers[i].Update(elapsed);
         if (Countdown < 0f)
         {
-            if (context.player.health < 0.5f)
+            if (context.ga.smoothedTankHealth < 0.5f)
             {
-                if (context.content.DeathSongs != null)
-                    context.sound.PlaySfx(new Microsoft.Xna.Framework.Vector2(640 - context.content.DeathSongs.Width/2, 36f),
-                        new Microsoft.Xna.Framework.Vector2(640 - context.content.Deathdead.Width/2, 36f) + new
+                if (context.em.DeathSongs != null)
+                    context.sound.Spawn(new Microsoft.Xna.Framework.Vector2(640 - context.em.DeathSongs.Width/2, 36f),
+                        new Microsoft.Xna.Framework.Vector2(640 - context.em.Deathdead.Width/2, 36f) + new
                             Microsoft.Xna.Framework.Vector2(0, 128), 1f, Microsoft.Xna.Framework.Vector4.One,
-                        context.content.DeathSongs);
+                        context.em.DeathSongs);
                 Countdown = 10;
             }
             else if (Jumpers[0].HealthRatio < 0.2f)
             {
-                if (context.content.Deathdead != null)
-                    context.sound.PlaySfx(new Microsoft.Xna.Framework.Vector2(640 - context.content.Deathdead.Width/2, 36f),
-                        new Microsoft.Xna.Framework.Vector2(640 - context.content.Deathdead.Width/2, 36f) + new
+                if (context.em.Deathdead != null)
+                    context.sound.Spawn(new Microsoft.Xna.Framework.Vector2(640 - context.em.Deathdead.Width/2, 36f),
+                        new Microsoft.Xna.Framework.Vector2(640 - context.em.Deathdead.Width/2, 36f) + new
                             Microsoft.Xna.Framework.Vector2(0, 128), 1f, Microsoft.Xna.Framework.Vector4.One,
-                        context.content.Deathdead);
+                        context.em.Deathdead);
                 Countdown = 10;
             }
-            else if (context.ship.evolved() == 1f)
+            else if (context.gb.GetNearestDistance() == 1f)
             {
-                if (context.content.Deathbirth != null)
-                    context.sound.PlaySfx(new Microsoft.Xna.Framework.Vector2(640 - context.content.Deathbirth.Width/2, 36f),
-                        new Microsoft.Xna.Framework.Vector2(640 - context.content.Deathdead.Width/2, 36f) + new
+                if (context.em.Deathbirth != null)
+                    context.sound.Spawn(new Microsoft.Xna.Framework.Vector2(640 - context.em.Deathbirth.Width/2, 36f),
+                        new Microsoft.Xna.Framework.Vector2(640 - context.em.Deathdead.Width/2, 36f) + new
                             Microsoft.Xna.Framework.Vector2(0, 128), 1f, Microsoft.Xna.Framework.Vector4.One,
-                        context.content.Deathbirth);
+                        context.em.Deathbirth);
                 Countdown = 10;
             }
         }
@@ -82,13 +82,13 @@ public sealed class Encounter
         bar.Width = 170;
         for (var i = 0; i < Jumpers.Count(); i++)
         {
-            if (Jumpers[i].HealthRatio < 0.35f) context.Highlight(GameContext.Effect.Warning);
+            if (Jumpers[i].HealthRatio < 0.35f) context.jd(GameContext.GameEvent.TankStruggling);
             bar.Width = (int) (bar.Width*Jumpers[i].HealthRatio);
-            context.spriteBatch.Draw(context.content.BarTexture, bar, Microsoft.Xna.Framework.Color.Green);
+            context.el.Draw(context.em.BarTexture, bar, Microsoft.Xna.Framework.Color.Green);
             bar.X = bar.X + spacing;
         }
 
-        context.Highlight(Jumpers[0].HealthRatio, 32, 139, 170, 581, Microsoft.Xna.Framework.Color.YellowGreen);
+        context.jd(Jumpers[0].HealthRatio, 32, 139, 170, 581, Microsoft.Xna.Framework.Color.YellowGreen);
     }
 
     public void Reset()
