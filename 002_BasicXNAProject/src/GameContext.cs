@@ -67,9 +67,9 @@ public sealed class GameContext : Game
     public XNAInputController inputController;
     public TexturedParticlePool sound;
 
+    public MenuScreen titleMenu;
+    public MenuScreen endMenu;
     ParticlePool trails;
-    MenuScreen titleMenu;
-    MenuScreen endMenu;
     Screen screen;
     bool[] eventsSeen = new bool[4];
     bool quitRequested;
@@ -248,8 +248,8 @@ public sealed class GameContext : Game
     void DrawFight()
     {
         GameBoard board = fy.nx();
-        for (int x = 0; x < GameBoard.BoardSize; x++)
-            for (int y = 0; y < GameBoard.BoardSize; y++)
+        for (int x = 0; x < board.BoardSize; x++)
+            for (int y = 0; y < board.BoardSize; y++)
             {
                 Tile tile = board.tiles[x, y];
                 Color tint = tile.kind == Tile.TileType.Skull ? Color.DarkRed : tile.kind == Tile.TileType.HealingPotion ? Color.Green : Color.SteelBlue;

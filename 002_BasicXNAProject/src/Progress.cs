@@ -36,29 +36,29 @@ public sealed class Encounter
         {
             if (context.ga.smoothedTankHealth < 0.5f)
             {
-                if (context.em.DeathSongs != null)
-                    context.sound.Spawn(new Microsoft.Xna.Framework.Vector2(640 - context.em.DeathSongs.Width/2, 36f),
-                        new Microsoft.Xna.Framework.Vector2(640 - context.em.Deathdead.Width/2, 36f) + new
+                if (context.em.TitleCardTexture != null)
+                    context.sound.Spawn(new Microsoft.Xna.Framework.Vector2(640 - context.em.TitleCardTexture.Width/2, 36f),
+                        new Microsoft.Xna.Framework.Vector2(640 - context.em.TitleCardAltTexture.Width/2, 36f) + new
                             Microsoft.Xna.Framework.Vector2(0, 128), 1f, Microsoft.Xna.Framework.Vector4.One,
-                        context.em.DeathSongs);
+                        context.em.TitleCardTexture);
                 Countdown = 10;
             }
             else if (Jumpers[0].HealthRatio < 0.2f)
             {
-                if (context.em.Deathdead != null)
-                    context.sound.Spawn(new Microsoft.Xna.Framework.Vector2(640 - context.em.Deathdead.Width/2, 36f),
-                        new Microsoft.Xna.Framework.Vector2(640 - context.em.Deathdead.Width/2, 36f) + new
+                if (context.em.TitleCardAltTexture != null)
+                    context.sound.Spawn(new Microsoft.Xna.Framework.Vector2(640 - context.em.TitleCardAltTexture.Width/2, 36f),
+                        new Microsoft.Xna.Framework.Vector2(640 - context.em.TitleCardAltTexture.Width/2, 36f) + new
                             Microsoft.Xna.Framework.Vector2(0, 128), 1f, Microsoft.Xna.Framework.Vector4.One,
-                        context.em.Deathdead);
+                        context.em.TitleCardAltTexture);
                 Countdown = 10;
             }
             else if (context.gb.GetNearestDistance() == 1f)
             {
-                if (context.em.Deathbirth != null)
-                    context.sound.Spawn(new Microsoft.Xna.Framework.Vector2(640 - context.em.Deathbirth.Width/2, 36f),
-                        new Microsoft.Xna.Framework.Vector2(640 - context.em.Deathdead.Width/2, 36f) + new
+                if (context.em.TitleCardBackTexture != null)
+                    context.sound.Spawn(new Microsoft.Xna.Framework.Vector2(640 - context.em.TitleCardBackTexture.Width/2, 36f),
+                        new Microsoft.Xna.Framework.Vector2(640 - context.em.TitleCardAltTexture.Width/2, 36f) + new
                             Microsoft.Xna.Framework.Vector2(0, 128), 1f, Microsoft.Xna.Framework.Vector4.One,
-                        context.em.Deathbirth);
+                        context.em.TitleCardBackTexture);
                 Countdown = 10;
             }
         }
