@@ -51,9 +51,9 @@ public abstract class StoreTests : IDisposable
         var bob = store.FindScore(id, "bob");
         Assert.Equal(("Bob", "50", 2), (bob.FriendlyName, bob.Value.ToString(), bob.Ranking));
 
-        store.RemoveScore(id, "bob");
-        Assert.Null(store.FindScore(id, "bob"));
-        Assert.Equal("ann:70:1 of 1", Ranks(store.GetBoard(id, 0, 10)));
+        store.RemoveScore(id, "ann");
+        Assert.Null(store.FindScore(id, "ann"));
+        Assert.Equal("bob:50:1 of 1", Ranks(store.GetBoard(id, 0, 10)));
 
         store.RemoveBoard(id);
         Assert.DoesNotContain(store.GetBoards(), b => b.BoardId == id);

@@ -85,6 +85,7 @@ namespace ScoresLib.Store
 		public void RemoveScore (string boardId, string userId)
 		{
 			_leaderBoards[boardId].Remove(_leaderBoards[boardId].Where(s => s.UserId == userId).FirstOrDefault());
+			_leaderBoards[boardId].SortAndRank();
 		}
 
 		public void PutBoard (string boardId, string boardName)
