@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 
 /// <summary>
 /// Runs the real GameContext in its own loop and hands each frame to a test's step; the step returns
@@ -30,12 +32,16 @@ sealed class GameDriver : GameComponent
     public static bool Run(Func<GameContext, int, bool> step)
     {
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateTempSubdirectory().FullName);
+        GameDriver driver;
         using (GameContext game = new GameContext())
         {
-            GameDriver driver = new GameDriver(game, step);
+            driver = new GameDriver(game, step);
             game.Components.Add(driver);
             game.Run();
-            return driver.Done;
         }
+        // MonoGame keeps the disposed game's GL context to delete on a later frame, which the next game in this
+        // process would do after this game's window is gone (a crash): delete it now.
+        typeof(GraphicsDevice).GetMethod("DisposeContexts", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+        return driver.Done;
     }
 }
