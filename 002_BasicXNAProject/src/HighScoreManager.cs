@@ -451,6 +451,8 @@ public sealed class HighScoreManager
         {
             if (capsOrShft)
                 consoleInputString = consoleInputString.ToUpper();
+            else
+                consoleInputString = consoleInputString.ToLower();
 
             if (userNameEdit.Length < 16)
                 userNameEdit += consoleInputString;
