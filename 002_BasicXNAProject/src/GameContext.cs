@@ -268,7 +268,7 @@ public sealed class GameContext : Game
         string line = (BossController.BossId)gg + (gq ? " (hard)" : string.Empty);
         if (info.mrScore < 999f)
             line += "  best " + info.mrScore.ToString("0.0") + "s  rank " + (info.mnNumScoresBelow + 1) + "/" + info.mnNumScoresCompared + "  percentile " + (info.mrPercentile * 100f).ToString("0");
-        Vector2 position = new Vector2(screenWidth / 2, screenHeight - 150);
+        Vector2 position = new Vector2(screenWidth / 2, screenHeight - 180);
         SuperAlphaBlendDrawString(em.MainFont, position, line, Color.Yellow, 0.8f);
         for (int i = 0; i < gk.mBossRankingList.Count && i < 3; i++)
         {
