@@ -409,15 +409,13 @@ public sealed class BossController
             }
         }
         // While game.gq is true and Archweld is at or below 30% health, the cooldown is multiplied
-        // by 0.85 every tick, so a 10-second wait drops to about 1.97 after ten ticks. The tweak
-        // scalar becomes 9000, which Archweld's ability adds as health per second.
+        // by 0.85 every tick, so a 10-second wait drops to about 1.97 after ten ticks.
         if (this.game.gq && this.MonsterIndex == (int)BossId.Archweld)
         {
             float mrpercentHealthNow = (currentStats.mrHealth / currentStats.MaxHealth);
             if (mrpercentHealthNow <= 0.3f)
             {
                 this.mrTimeWhenSpecialAbilityTriggers *= 0.85f;
-                this.currentStats.SpecialAbilityTweakScalar = 9000.0f;
             }
         }
         // These run after the swing check, so on the tick a swing lands, x2 in the effect code

@@ -44,12 +44,19 @@ public class BossBranchTests
                 if (boss >= 0)
                 {
                     BasicXNAProject.MonsterStats stats = game.ga.GetStats();
-                    // Archweld's hard-mode rage comes at 30% health.
-                    if (hard && boss == (int)BossController.BossId.Archweld)
+                    // Archweld's hard-mode rage comes at 30% health; the party still finishes it.
+                    bool rage = hard && boss == (int)BossController.BossId.Archweld;
+                    if (rage)
                         stats.mrHealth = stats.MaxHealth * 0.25f;
                     int frames = 60 * (int)Math.Max(6f, stats.SpecialAbilityCoolTime + stats.SpecialAbilityLength + 1f);
                     for (int i = 0; i < frames; i++)
                         Frame(game, 1f / 60f, i % 3 == 0);
+                    for (int i = 0; rage && !game.ga.IsDead(); i++)
+                    {
+                        if (i == 60 * 300)
+                            throw new Exception("the party never finishes the raging Archweld");
+                        Frame(game, 1f / 60f, false);
+                    }
                     // CaptainSkyplunder sinks once its health is gone.
                     stats.mrHealth = 0f;
                     Frame(game, 1f / 60f, true);
