@@ -104,6 +104,7 @@ public class FightTests
             context.Response.Close();
             server.BeginGetContext(Serve, null);
         }
+        string scoresUrl = Environment.GetEnvironmentVariable("SCORES_URL");
         Environment.SetEnvironmentVariable("SCORES_URL", "http://127.0.0.1:" + port);
         try
         {
@@ -171,7 +172,7 @@ public class FightTests
         }
         finally
         {
-            Environment.SetEnvironmentVariable("SCORES_URL", null);
+            Environment.SetEnvironmentVariable("SCORES_URL", scoresUrl);
             server.Close();
         }
     }
