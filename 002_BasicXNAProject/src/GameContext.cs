@@ -333,6 +333,7 @@ public sealed class GameContext : Game
         gb.Reset();
         ga.SelectMonster(gg);
         gameRunning = 1;
+        gf = string.Empty;
         screen = Screen.Fight;
     }
 
