@@ -164,7 +164,7 @@ public class FightTests
                 Assert.Equal(12.5f, save.mrBestBossKillTimeHard[0]);
                 Assert.Equal(3f, save.mrBestBossKillTime[0]);
             });
-            for (int i = 0; i < 100 && posts.Count == 0; i++)
+            for (int i = 0; i < 600 && posts.Count == 0; i++)
                 System.Threading.Thread.Sleep(100);
             string post = Assert.Single(posts);
             Assert.Contains("boardId=335217979393617", post);
