@@ -451,8 +451,6 @@ public sealed class HighScoreManager
         {
             if (capsOrShft)
                 consoleInputString = consoleInputString.ToUpper();
-            else
-                consoleInputString = consoleInputString.ToLower();
 
             if (userNameEdit.Length < 16)
                 userNameEdit += consoleInputString;

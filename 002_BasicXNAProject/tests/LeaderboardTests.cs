@@ -25,7 +25,7 @@ public class LeaderboardTests
             {
                 es.ProcessKeys(new KeyboardState(Keys.Enter));
                 emptyEnterChanged = es.isDirty || es.playerName != string.Empty;
-                Keys[][] presses = { new[] { Keys.LeftShift, Keys.A }, new[] { Keys.N }, new[] { Keys.Space }, new[] { Keys.D7 }, new[] { Keys.X }, new[] { Keys.Back } };
+                Keys[][] presses = { new[] { Keys.LeftShift, Keys.A }, new[] { Keys.N }, new[] { Keys.LeftShift, Keys.N }, new[] { Keys.Space }, new[] { Keys.D7 }, new[] { Keys.X }, new[] { Keys.Back } };
                 foreach (Keys[] keys in presses.Concat(Enumerable.Repeat(new[] { Keys.B }, 14)))
                     es.ProcessKeys(new KeyboardState(keys));
                 es.ProcessKeys(new KeyboardState(Keys.Enter));
@@ -43,7 +43,7 @@ public class LeaderboardTests
 
         Assert.True(done);
         Assert.False(emptyEnterChanged);
-        Assert.Equal("An 7bbbbbbbbbbbb", typed);
+        Assert.Equal("ANN 7BBBBBBBBBBB", typed);
         Assert.Equal(typed, active);
         Assert.Equal(typed, loaded);
     }
