@@ -214,13 +214,11 @@ public sealed class GameContext : Game
     {
         GraphicsDevice.Clear(Color.Black);
         el.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
-        if (screen == Screen.Loading)
-            SuperAlphaBlendDrawString(em.MainFont, new Vector2(screenWidth / 2, screenHeight / 2), em.StatusText, Color.White, 1f);
-        else if (screen == Screen.NameEntry)
+        if (screen == Screen.NameEntry)
             es.DrawPrompt(el);
         else if (screen == Screen.Fight && !em.IsBossLoading)
             DrawFight();
-        else if (screen == Screen.Fight)
+        else if (screen == Screen.Loading || screen == Screen.Fight)
             SuperAlphaBlendDrawString(em.MainFont, new Vector2(screenWidth / 2, screenHeight / 2), em.StatusText, Color.White, 1f);
         el.End();
 
