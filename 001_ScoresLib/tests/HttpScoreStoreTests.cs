@@ -11,7 +11,7 @@ using Xunit;
 public class HttpScoreStoreTests
 {
     static readonly string Url = Start();
-    string id = "b" + Guid.NewGuid().ToString("N");
+    string id = "b &" + Guid.NewGuid().ToString("N");
 
     static string Start()
     {
@@ -47,7 +47,7 @@ public class HttpScoreStoreTests
     {
         var store = Open(async);
         var check = Open(false);
-        store.Put(id, new Score { UserId = "ann", FriendlyName = "Ann", Value = 50 });
+        store.Put(id, new Score { UserId = "ann", FriendlyName = "Ann & Co=1", Value = 50 });
         store.Put(id, new Score { UserId = "bob", FriendlyName = "Bob", Value = 70.5 });
         Until(() => check.GetBoard(id, 0, 10).Count == 2);
 
@@ -56,7 +56,7 @@ public class HttpScoreStoreTests
         Assert.Equal((id, "bob:70.5:1 ann:50:2 of 2"), (board.BoardName, Ranks(board)));
         var page = store.GetBoard(id, 1, 1);
         Until(() => page.Count == 2);
-        Assert.Equal("ann:50:2 of 2", Ranks(page));
+        Assert.Equal(("ann:50:2 of 2", "Ann & Co=1"), (Ranks(page), page[0].FriendlyName));
 
         var boards = store.GetBoards();
         LeaderBoard listed = null;

@@ -45,6 +45,7 @@ public class ModelTests
     {
         var score = Read<Score>(Sample()[1].ToJson());
         Assert.Equal(("bob", "Bob", "50", 2), (score.UserId, score.FriendlyName, (string)score.Value, score.Ranking));
+        Assert.Equal(50L, Read<Score>(new Score { UserId = "bob", Value = 50 }.ToJson()).Value);
 
         var board = Read<LeaderBoard>(Sample().ToJson());
         Assert.Equal(Sample().ToJson(), board.ToJson());

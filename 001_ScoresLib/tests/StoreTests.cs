@@ -40,6 +40,7 @@ public abstract class StoreTests : IDisposable
     public void StoreCalls()
     {
         PutBoard();
+        Assert.Equal(" of 0", Ranks(store.GetBoard(id, 0, 10)));
         store.Put(id, new Score { UserId = "ann", FriendlyName = "Ann", Value = "30" });
         store.Put(id, new Score { UserId = "bob", FriendlyName = "Bob", Value = "50" });
         store.Put(id, new Score { UserId = "ann", FriendlyName = "Ann", Value = "70" });
@@ -89,6 +90,20 @@ public class MemoryStoreTests : StoreTests
         Assert.Null(store.GetBoard(id, 0, 10));
         Assert.Null(store.FindScore(id, "ann"));
     }
+
+    [Fact]
+    public void BoardsListWhileAnotherThreadAddsBoards()
+    {
+        var putting = System.Threading.Tasks.Task.Run(() =>
+        {
+            for (int i = 0; i < 5000; ++i)
+                store.Put(id + i, new Score { UserId = "u" + i, Value = i.ToString() });
+        });
+        while (!putting.IsCompleted)
+            store.GetBoards();
+        putting.Wait();
+        Assert.Equal(5000, store.GetBoards().Sum(b => b.Count));
+    }
 }
 
 public class PgStoreTests : StoreTests
@@ -106,7 +121,7 @@ public class PgStoreTests : StoreTests
             connection.Open();
             command.ExecuteNonQuery();
         }
-        return new PgScoreStore { ConnectionString = ConnectionString };
+        return new PgScoreStore { ConnectionString = ConnectionString + ";Application Name=t" + Guid.NewGuid().ToString("N") };
     }
 
     public PgStoreTests() : base(Open()) { }
@@ -116,6 +131,36 @@ public class PgStoreTests : StoreTests
     {
         var board = store.GetBoard(id, 0, 10);
         Assert.Equal((null, " of 0"), (board.BoardId, Ranks(board)));
+        Assert.Null(store.FindScore(id, "ann"));
+    }
+
+    [Fact]
+    public void StartedStoreOpensAgainAfterItsConnectionBreaks()
+    {
+        store.PutBoard(id, "Boss one");
+        using (var connection = new NpgsqlConnection(ConnectionString))
+        using (var command = new NpgsqlCommand("SELECT pg_terminate_backend(pid) FROM pg_stat_activity WHERE application_name = @name", connection))
+        {
+            connection.Open();
+            command.Parameters.AddWithValue("name", new NpgsqlConnectionStringBuilder(((PgScoreStore)store).ConnectionString).ApplicationName);
+            command.ExecuteNonQuery();
+        }
+        Assert.ThrowsAny<Exception>(() => store.GetBoards());
+        Assert.Equal("Boss one", store.GetBoard(id, 0, 10).BoardName);
+    }
+}
+
+// The MongoDB stand-in (stubs/mongo), which .ci/run starts on localhost:27017.
+public class MongoStoreTests : StoreTests
+{
+    public MongoStoreTests() : base(new MongoScoreStore()) { }
+
+    [Fact]
+    public void MissingBoardIsNullAndStoreStartsAgain()
+    {
+        Assert.Null(store.GetBoard(id, 0, 10));
+        store.Stop();
+        store.Start();
         Assert.Null(store.FindScore(id, "ann"));
     }
 }

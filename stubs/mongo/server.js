@@ -1,5 +1,5 @@
 // Stand-in for a MongoDB server: the part of MongoDB 2.4's wire protocol that mongocsharpdriver 1.9.2
-// sends for ScoresLib's MongoScoreStore (commands ping, ismaster, buildinfo, drop; OP_QUERY, OP_UPDATE,
+// sends for ScoresLib's MongoScoreStore (commands ping, ismaster, buildinfo, count, drop; OP_QUERY, OP_UPDATE,
 // OP_DELETE). Collections live in memory until the process ends. BSON is the `bson` package's, query
 // matching the `mingo` package's. Binds 127.0.0.1; port from the first argument, MONGO_PORT or 27017.
 'use strict';
@@ -37,6 +37,8 @@ function command(db, cmd) {
         case 'buildinfo':
             // below 2.6 the driver writes with OP_UPDATE / OP_DELETE, which get no reply
             return { version: '2.4.14', gitVersion: 'none', sysInfo: 'stand-in', bits: 64, ok: 1 };
+        case 'count':
+            return { n: find(db + '.' + cmd[name], cmd.query || {}).length, ok: 1 };
         case 'drop': {
             const ns = db + '.' + cmd[name];
             if (!collections.delete(ns))

@@ -53,10 +53,13 @@ namespace ScoresLib.Model
 
         public void SortAndRank()
         {
-            _scores.Sort(CompareValueAsInverseInt);
-            for(int i=0; i < _scores.Count; ++i)
+            lock(this)
             {
-                _scores[i].Ranking = i+1;
+                _scores.Sort(CompareValueAsInverseInt);
+                for(int i=0; i < _scores.Count; ++i)
+                {
+                    _scores[i].Ranking = i+1;
+                }
             }
         }
 
@@ -130,7 +133,7 @@ namespace ScoresLib.Model
         {
             lock(this)
             {
-                for (int i=arrayIndex, j=0; i<_scores.Count && j < array.Length; i++, j++)
+                for (int i=arrayIndex, j=0; j<_scores.Count && i < array.Length; i++, j++)
                 {
                     array[i] = _scores[j];
                 }

@@ -46,10 +46,14 @@ namespace ScoresLib.Model
                         prop = reader.Value.ToString();
                         break;
                     case JsonToken.Integer:
+                    case JsonToken.Float:
                         switch (prop)
                         {
                             case "Ranking":
                                 Ranking = Int32.Parse(reader.Value.ToString());
+                                break;
+                            case "Value":
+                                Value = reader.Value;
                                 break;
                         }
                         break;

@@ -50,7 +50,8 @@ namespace ScoresLib.Store
         private void putInner(string boardName, Score score)
         {
             string url = string.Format("{0}/score?boardId={1}&userId={2}&value={3}&friendlyName={4}&apikey={5}",
-                this.ServerUrl, boardName, score.UserId, score.Value, score.FriendlyName, APIKey);
+                this.ServerUrl, Uri.EscapeDataString(boardName), Uri.EscapeDataString(score.UserId), score.Value,
+                Uri.EscapeDataString(score.FriendlyName), Uri.EscapeDataString(APIKey));
             var req = WebRequest.Create(url);
             req.ContentLength = 0;
             req.Timeout = this.Timeout;
@@ -81,11 +82,13 @@ namespace ScoresLib.Store
         }
         private void getScoresInner(LeaderBoard board, string boardId, int pageNo = 0, int count = int.MaxValue)
         {
-            string url = string.Format("{0}/score?boardId={1}&pageNo={2}&count={3}", this.ServerUrl, boardId, pageNo, count);
+            string url = string.Format("{0}/score?boardId={1}&pageNo={2}&count={3}", this.ServerUrl, Uri.EscapeDataString(boardId), pageNo, count);
             var req = WebRequest.Create(url);
             req.Timeout = this.Timeout;
-            var res = req.GetResponse();
-            readBoard(board, res.GetResponseStream());
+            using (var res = req.GetResponse())
+            {
+                readBoard(board, res.GetResponseStream());
+            }
         }
         private void readBoard(LeaderBoard board, Stream stream)
         {
@@ -138,8 +141,11 @@ namespace ScoresLib.Store
             sb.Append(this.ServerUrl);
             sb.AppendFormat("/board/", 0, 0);
             var req = WebRequest.Create(sb.ToString());
-            var res = req.GetResponse();
-            collection.FromJson(new JsonTextReader(new StreamReader(res.GetResponseStream())));
+            using (var res = req.GetResponse())
+            using (var reader = new StreamReader(res.GetResponseStream()))
+            {
+                collection.FromJson(new JsonTextReader(reader));
+            }
         }
 
         public ServiceState State { get { return _state; } }
@@ -180,7 +186,7 @@ namespace ScoresLib.Store
 
         private void removeScoreInner(string boardId, string userId)
         {
-            string url = String.Format("{0}/score/RemoveScore?boardId={1}&userId={2}", this.ServerUrl, boardId, userId);
+            string url = String.Format("{0}/score/RemoveScore?boardId={1}&userId={2}", this.ServerUrl, Uri.EscapeDataString(boardId), Uri.EscapeDataString(userId));
             var req = (HttpWebRequest)WebRequest.Create(url);
             using (var res = req.GetResponse()) { }
         }

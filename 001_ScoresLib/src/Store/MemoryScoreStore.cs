@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
+using System.Collections.Concurrent;
 using ScoresLib.Model;
 
 namespace ScoresLib.Store
@@ -10,7 +11,7 @@ namespace ScoresLib.Store
     /// </summary>
     public class MemoryScoreStore : IScoreStore
     {
-        Dictionary<string,LeaderBoard> _leaderBoards = new Dictionary<string,LeaderBoard>();
+        ConcurrentDictionary<string,LeaderBoard> _leaderBoards = new ConcurrentDictionary<string,LeaderBoard>();
 		
         #region IScoreStore implementation
         public void Put (string boardName, Score score)
@@ -104,7 +105,7 @@ namespace ScoresLib.Store
 
 		public void RemoveBoard (string boardid)
 		{
-			_leaderBoards.Remove(boardid);
+			_leaderBoards.TryRemove(boardid, out _);
 		}
 		
 		public Score FindScore(string boardId, string userid)

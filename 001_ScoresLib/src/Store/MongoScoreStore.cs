@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using MongoDB.Driver;
 using ScoresLib.Model;
 using MongoDB.Driver.Builders;
@@ -26,6 +27,18 @@ namespace ScoresLib.Store
             var coll = _server["LeaderBoardData"][boardId];
             var doc = scoreToDocument(score);
             coll.Update(Query.EQ("_id",score.UserId), Update.Replace(doc), new MongoUpdateOptions() { Flags = UpdateFlags.Upsert });
+            rankBoard(boardId);
+        }
+
+        private void rankBoard(string boardId)
+        {
+            var coll = _server["LeaderBoardData"][boardId];
+            int ranking = 0;
+            foreach (var doc in coll.FindAllAs<BsonDocument>().OrderByDescending(d => Convert.ToInt32(d["Value"].AsString)).ToList())
+            {
+                doc["Ranking"] = ++ranking;
+                coll.Update(Query.EQ("_id", doc["_id"]), Update.Replace(doc));
+            }
         }
 
         private void ensureBoardMetadata(string boardId)
@@ -55,6 +68,8 @@ namespace ScoresLib.Store
             var metaColName = "metadata";
             var metaCol = _server["LeaderBoardData"][metaColName];
             var md = metaCol.FindOneAs<BsonDocument>(Query.EQ("_id", boardId));
+            if (md == null)
+                return null;
 
             board.BoardId = md["_id"].AsString;
             board.BoardName = md["BoardName"].AsString;
@@ -75,6 +90,7 @@ namespace ScoresLib.Store
                 var score = new Score() { UserId = userid, FriendlyName = friendlyname, Ranking = ranking, Value = value };
                 board.Add(score);
             }
+            board.Count = (int)col.Count();
 
             return board;
         }
@@ -92,6 +108,7 @@ namespace ScoresLib.Store
                 var board = new LeaderBoard();
                 board.BoardId = doc["_id"].AsString;
                 board.BoardName = doc["BoardName"].AsString;
+                board.Count = (int)_server["LeaderBoardData"][board.BoardId].Count();
                 boards.Add(board);
             }
             return boards;
@@ -122,6 +139,7 @@ namespace ScoresLib.Store
         {
             if (State != ServiceState.Started)
             {
+                if (_server == null) _server = new MongoServer(new MongoServerSettings() { Server = new MongoDB.Driver.MongoServerAddress("localhost") });
                 _server.Connect();                
                 _state = ServiceState.Started;
             }
@@ -141,6 +159,7 @@ namespace ScoresLib.Store
         public void RemoveScore (string boardId, string userId)
 		{
 			_server["LeaderBoardData"][boardId].Remove(Query.EQ("_id",userId));
+			rankBoard(boardId);
 		}
 
 		public void PutBoard (string boardId, string boardName)

@@ -61,7 +61,7 @@ namespace ScoresLib.Store
         private string _getBoardDetailQuery = "      SELECT                                       " +
                   "\tb.\"BoardId\",                                " +
                   "\tb.\"BoardName\",                              " +
-                  "\tcount(1) as \"Count\"                         " +
+                  "\tcount(us.\"UserId\") as \"Count\"              " +
                   "FROM                                             " +
                   "\t\"tblBoard\" as b                             " +
                   "LEFT OUTER JOIN                                  " +

@@ -38,8 +38,10 @@ namespace ScoresLib.Store
                     {
                         if (_connection == null || _connection.State == ConnectionState.Broken || _connection.State == ConnectionState.Closed)
                         {
+                            if (_connection != null) _connection.Dispose();
                             _connection = _factory.CreateConnection();
                             _connection.ConnectionString = ConnectionString;
+                            if (_state == ServiceState.Started) _connection.Open();
                         }
                     }
                 }
@@ -81,14 +83,16 @@ namespace ScoresLib.Store
 
         protected void Exec(string sql, params IDataParameter[] parameters)
         {
-            IDbCommand command = _factory.CreateCommand();
-            command.Connection = this.Connection;
-            command.CommandText = sql;
-            foreach (var p in parameters)
+            using (IDbCommand command = _factory.CreateCommand())
             {
-                command.Parameters.Add(p);
+                command.Connection = this.Connection;
+                command.CommandText = sql;
+                foreach (var p in parameters)
+                {
+                    command.Parameters.Add(p);
+                }
+                command.ExecuteNonQuery();
             }
-            command.ExecuteNonQuery();
         }
 
         ServiceState _state = ServiceState.Stopped;
@@ -122,6 +126,7 @@ namespace ScoresLib.Store
                 {
                     Stop();
                 }
+                if (_connection != null) _connection.Dispose();
             }
         }
     }
