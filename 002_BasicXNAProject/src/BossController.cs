@@ -232,14 +232,15 @@ public sealed class BossController
     {
         List<MonsterStats> returnObject;
         XmlSerializer deserializer = new XmlSerializer(typeof(List<MonsterStats>));
-        TextReader textReader = new StreamReader(FileName);
-        XmlReaderSettings settings = new XmlReaderSettings();
-        // With DtdProcessing.Prohibit, a document that contains a DTD raises XmlException instead
-        // of being parsed. The null XmlResolver stops the reader from fetching external resources.
-        settings.DtdProcessing = DtdProcessing.Prohibit;
-        settings.XmlResolver = null;
-        returnObject = (List<MonsterStats>)deserializer.Deserialize(XmlReader.Create(textReader, settings));
-        textReader.Close();
+        using (TextReader textReader = new StreamReader(FileName))
+        {
+            XmlReaderSettings settings = new XmlReaderSettings();
+            // With DtdProcessing.Prohibit, a document that contains a DTD raises XmlException instead
+            // of being parsed. The null XmlResolver stops the reader from fetching external resources.
+            settings.DtdProcessing = DtdProcessing.Prohibit;
+            settings.XmlResolver = null;
+            returnObject = (List<MonsterStats>)deserializer.Deserialize(XmlReader.Create(textReader, settings));
+        }
         return returnObject;
     }
     public void Update(float seconds)

@@ -992,7 +992,7 @@ public sealed class ContentLoader
 		}
 		if (game.fu.Next(0, 100) < 50)
 		{
-			flip = SpriteEffects.FlipVertically;
+			flip |= SpriteEffects.FlipVertically;
 		}
 		game.el.Draw(ParticleTexture, new Rectangle(0, 0, game.screenWidth, game.screenHeight), sourceRect, tint, 0f, Vector2.Zero, flip, 0f);
 		game.el.End();

@@ -151,7 +151,7 @@ public sealed class HighScoreManager
                         chrset = new String(ff);
                     }
 
-                    SaveData dat = app.gk.AddSaveData(skor.FriendlyName);
+                    SaveData dat = app.gk.AddSaveData(chrset);
                     double dblcsval = Convert.ToDouble(skor.Value);
                     dat.mrBestBossKillTimeHard[h] = (float)dblcsval;
                 }
@@ -197,8 +197,8 @@ public sealed class HighScoreManager
                 }
                 else // It booted successfully
                 {
-                    SyncScores();
                     doRunScoreWorker = false;
+                    SyncScores();
                 }
             }
 

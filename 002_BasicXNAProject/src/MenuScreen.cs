@@ -141,7 +141,7 @@ public sealed class MenuScreen
             else if (game.inputController.wasButtonPressed(XNAInputController.XNAInputData.InputDataButtons.Up, (int)ControllerSlot))
                 this.hovering -= 1;
         }
-        if (game.inputController.wasButtonPressed(XNAInputController.XNAInputData.InputDataButtons.A, (int)ControllerSlot))
+        if (game.inputController.wasButtonPressed(XNAInputController.XNAInputData.InputDataButtons.B, (int)ControllerSlot))
         {
             if (OnCancel != null)
                 OnCancel();

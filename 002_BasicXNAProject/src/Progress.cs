@@ -38,7 +38,7 @@ public sealed class Encounter
             {
                 if (context.em.TitleCardTexture != null)
                     context.sound.Spawn(new Microsoft.Xna.Framework.Vector2(640 - context.em.TitleCardTexture.Width/2, 36f),
-                        new Microsoft.Xna.Framework.Vector2(640 - context.em.TitleCardAltTexture.Width/2, 36f) + new
+                        new Microsoft.Xna.Framework.Vector2(640 - context.em.TitleCardTexture.Width/2, 36f) + new
                             Microsoft.Xna.Framework.Vector2(0, 128), 1f, Microsoft.Xna.Framework.Vector4.One,
                         context.em.TitleCardTexture);
                 Countdown = 10;
@@ -56,7 +56,7 @@ public sealed class Encounter
             {
                 if (context.em.TitleCardBackTexture != null)
                     context.sound.Spawn(new Microsoft.Xna.Framework.Vector2(640 - context.em.TitleCardBackTexture.Width/2, 36f),
-                        new Microsoft.Xna.Framework.Vector2(640 - context.em.TitleCardAltTexture.Width/2, 36f) + new
+                        new Microsoft.Xna.Framework.Vector2(640 - context.em.TitleCardBackTexture.Width/2, 36f) + new
                             Microsoft.Xna.Framework.Vector2(0, 128), 1f, Microsoft.Xna.Framework.Vector4.One,
                         context.em.TitleCardBackTexture);
                 Countdown = 10;
@@ -83,7 +83,7 @@ public sealed class Encounter
         for (var i = 0; i < Jumpers.Count(); i++)
         {
             if (Jumpers[i].HealthRatio < 0.35f) context.jd(GameContext.GameEvent.TankStruggling);
-            bar.Width = (int) (bar.Width*Jumpers[i].HealthRatio);
+            bar.Width = (int) (170*Jumpers[i].HealthRatio);
             context.el.Draw(context.em.BarTexture, bar, Microsoft.Xna.Framework.Color.Green);
             bar.X = bar.X + spacing;
         }

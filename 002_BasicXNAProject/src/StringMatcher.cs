@@ -17,11 +17,11 @@ internal sealed class StringMatcher
     }
 
     //Returns true if an entry reaches the given score
-    public bool FindByScore(int len, string toSearch)
+    public bool FindByScore(long len, string toSearch)
     {
         for (int i = 0; i < Entries.Count; i++)
         {
-            int l = ComputeScore(Entries[i], toSearch);
+            long l = ComputeScore(Entries[i], toSearch);
             if (l == len)
             {
                 Console.WriteLine("Found result: " + Entries[i]);
@@ -40,9 +40,9 @@ internal sealed class StringMatcher
         }
     }
 
-    public static int ComputeScore(string inputString, string stringToSearch)
+    public static long ComputeScore(string inputString, string stringToSearch)
     {
-        if (inputString == null)
+        if (inputString == null || inputString.Length == 0 || stringToSearch.Length == 0)
         {
             return 0;
         }
@@ -76,18 +76,18 @@ internal sealed class StringMatcher
         Console.Write("Trying to match:" + s.ToString() + " with target:" + i2.ToString() + " found");
 
         //figure dot product
-        int resultlen = 0;
+        long resultlen = 0;
         for (int i = 0; i < multiPlier; i++)
         {
-            int f = (byte)wrappedTargetString[i];
-            int v = (byte)wrappedInputString[i];
+            long f = wrappedTargetString[i];
+            long v = wrappedInputString[i];
 
             f *= f;
             v *= v;
 
             resultlen += f * v;
         }
-        int end = resultlen;
+        long end = resultlen;
         Console.WriteLine("Result: " + end);
         return end;
     }

@@ -70,6 +70,9 @@ public class HelperTests
 
         Assert.Equal(97 * 97 * 97 * 97 + 97 * 97 * 98 * 98, StringMatcher.ComputeScore("ab", "a"));
         Assert.Equal(0, StringMatcher.ComputeScore(null, "a"));
+        Assert.Equal((0L, 0L), (StringMatcher.ComputeScore("", "a"), StringMatcher.ComputeScore("a", "")));
+        Assert.Equal(20L * 122 * 122 * 122 * 122, StringMatcher.ComputeScore(new string('z', 20), "z"));
+        Assert.Equal(257L * 257 * 97 * 97, StringMatcher.ComputeScore("\u0101", "a"));
         Assert.True(matcher.FindByScore(98 * 98 * 97 * 97, "a"));
         Assert.False(matcher.FindByScore(97 * 97 * 97 * 97, "a"));
     }

@@ -26,7 +26,7 @@ static class Sdl
 
     static readonly Dictionary<Keys, (int, int)> codes = new Dictionary<Keys, (int, int)>
     {
-        { Keys.Enter, (40, 13) }, { Keys.Escape, (41, 27) }, { Keys.Space, (44, 32) },
+        { Keys.Enter, (40, 13) }, { Keys.Escape, (41, 27) }, { Keys.Back, (42, 8) }, { Keys.Space, (44, 32) },
         { Keys.Right, (79, 0x4000004F) }, { Keys.Left, (80, 0x40000050) }, { Keys.Down, (81, 0x40000051) }, { Keys.Up, (82, 0x40000052) },
     };
 
@@ -118,33 +118,31 @@ public class MenuTests
     }
 
     [Fact]
-    public void VerticalMenuWrapsHorizontalClampsAndAStartCancel()
+    public void VerticalMenuWrapsHorizontalClampsAndBStartCancel()
     {
         List<string> log = new List<string>();
         MenuScreen vertical = null, horizontal = null;
-        int cancels = 0;
         bool done = Sdl.Script(game =>
         {
             if (vertical == null)
             {
                 vertical = Menu(game, false, log, "a", "b", "c");
                 horizontal = Menu(game, true, log, "d", "e", "f");
-                vertical.OnCancel = () => cancels++;
+                vertical.OnCancel = () => log.Add("cancel");
                 vertical.SetOpen(true);
                 game.titleMenu.SetOpen(false);
             }
             vertical.Update(1f / 60f);
             horizontal.Update(1f / 60f);
         },
-            Sdl.Press(Keys.Up), Sdl.Press(Keys.Enter), Sdl.Press(Keys.Down), Sdl.Press(Keys.Enter),
-            Sdl.Press(Keys.Space), Sdl.Press(Keys.Escape),
+            Sdl.Press(Keys.Up), Sdl.Press(Keys.Space), Sdl.Press(Keys.Enter), Sdl.Press(Keys.Down), Sdl.Press(Keys.Enter),
+            Sdl.Press(Keys.Back), Sdl.Press(Keys.Escape),
             Sdl.Do(() => { vertical.SetOpen(false); horizontal.SetOpen(true); }),
             Sdl.Press(Keys.Left), Sdl.Press(Keys.Enter),
             Sdl.Press(Keys.Right), Sdl.Press(Keys.Right), Sdl.Press(Keys.Right), Sdl.Press(Keys.Enter));
 
         Assert.True(done);
-        Assert.Equal(new[] { "c", "a", "d", "f" }, log);
-        Assert.Equal(2, cancels);
+        Assert.Equal(new[] { "c", "a", "cancel", "cancel", "d", "f" }, log);
     }
 
     [Fact]

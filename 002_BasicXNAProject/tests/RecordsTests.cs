@@ -65,6 +65,51 @@ public class RecordsTests
     }
 
     [Fact]
+    public void SaveAskedForWhileSavingIsMadeAfterIt()
+    {
+        int phase = 0;
+        List<SaveGameManager.GamerSaveData> kept = null;
+        string tag = null;
+        bool done = GameDriver.Run((game, frame) =>
+        {
+            if (frame == 1)
+                game.es.playerName = "Tester";
+            SaveGameManager gk = game.gk;
+            if (phase == 2) // the save started in phase 1 waits on the lock: ask again, then let it go
+            {
+                gk.RequestSaveGameData();
+                System.Threading.Monitor.Exit(gk.mSaveMutex);
+                phase++;
+            }
+            if (!game.titleMenu.IsOpen || gk.mbSaveRequested || gk.mSavingThread != null || gk.mbLoadRequested)
+                return false;
+            switch (phase++)
+            {
+                case 0:
+                    gk.GetThisPlayerSaveData().mrBestBossKillTimeHard[2] = 41.5f;
+                    gk.RequestSaveGameData();
+                    return false;
+                case 1:
+                    gk.GetThisPlayerSaveData().mrBestBossKillTimeHard[2] = 50f;
+                    System.Threading.Monitor.Enter(gk.mSaveMutex);
+                    gk.RequestSaveGameData();
+                    gk.Update();
+                    return false;
+                default:
+                    // each save first copies the file it replaces to .bak: a second save leaves the first one's 50 there
+                    string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\GamerData.memo.bak";
+                    using (Stream file = File.OpenRead(path))
+                        kept = (List<SaveGameManager.GamerSaveData>)new XmlSerializer(typeof(List<SaveGameManager.GamerSaveData>)).Deserialize(file);
+                    tag = gk.mActivePlayerGamertag;
+                    return true;
+            }
+        });
+
+        Assert.True(done);
+        Assert.Equal(50f, kept.Single(s => s.mGamerTag == tag).mSaveData.mrBestBossKillTimeHard[2]);
+    }
+
+    [Fact]
     public void AbandonQuestSavesAndQuits()
     {
         GameContext seen = null;
@@ -81,6 +126,28 @@ public class RecordsTests
             var saved = (List<SaveGameManager.GamerSaveData>)new XmlSerializer(typeof(List<SaveGameManager.GamerSaveData>)).Deserialize(file);
             Assert.Equal(52.25f, saved.Single(s => s.mGamerTag == seen.gk.mActivePlayerGamertag).mSaveData.mrBestBossKillTimeHard[7]);
         }
+    }
+
+    [Fact]
+    public void LoadKeepsEveryPlayerPastARepeatedNameAndSetsAnUnreadableFileAside()
+    {
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateTempSubdirectory().FullName);
+        string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\GamerData.memo";
+        SaveGameManager records = Records(true, ("A", 50f), ("B", 30f));
+        using (Stream file = File.Create(path))
+            new XmlSerializer(typeof(List<SaveGameManager.GamerSaveData>)).Serialize(file,
+                new List<SaveGameManager.GamerSaveData> { records.mSaveData["A"], records.mSaveData["A"], records.mSaveData["B"] });
+
+        SaveGameManager loaded = new SaveGameManager(null) { mActivePlayerGamertag = "Me", mPostLoadCallback = () => { } };
+        loaded.RequestLoadGameData();
+        loaded.Update();
+        Assert.Equal(new[] { "A", "B", "Me" }, loaded.mGameSaveDataKeys);
+        Assert.Equal(30f, loaded.GetSaveData("B").mrBestBossKillTimeHard[1]);
+
+        File.WriteAllText(path, "<broken");
+        loaded.RequestLoadGameData();
+        loaded.Update();
+        Assert.Equal("<broken", File.ReadAllText(path + ".unread"));
     }
 
     [Fact]

@@ -103,6 +103,7 @@ namespace BasicXNAProject
         public bool mbLoadRequested;
         public bool mbSaveRequested;
         bool mbSafeToAccessDisk;
+        bool mbExitWaitAdded;
         public object mSaveMutex = new object();
 
         public PlayerIndex mActivePlayerIndex;
@@ -425,8 +426,10 @@ namespace BasicXNAProject
 
                     System.Console.WriteLine("Num GamerSaveData ready to save: " + mSaveData.Count.ToString() + StringTable.GetString(409038643));
                 
-                    ser.Serialize(lDataFileStream, lTmpSaveDataList);
-                    lDataFileStream.Close();
+                    using (lDataFileStream)
+                    {
+                        ser.Serialize(lDataFileStream, lTmpSaveDataList);
+                    }
                 }
                 System.Console.WriteLine("ser.Serialize(lDataFileStream)");
             }
@@ -436,7 +439,6 @@ namespace BasicXNAProject
             }
 
                     mbSafeToAccessDisk = true;
-                    mbSaveRequested = false;
 
                     mSavingThread = null;
 
@@ -467,8 +469,9 @@ namespace BasicXNAProject
 
                         for (int lnLoadDataIndex = 0; lnLoadDataIndex < lTmpSaveDataList.Count; lnLoadDataIndex++)
                         {
-                            mSaveData.Add(lTmpSaveDataList[lnLoadDataIndex].mGamerTag, lTmpSaveDataList[lnLoadDataIndex]);
-                            mGameSaveDataKeys.Add(lTmpSaveDataList[lnLoadDataIndex].mGamerTag);
+                            if (!mSaveData.ContainsKey(lTmpSaveDataList[lnLoadDataIndex].mGamerTag))
+                                mGameSaveDataKeys.Add(lTmpSaveDataList[lnLoadDataIndex].mGamerTag);
+                            mSaveData[lTmpSaveDataList[lnLoadDataIndex].mGamerTag] = lTmpSaveDataList[lnLoadDataIndex];
                         }
 
                         System.Console.WriteLine("Num GamerSaveData loaded: " + lTmpSaveDataList.Count + " ready to load");
@@ -481,7 +484,10 @@ namespace BasicXNAProject
                     }
                     catch (Exception e)
                     {
-                        System.Console.WriteLine("Error Loading File");
+                        System.Console.WriteLine("Error Loading File: " + e.Message);
+                        // kept aside, as the next save overwrites the file that could not be read
+                        lDataFileStream.Close();
+                        System.IO.File.Copy(lstrFilepath, lstrFilepath + ".unread", true);
                     }
 
                     lDataFileStream.Close();
@@ -531,19 +537,24 @@ namespace BasicXNAProject
             if (mbSaveRequested && mbSafeToAccessDisk && mSavingThread == null)
             {
                 mbSafeToAccessDisk = false;
+                mbSaveRequested = false;
 
                 mSavingThread = new Thread(SaveGameData);
                 mSavingThread.Start();
 
-                mGame.Exiting += delegate
+                if (!mbExitWaitAdded)
                 {
-                    if (mSavingThread != null)
+                    mbExitWaitAdded = true;
+                    mGame.Exiting += delegate
                     {
-                        lock (mSaveMutex)
+                        if (mSavingThread != null)
                         {
+                            lock (mSaveMutex)
+                            {
+                            }
                         }
-                    }
-                } ;
+                    } ;
+                }
 
             }
 
