@@ -44,6 +44,18 @@ public class ParticleTests
             Assert.Equal(1, system.getNumUsedParticles());
             Assert.True(system.maParticle[slow].mbActive);
             Assert.Equal(quick, system.AddParticle(Vector2.Zero, Vector2.Zero, game.em.ParticleTexture, false, false, 1f, 1f, Vector4.One));
+
+            // a threaded system: a render right after UpdateAsync waits for that update
+            PG2DParticleSystem threaded = new PG2DParticleSystem();
+            threaded.InitWithThreading(game, 1f, game.Content, game.el, 100000, "particles");
+            for (int i = 0; i < 100000; i++)
+                threaded.AddParticle(Vector2.Zero, new Vector2(10f, 0f), game.em.ParticleTexture, false, false, 1f, 10f, Vector4.One);
+            for (int i = 1; i <= 3; i++)
+            {
+                threaded.UpdateAsync(0.1f);
+                threaded.HoldUntilProcessingHasFinished();
+                Assert.Equal((100000, i), (threaded.mnNumRenderParts, (int)System.Math.Round(threaded.maParticle[99999].mPos.X)));
+            }
             return true;
         }));
     }

@@ -114,7 +114,8 @@ namespace XNACommon
             try
             {
 
-                mFreeParticles.Clear();
+                lock (mFreeParticles)
+                    mFreeParticles.Clear();
 
                 if(mbUpdateIsProcessing)
                 {
@@ -124,7 +125,8 @@ namespace XNACommon
                 for (int i = 0; i < V_NUM_PARTICLES; i++)
                 {
                     if (maParticle[i].mbActive == false)
-                        mFreeParticles.Enqueue(maParticle[i]);
+                        lock (mFreeParticles)
+                            mFreeParticles.Enqueue(maParticle[i]);
                 }
             }
             catch(Exception ex)
@@ -140,7 +142,8 @@ namespace XNACommon
                 if(maParticle[i].mbActive)
                 {
                     maParticle[i].mbActive = false;
-                    mFreeParticles.Enqueue(maParticle[i]);
+                    lock (mFreeParticles)
+                        mFreeParticles.Enqueue(maParticle[i]);
                 }
             }
         }
@@ -199,8 +202,9 @@ namespace XNACommon
                     if (!maParticle[i].mbActive)
                     {
                         // put it back in the free queue(it can't be too big already...)
-                        if (mFreeParticles.Count < V_NUM_PARTICLES)
-                            mFreeParticles.Enqueue(maParticle[i]);
+                        lock (mFreeParticles)
+                            if (mFreeParticles.Count < V_NUM_PARTICLES)
+                                mFreeParticles.Enqueue(maParticle[i]);
                     }
                     else
                     {
@@ -247,16 +251,19 @@ namespace XNACommon
         public int GetFreeParticleSlot()
         {
             int lnSlot = 0;
-            if(mFreeParticles.Count>0)
+            lock (mFreeParticles)
             {
-                PG2DParticle lFreePart;
-                // dequeue free particle
-                lFreePart = mFreeParticles.Dequeue();
-                if(lFreePart==null)
-                    return 0;
+                if(mFreeParticles.Count>0)
+                {
+                    PG2DParticle lFreePart;
+                    // dequeue free particle
+                    lFreePart = mFreeParticles.Dequeue();
+                    if(lFreePart==null)
+                        return 0;
 
-                mLastParticle =  maParticle[lFreePart.mArrayIndex];
-                return lFreePart.mArrayIndex;
+                    mLastParticle =  maParticle[lFreePart.mArrayIndex];
+                    return lFreePart.mArrayIndex;
+                }
             }
             return lnSlot;
         }
@@ -313,8 +320,8 @@ namespace XNACommon
                 bool doneDel = false;
                 if (part.mbActive && part.mbHadUpdate)
                 {
-                    float dx = part.mPos.X + mCamPos.X;
-                    float dy = part.mPos.Y + mCamPos.Y;
+                    float dx = (part.mPos.X + mCamPos.X) * lrScale;
+                    float dy = (part.mPos.Y + mCamPos.Y) * lrScale;
 
                     if (mTestPrimaryCamera)
                     {
@@ -326,8 +333,8 @@ namespace XNACommon
 
                             if (mTestSecondaryCamera)
                             {
-                                dx = part.mPos.X + mSecondaryCamPos.X;
-                                dy = part.mPos.Y + mSecondaryCamPos.Y;
+                                dx = (part.mPos.X + mSecondaryCamPos.X) * lrScale;
+                                dy = (part.mPos.Y + mSecondaryCamPos.Y) * lrScale;
 
                                 // no good for the secondary either
                                 if (dx < -512 || dy < -512 || dx > mCurrentViewportWidth + 512 || dy > mCurrentViewportHeight + 512)
@@ -341,7 +348,8 @@ namespace XNACommon
                             if (doneDel)
                             {
                                 part.mbActive = false;
-                                mFreeParticles.Enqueue(part);
+                                lock (mFreeParticles)
+                                    mFreeParticles.Enqueue(part);
                                 continue;
                             }
                             // tighter checks (idea: create a bounding circle around particle group and clip them all by it (remember to kick particles out after x time...
@@ -353,7 +361,7 @@ namespace XNACommon
                     {
                         RenderPos.X = dx;
                         RenderPos.Y = dy;
-                        mSpriteBatch.Draw(part.mSpriteTexture, RenderPos, part.mSourceRectangle, part.mDrawColor, part.mrRotation, part.mSpriteTextureOrigin, part.mrScale, SpriteEffects.None, 0f);
+                        mSpriteBatch.Draw(part.mSpriteTexture, RenderPos, part.mSourceRectangle, part.mDrawColor, part.mrRotation, part.mSpriteTextureOrigin, part.mrScale * lrScale, SpriteEffects.None, 0f);
                     }
                 }
             }
@@ -406,7 +414,8 @@ namespace XNACommon
                     if (RenderPos.X < -512 || RenderPos.Y < -512 || RenderPos.X > mCurrentViewportWidth+512 || RenderPos.Y > mCurrentViewportHeight+512)
                     {
                         part.mbActive = false;
-                        mFreeParticles.Enqueue(part);
+                        lock (mFreeParticles)
+                            mFreeParticles.Enqueue(part);
                         continue;
                     }
 
@@ -619,8 +628,9 @@ namespace XNACommon
             if (thread == null)
                 throw new Exception("You cannot use multithreaded particles unless you invoke InitWithThreading!");
 
-            // wakes up the blocked thread
+            // wakes up the blocked thread, busy from now on so that a render waits for this update
             mrThreadedUpdateTime = lrTimeStep;
+            mbUpdateIsProcessing = true;
             ewh.Set();
 
           
@@ -639,9 +649,9 @@ namespace XNACommon
                 ewh.WaitOne(); // wait()
                 mbUpdateIsProcessing = true;
                 Update(mrThreadedUpdateTime, mCamPos);
-                mbUpdateIsProcessing = false;
 
-                ewh.Reset(); // re-block
+                ewh.Reset(); // re-block, before UpdateAsync may set it again
+                mbUpdateIsProcessing = false;
             } 
             while (!mbQuit);
         }
