@@ -122,11 +122,11 @@ namespace XNACommon
                     while (mbUpdateIsProcessing) { };
                 }
 
+                lock (mFreeParticles)
                 for (int i = 0; i < V_NUM_PARTICLES; i++)
                 {
                     if (maParticle[i].mbActive == false)
-                        lock (mFreeParticles)
-                            mFreeParticles.Enqueue(maParticle[i]);
+                        mFreeParticles.Enqueue(maParticle[i]);
                 }
             }
             catch(Exception ex)
@@ -137,13 +137,13 @@ namespace XNACommon
         // put all particles back in the queue
         public void reset()
         {
+            lock (mFreeParticles)
             for(int i=0; i<V_NUM_PARTICLES; i++)
             {
                 if(maParticle[i].mbActive)
                 {
                     maParticle[i].mbActive = false;
-                    lock (mFreeParticles)
-                        mFreeParticles.Enqueue(maParticle[i]);
+                    mFreeParticles.Enqueue(maParticle[i]);
                 }
             }
         }
