@@ -1,9 +1,9 @@
 /// <summary>
-/// Holds the board (GameContext.fy). nw is a counter that the boss code moves.
+/// Holds the board. voiceTimerMs is a counter that the boss code moves.
 /// </summary>
 public sealed class BoardController
 {
-    public float nw;
+    public float voiceTimerMs;
     GameContext game;
     GameBoard board;
 
@@ -13,21 +13,21 @@ public sealed class BoardController
         board = new GameBoard(context);
     }
 
-    public GameBoard nx()
+    public GameBoard GetBoard()
     {
         return board;
     }
 
-    public void nx(Tile.TileType kind)
+    public void ScatterTiles(Tile.TileType kind)
     {
-        nx(kind, true, 1f);
+        ScatterTiles(kind, true, 1f);
     }
 
     /// <summary>
     /// Unless keep is set, every tile of the kind becomes a Gem; then (int)count random tiles
     /// become the kind.
     /// </summary>
-    public void nx(Tile.TileType kind, bool keep, float count)
+    public void ScatterTiles(Tile.TileType kind, bool keep, float count)
     {
         if (!keep)
         {
@@ -38,6 +38,6 @@ public sealed class BoardController
             }
         }
         for (int i = 0; i < (int)count; i++)
-            board.tiles[game.fu.Next(0, board.BoardSize), game.fu.Next(0, board.BoardSize)].kind = kind;
+            board.tiles[game.random.Next(0, board.BoardSize), game.random.Next(0, board.BoardSize)].kind = kind;
     }
 }

@@ -27,7 +27,7 @@ public sealed class BossController
 {
     /// <summary>
     /// Each member's position is used as MonsterIndex, so one number selects the entry in Monsters,
-    /// the first index of BossAttackSounds, BossSpecialSounds and BossStateTextures, and the
+    /// the first index of BossSounds, BossSpecialSounds and BossAbilityIcons, and the
     /// boss-specific branches that compare against these members. eNumMonsters sits after the last
     /// boss.
     /// </summary>
@@ -49,7 +49,7 @@ public sealed class BossController
     }
 
     /// <summary>
-    /// A short-lived sprite record. BackgroundSparks turns mrTimeUntilEnd / mrMaxLifetime into a
+    /// A short-lived sprite record. DrawPotions turns mrTimeUntilEnd / mrMaxLifetime into a
     /// frame, a fade and a growth, and UpdateAttackEffects removes the record once mrTimeUntilEnd
     /// drops below zero. mrScale multiplies the drawn scale.
     /// </summary>
@@ -62,8 +62,8 @@ public sealed class BossController
     }
 
     /// <summary>
-    /// A sprite that UpdatePreexistingSquares moves by mVel times the elapsed seconds and
-    /// BackgroundNormal draws at mPos. It is removed once it passes left of X = 320.
+    /// A sprite that UpdateShockWaves moves by mVel times the elapsed seconds and
+    /// DrawShockWaves draws at mPos. It is removed once it passes left of X = 320.
     /// </summary>
     public sealed class ShockWave
     {
@@ -94,7 +94,7 @@ public sealed class BossController
     public float FightTime;
     /// <summary>
     /// Countdown in seconds to the next swing, reset to SwingTime once it goes negative. SwingTime
-    /// minus this value is therefore the time since the last swing, which the effect code calls x2.
+    /// minus this value is therefore the time since the last swing, which the effect code calls sinceSwing.
     /// </summary>
     private float mrTimeWhenNextAttackTriggers;
     /// <summary>
@@ -123,7 +123,7 @@ public sealed class BossController
     public List<MonsterStats> Monsters;
     /// <summary>
     /// Counts unpaused ticks since SelectMonster. It drives the entrance slide, idle frames,
-    /// bobbing, the gauge frame choice and every frame-based wobble in the draw code.
+    /// bobbing, the ability frame choice and every frame-based wobble in the draw code.
     /// </summary>
     private int mnTotalFrames;
     /// <summary>
@@ -144,7 +144,7 @@ public sealed class BossController
     /// <summary>
     /// Incremented each time the pre-ability sound plays. SelectMonster resets it to 0.
     /// </summary>
-    private int mnPerCarerySpecialAbilityPressed;
+    private int mnSpecialSoundsPlayed;
     /// <summary>
     /// Seconds since a hit of more than 50 damage. DrawAbilityIcons shows the hurt overlay only
     /// while this is below 0.25.
@@ -153,7 +153,7 @@ public sealed class BossController
     /// <summary>
     /// Smoothed shares of the party total that position the left dial in Draw.
     /// </summary>
-    public float smoothedTankHealth;
+    public float smoothedTankShare;
     private float smoothedDpsShare;
     /// <summary>
     /// Both are set to animDuration by SetAnimState. The remaining time chooses the animation frame
@@ -163,7 +163,7 @@ public sealed class BossController
     private float mrAnimLockTime;
     private ContentLoader.MotionState currentMotion;
     public Vector2 Position;
-    public bool IsEntering;
+    public bool HasEntered;
     public int MonsterIndex;
     /// <summary>
     /// Length in seconds of every non-idle animation. Draw maps it onto frames 0 to 2.
@@ -174,9 +174,9 @@ public sealed class BossController
     /// Both lists are loaded eagerly here, so a missing or unreadable XML file throws from this
     /// constructor.
     /// </summary>
-    public BossController(GameContext o)
+    public BossController(GameContext context)
     {
-        this.game = o;
+        this.game = context;
         this.currentStats = new MonsterStats();
         this.mnTotalFrames = 0;
         statsHard = DeserializeFromXML("Content/MonsterStatsHard.xml");
@@ -248,9 +248,9 @@ public sealed class BossController
         // The looping instance is built from sound [MonsterIndex, 9, 0] on the first call after
         // SelectMonster clears BossMusic. This happens before the pause check, so it also starts
         // on a zero-length tick. BaronVonSmog and Maurader get 0.3 volume instead of 0.15.
-        if (this.BossMusic == null && this.game.em.BossAttackSounds[this.MonsterIndex, 9, 0] != null)
+        if (this.BossMusic == null && this.game.contentLoader.BossSounds[this.MonsterIndex, 9, 0] != null)
         {
-            SoundEffect e = this.game.em.BossAttackSounds[this.MonsterIndex, 9, 0];
+            SoundEffect e = this.game.contentLoader.BossSounds[this.MonsterIndex, 9, 0];
             this.BossMusic = e.CreateInstance();
             this.BossMusic.IsLooped = true;
             this.BossMusic.Volume = 0.15f;
@@ -269,16 +269,16 @@ public sealed class BossController
             return;
         }
         // Plays a sound from slot 4 on the first unpaused tick after selection, chosen through
-        // game.fu.Next(0, 3).
+        // game.random.Next(0, 3).
         if (mnTotalFrames == 0)
         {
-            this.game.em.BossAttackSounds[this.MonsterIndex, 4, this.game.fu.Next(0, 3)].Play(1f, 0f, 0f);
+            this.game.contentLoader.BossSounds[this.MonsterIndex, 4, this.game.random.Next(0, 3)].Play(1f, 0f, 0f);
         }
         // The counter passes 120 only once per selection, so WrenchBot sends IntroEnterBossFight
-        // to game.jd a single time.
+        // to game.ShowHint a single time.
         if (mnTotalFrames == 120 && this.MonsterIndex == (int)BossId.WrenchBot)
         {
-            this.game.jd(GameContext.GameEvent.IntroEnterBossFight);
+            this.game.ShowHint(GameContext.GameEvent.IntroEnterBossFight);
         }
         this.mnTotalFrames++;
         // These run before the fight-begun check, so animation, lock, immunity and hit timers keep
@@ -298,7 +298,7 @@ public sealed class BossController
         // mbFightHasBegun return.
         if (this.MonsterIndex == (int)BossId.BaronVonSmog)
         {
-            this.UpdatePreexistingSquares(seconds);
+            this.UpdateShockWaves(seconds);
         }
         // Before SelectMonster, or after TakeDamage ends the fight, nothing below runs: no fight
         // time, retargeting, swings or abilities.
@@ -307,49 +307,49 @@ public sealed class BossController
         this.FightTime += seconds;
         // The bar starts at -1 and is raised to the held target's own value, so the held target is
         // replaced only when another member strictly beats it.
-        float mostDPSoutput = -1.0f;
+        float highestThreat = -1.0f;
         if (this.dpsTarget != null)
         {
-            mostDPSoutput = this.dpsTarget.speed;
+            highestThreat = this.dpsTarget.Threat;
         }
         if (this.tankTarget != null)
         {
-            mostDPSoutput = this.tankTarget.Score;
+            highestThreat = this.tankTarget.Threat;
         }
         if (this.supportTarget != null)
         {
-            mostDPSoutput = this.supportTarget.distance;
+            highestThreat = this.supportTarget.Threat;
         }
         // The checks run in a fixed order and use strict comparisons, so a tie keeps the earlier
         // choice and a later check wins if it beats the new bar. For example, with the tank held
-        // at Score 40, speed 55 and distance 30: 55 beats 40, so the Controller is taken and the bar
-        // becomes 55, and 30 fails. Each switch logs and stores its message in game.gf.
-        if (this.game.gb.GetFurthestWalker().speed > mostDPSoutput)
+        // at Threat 40, the damage dealer at 55 and the healer at 30: 55 beats 40, so the Controller is taken and the bar
+        // becomes 55, and 30 fails. Each switch logs and stores its message in game.statusLine.
+        if (this.game.encounter.GetTopThreatDamageDealer().Threat > highestThreat)
         {
-            this.dpsTarget = this.game.gb.GetFurthestWalker();
-            mostDPSoutput = this.dpsTarget.speed;
+            this.dpsTarget = this.game.encounter.GetTopThreatDamageDealer();
+            highestThreat = this.dpsTarget.Threat;
             this.tankTarget = null;
             this.supportTarget = null;
             Console.WriteLine(currentStats.Name + " is prepared to take on our DPS player first!");
-            this.game.gf = currentStats.Name + " is prepared to take on our DPS player first!";
+            this.game.statusLine = currentStats.Name + " is prepared to take on our DPS player first!";
         }
-        if (this.game.gb.GetFurthestJumper().Score > mostDPSoutput)
+        if (this.game.encounter.GetTopThreatTank().Threat > highestThreat)
         {
-            this.tankTarget = this.game.gb.GetFurthestJumper();
-            mostDPSoutput = this.tankTarget.Score;
+            this.tankTarget = this.game.encounter.GetTopThreatTank();
+            highestThreat = this.tankTarget.Threat;
             this.dpsTarget = null;
             this.supportTarget = null;
             Console.WriteLine(currentStats.Name + " is prepared to take on our tank player first!");
-            this.game.gf = currentStats.Name + " is prepared to take on our tank player first!";
+            this.game.statusLine = currentStats.Name + " is prepared to take on our tank player first!";
         }
-        if (this.game.gb.GetFurthestRider().distance > mostDPSoutput)
+        if (this.game.encounter.GetTopThreatHealer().Threat > highestThreat)
         {
-            this.supportTarget = this.game.gb.GetFurthestRider();
-            mostDPSoutput = this.supportTarget.distance;
+            this.supportTarget = this.game.encounter.GetTopThreatHealer();
+            highestThreat = this.supportTarget.Threat;
             this.tankTarget = null;
             this.dpsTarget = null;
             Console.WriteLine(currentStats.Name + " is prepared to take on our support player first!");
-            this.game.gf = currentStats.Name + " is prepared to take on our support player first!";
+            this.game.statusLine = currentStats.Name + " is prepared to take on our support player first!";
         }
         // While mrHasteTime is positive, the countdown loses the elapsed time twice. For example,
         // a 0.016 s tick takes 0.032 s off the swing timer while haste lasts 0.016 s less.
@@ -361,24 +361,24 @@ public sealed class BossController
         }
 
         // Fires once per swing, when less than half a second remains. The flag clears when the
-        // swing lands. The value named pitch goes in as Play's first argument, which is the
-        // volume. For RustScale it is game.fu.Next(0, 50)/100 + 0.25, so between 0.25 and 0.74.
+        // swing lands. The volume goes in as Play's first argument, which is the
+        // volume. For RustScale it is game.random.Next(0, 50)/100 + 0.25, so between 0.25 and 0.74.
         if (!this.mbSwingWarningPlayed && this.mrTimeWhenNextAttackTriggers < 0.5f)
         {
             this.mbSwingWarningPlayed = true;
-            this.game.em.BossAttackSounds[this.MonsterIndex, 7, this.game.fu.Next(0, 3)].Play(0.75f, 0f, 0f);
+            this.game.contentLoader.BossSounds[this.MonsterIndex, 7, this.game.random.Next(0, 3)].Play(0.75f, 0f, 0f);
 
-            float pitch = 1f;
+            float volume = 1f;
             if (this.MonsterIndex == (int)BossId.RustScale)
             {
-                pitch = this.game.fu.Next(0, 50) / 100.0f;
-                pitch += 0.25f;
+                volume = this.game.random.Next(0, 50) / 100.0f;
+                volume += 0.25f;
             }
 
-            this.game.em.BossAttackSounds[this.MonsterIndex, 2, this.game.fu.Next(0, 3)].Play(pitch, 0f, 0f);
+            this.game.contentLoader.BossSounds[this.MonsterIndex, 2, this.game.random.Next(0, 3)].Play(volume, 0f, 0f);
 
             if (this.MonsterIndex == (int)BossId.WrenchBot)
-                this.game.em.BossIntroLines[this.game.fu.Next(0, 4)].Play(0.5f, 0f, 0f);
+                this.game.contentLoader.WrenchBotVoice[this.game.random.Next(0, 4)].Play(0.5f, 0f, 0f);
         }
         // The timer reloads to the full SwingTime instead of adding to it, so any time past zero
         // is dropped.
@@ -386,18 +386,18 @@ public sealed class BossController
         {
             this.mrTimeWhenNextAttackTriggers = currentStats.SwingTime;
             this.mbSwingWarningPlayed = false;
-            // The swing always goes to the Player from game.gb.GetFurthestJumper(), whoever the current target
-            // is. ChargeSpecial gets Damage, multiplied by four while the Controller or
-            // SpawnerMinerals is targeted, so Damage 20 becomes 80. If GetFurthestJumper() returns null, the timer
+            // The swing always goes to the Player from game.encounter.GetTopThreatTank(), whoever the current target
+            // is. TakeDamage gets Damage, multiplied by four while the Controller or
+            // SpawnerMinerals is targeted, so Damage 20 becomes 80. If GetTopThreatTank() returns null, the timer
             // is still reloaded and nothing else happens.
-            Player tank = this.game.gb.GetFurthestJumper();
+            Player tank = this.game.encounter.GetTopThreatTank();
             if (tank != null)
             {
-                float DhealingNow = currentStats.Damage;
+                float swingDamage = currentStats.Damage;
                 if (this.supportTarget != null || this.dpsTarget != null)
-                    DhealingNow *= 4;
+                    swingDamage *= 4;
 
-                tank.ChargeSpecial(DhealingNow);
+                tank.TakeDamage(swingDamage);
 
                 SetAnimState(ContentLoader.MotionState.Attack, true);
                 // Scavenger regains SpecialAbilityTweakScalar health on every landed swing.
@@ -406,12 +406,12 @@ public sealed class BossController
                 {
                     currentStats.mrHealth += currentStats.SpecialAbilityTweakScalar;
                 }
-                PendingNPCSkyViewAttackWarning();
+                AddSwingEffects();
             }
         }
-        // While game.gq is true and Archweld is at or below 30% health, the cooldown is multiplied
+        // While game.hardMode is true and Archweld is at or below 30% health, the cooldown is multiplied
         // by 0.85 every tick, so a 10-second wait drops to about 1.97 after ten ticks.
-        if (this.game.gq && this.MonsterIndex == (int)BossId.Archweld)
+        if (this.game.hardMode && this.MonsterIndex == (int)BossId.Archweld)
         {
             float mrpercentHealthNow = (currentStats.mrHealth / currentStats.MaxHealth);
             if (mrpercentHealthNow <= 0.3f)
@@ -419,14 +419,14 @@ public sealed class BossController
                 this.mrTimeWhenSpecialAbilityTriggers *= 0.85f;
             }
         }
-        // These run after the swing check, so on the tick a swing lands, x2 in the effect code
+        // These run after the swing check, so on the tick a swing lands, sinceSwing in the effect code
         // starts near zero.
         this.UpdateAttackEffects(seconds);
         this.UpdateSpecialAbility(seconds);
     }
 
     /// <summary>
-    /// Per-tick visuals keyed on x2, the time since the last swing. The FightTime &gt; SwingTime
+    /// Per-tick visuals keyed on sinceSwing, the time since the last swing. The FightTime &gt; SwingTime
     /// tests hold every burst back until at least one swing interval has passed. It also ages the
     /// floating potion sprites and updates ChargeGlow.
     /// </summary>
@@ -442,20 +442,20 @@ public sealed class BossController
         // copy is flattened to y 350 with a tenth of the vertical speed.
         if (this.MonsterIndex == (int)BossId.Scavenger && this.FightTime > this.currentStats.SwingTime)
         {
-            float x2 = currentStats.SwingTime - mrTimeWhenNextAttackTriggers;
-            if (x2 < 1)
+            float sinceSwing = currentStats.SwingTime - mrTimeWhenNextAttackTriggers;
+            if (sinceSwing < 1)
             {
                 for (int v = 0; v < 1; v++)
                 {
-                    Vector2 pos = new Vector2(990f, (float)game.fu.Next(330, 370));
-                    Vector2 v1 = new Vector2(-900, (float)game.fu.Next(-30, 30));
+                    Vector2 pos = new Vector2(990f, (float)game.random.Next(330, 370));
+                    Vector2 velocity = new Vector2(-900, (float)game.random.Next(-30, 30));
 
-                    this.game.ep.AddDirectionalExpandingParticle(pos, v1, this.game.em.PlayerStatusA, false, false, 0.5f, 2f, Vector4.One, -2f, 1f, 0.01f, 0f);
+                    this.game.streakParticles.AddDirectionalExpandingParticle(pos, velocity, this.game.contentLoader.SwingParticleA, false, false, 0.5f, 2f, Vector4.One, -2f, 1f, 0.01f, 0f);
 
                     pos.Y = 350;
-                    v1.Y *= 0.1f;
+                    velocity.Y *= 0.1f;
 
-                    this.game.eo.AddDirectionalExpandingParticle(pos, v1, this.game.em.RosterIconAltTexture, false, false, 0.5f, 2f, new Vector4(1f, 0.1f, 0.1f, 1), -2f, 1f, 0.01f, 0f);
+                    this.game.tintedParticles.AddDirectionalExpandingParticle(pos, velocity, this.game.contentLoader.PuffParticleTexture, false, false, 0.5f, 2f, new Vector4(1f, 0.1f, 0.1f, 1), -2f, 1f, 0.01f, 0f);
                 }
             }
         }
@@ -463,16 +463,16 @@ public sealed class BossController
         // swing and with an orange tint on the second particle.
         if (this.MonsterIndex == (int)BossId.Archweld && this.FightTime > this.currentStats.SwingTime)
         {
-            float x2 = currentStats.SwingTime - mrTimeWhenNextAttackTriggers;
-            if (x2 < 0.5f)
+            float sinceSwing = currentStats.SwingTime - mrTimeWhenNextAttackTriggers;
+            if (sinceSwing < 0.5f)
             {
                 for (int v = 0; v < 1; v++)
                 {
-                    Vector2 pos = new Vector2(990f, (float)game.fu.Next(330, 370));
-                    Vector2 v1 = new Vector2(-900, (float)game.fu.Next(-30, 30));
+                    Vector2 pos = new Vector2(990f, (float)game.random.Next(330, 370));
+                    Vector2 velocity = new Vector2(-900, (float)game.random.Next(-30, 30));
 
-                    this.game.ep.AddDirectionalExpandingParticle(pos, v1, this.game.em.PlayerStatusA, false, false, 0.5f, 2f, Vector4.One, -2f, 1f, 0.01f, 0f);
-                    this.game.eo.AddDirectionalExpandingParticle(pos, v1, this.game.em.RosterIconAltTexture, false, false, 0.5f, 2f, new Vector4(1f, 0.4f, 0.1f, 1), -1f, 5f, 0.5f, 0f);
+                    this.game.streakParticles.AddDirectionalExpandingParticle(pos, velocity, this.game.contentLoader.SwingParticleA, false, false, 0.5f, 2f, Vector4.One, -2f, 1f, 0.01f, 0f);
+                    this.game.tintedParticles.AddDirectionalExpandingParticle(pos, velocity, this.game.contentLoader.PuffParticleTexture, false, false, 0.5f, 2f, new Vector4(1f, 0.4f, 0.1f, 1), -1f, 5f, 0.5f, 0f);
                 }
             }
         }
@@ -482,26 +482,26 @@ public sealed class BossController
         // 450) moves up and to the right.
         if (this.MonsterIndex == (int)BossId.Maurader && this.FightTime > this.currentStats.SwingTime)
         {
-            float x2 = currentStats.SwingTime - mrTimeWhenNextAttackTriggers;
-            if (x2 < 0.2f)
+            float sinceSwing = currentStats.SwingTime - mrTimeWhenNextAttackTriggers;
+            if (sinceSwing < 0.2f)
             {
-                Vector2 v2 = new Vector2(-3900, (float)game.fu.Next(-30, 30));
-                Vector2 v3 = Position + new Vector2(0, 180);
-                v3.Y += game.fu.Next(-32, 32);
-                v2.X += game.fu.Next(-512, 512);
-                v2.Y += game.fu.Next(-256, 256);
-                this.game.ep.AddDirectionalExpandingParticle(v3, v2 * 0.75f, this.game.em.PlayerStatusB, false, false, 2f, 2f, Vector4.One, -2f, 1f, 1f, 0f);
-                this.game.eo.AddDirectionalExpandingParticle(v3, v2, this.game.em.PlayerStatusC, false, false, 2f, 2f, Vector4.One, -2f, 1f, 1f, 0f);
+                Vector2 streakVelocity = new Vector2(-3900, (float)game.random.Next(-30, 30));
+                Vector2 streakPos = Position + new Vector2(0, 180);
+                streakPos.Y += game.random.Next(-32, 32);
+                streakVelocity.X += game.random.Next(-512, 512);
+                streakVelocity.Y += game.random.Next(-256, 256);
+                this.game.streakParticles.AddDirectionalExpandingParticle(streakPos, streakVelocity * 0.75f, this.game.contentLoader.SwingParticleB, false, false, 2f, 2f, Vector4.One, -2f, 1f, 1f, 0f);
+                this.game.tintedParticles.AddDirectionalExpandingParticle(streakPos, streakVelocity, this.game.contentLoader.SwingParticleC, false, false, 2f, 2f, Vector4.One, -2f, 1f, 1f, 0f);
             }
-            else if (x2 < 0.5f)
+            else if (sinceSwing < 0.5f)
             {
-                Vector2 v2 = new Vector2(220, 450);
-                v2.X += game.fu.Next(-64, 64);
-                v2.Y += game.fu.Next(-64, 64);
-                Vector2 v3 = new Vector2(512, -512);
+                Vector2 clusterPos = new Vector2(220, 450);
+                clusterPos.X += game.random.Next(-64, 64);
+                clusterPos.Y += game.random.Next(-64, 64);
+                Vector2 clusterVelocity = new Vector2(512, -512);
 
-                this.game.eo.AddDirectionalExpandingParticle(v2, v3, this.game.em.PlayerStatusC, true, true, 0.5f, 0.2f, Vector4.One, 0f, 1f, 1f, 0f);
-                this.game.ep.AddDirectionalExpandingParticle(v2, v3 * 0.75f, this.game.em.PlayerStatusB, true, true, 0.5f, 0.2f, Vector4.One, -2f, 1f, 1f, 0f);
+                this.game.tintedParticles.AddDirectionalExpandingParticle(clusterPos, clusterVelocity, this.game.contentLoader.SwingParticleC, true, true, 0.5f, 0.2f, Vector4.One, 0f, 1f, 1f, 0f);
+                this.game.streakParticles.AddDirectionalExpandingParticle(clusterPos, clusterVelocity * 0.75f, this.game.contentLoader.SwingParticleB, true, true, 0.5f, 0.2f, Vector4.One, -2f, 1f, 1f, 0f);
             }
         }
 
@@ -537,70 +537,70 @@ public sealed class BossController
             this.ChargeGlow = 0.0f;
         }
 
-        // IsEntering is set by Draw only once the slide-in has reached its resting x, so this
+        // HasEntered is set by Draw only once the slide-in has reached its resting x, so this
         // burst waits for that. Every tick inside the 0.3 to 0.35 s window after a swing emits 16
         // particles cycling through five TickFrames.
-        if (this.MonsterIndex == (int)BossId.TickTheTimerKeeper && IsEntering && this.FightTime > this.currentStats.SwingTime)
+        if (this.MonsterIndex == (int)BossId.TickTheTimerKeeper && HasEntered && this.FightTime > this.currentStats.SwingTime)
         {
-            float x2 = currentStats.SwingTime - mrTimeWhenNextAttackTriggers;
-            if (x2 > 0.3f && x2 < 0.35f)
+            float sinceSwing = currentStats.SwingTime - mrTimeWhenNextAttackTriggers;
+            if (sinceSwing > 0.3f && sinceSwing < 0.35f)
             {
                 for (int i = 0; i < 16; ++i)
                 {
                     Vector2 pos = this.Position;
                     pos.Y += 400f;
-                    pos.X += game.fu.Next(-2, 64);
+                    pos.X += game.random.Next(-2, 64);
 
-                    float fSizeMod = 1 + (float)(game.fu.NextDouble()) * 2.0f;
-                    Vector2 v1 = new Vector2(game.fu.Next(-1320, -38), game.fu.Next(-1096, -400));
+                    float lifeSpan = 1 + (float)(game.random.NextDouble()) * 2.0f;
+                    Vector2 velocity = new Vector2(game.random.Next(-1320, -38), game.random.Next(-1096, -400));
 
-                    int pThisParticle = this.game.er.AddDirectionalExpandingParticle(pos, v1, this.game.em.TickFrames[i % 5], true, true, game.fu.Next(10, 30) / 250.0f, fSizeMod, new Vector4(1.0f,1.0f,1.0f,1.0f), fSizeMod - 0.5f, 2f, 0.10f, 0f);
+                    int pThisParticle = this.game.particleEngine.AddDirectionalExpandingParticle(pos, velocity, this.game.contentLoader.TickFrames[i % 5], true, true, game.random.Next(10, 30) / 250.0f, lifeSpan, new Vector4(1.0f,1.0f,1.0f,1.0f), lifeSpan - 0.5f, 2f, 0.10f, 0f);
 
                     // Bounce, gravity and spin are set only when the index returned by
                     // AddDirectionalExpandingParticle is positive. The particles bounce at y 560
                     // under a downward gravity of 500.
                     if (pThisParticle > 0)
                     {
-                        game.er.maParticle[pThisParticle].mbBounceOffZeroY = true;
-                        game.er.maParticle[pThisParticle].WhereIsZeroY = 560;
-                        game.er.maParticle[pThisParticle].mGravityDir.Y = 500;
-                        game.er.maParticle[pThisParticle].mbFaceDir = false;
-                        game.er.maParticle[pThisParticle].mRotSpeed = game.fu.Next(-32, 32) / 1500.0f;
+                        game.particleEngine.maParticle[pThisParticle].mbBounceOffZeroY = true;
+                        game.particleEngine.maParticle[pThisParticle].WhereIsZeroY = 560;
+                        game.particleEngine.maParticle[pThisParticle].mGravityDir.Y = 500;
+                        game.particleEngine.maParticle[pThisParticle].mbFaceDir = false;
+                        game.particleEngine.maParticle[pThisParticle].mRotSpeed = game.random.Next(-32, 32) / 1500.0f;
                     }
                 }
             }
         }
 
-        // The voice plays only when game.fy.nw is exactly 0. Each tick in the window subtracts the
-        // tick length in milliseconds from it, and AddSkyViewIonCannon adds 25. Its first Play
-        // argument, the volume, is game.fu.NextDouble()*0.75 + 0.25.
-        if (this.MonsterIndex == (int)BossId.SteamGolem && IsEntering && this.FightTime > this.currentStats.SwingTime)
+        // The voice plays only when game.boardController.voiceTimerMs is exactly 0. Each tick in the window subtracts the
+        // tick length in milliseconds from it, and DropGearBolts adds 25. Its first Play
+        // argument, the volume, is game.random.NextDouble()*0.75 + 0.25.
+        if (this.MonsterIndex == (int)BossId.SteamGolem && HasEntered && this.FightTime > this.currentStats.SwingTime)
         {
-            float x2 = currentStats.SwingTime - mrTimeWhenNextAttackTriggers;
-            if (x2 > 0.3f && x2 < 0.35f)
+            float sinceSwing = currentStats.SwingTime - mrTimeWhenNextAttackTriggers;
+            if (sinceSwing > 0.3f && sinceSwing < 0.35f)
             {
-                if (this.game.fy.nw == 0)
+                if (this.game.boardController.voiceTimerMs == 0)
                 {
-                    float fCoinPitch = (float)game.fu.NextDouble() * 0.75f;
-                    fCoinPitch += 0.25f;
-                    this.game.em.SteamGolemVoice[this.game.fu.Next(0, 6)].Play(fCoinPitch, 0f, 0f);
+                    float voiceVolume = (float)game.random.NextDouble() * 0.75f;
+                    voiceVolume += 0.25f;
+                    this.game.contentLoader.SteamGolemVoice[this.game.random.Next(0, 6)].Play(voiceVolume, 0f, 0f);
                 }
-                float timeNeededtoSkipSoundFrame = seconds * 1000;
-                this.game.fy.nw -= timeNeededtoSkipSoundFrame;
+                float tickMilliseconds = seconds * 1000;
+                this.game.boardController.voiceTimerMs -= tickMilliseconds;
                 for (int i = 0; i < 16; ++i)
                 {
                     Vector2 pos = this.Position;
                     pos.Y += 116f;
                     pos.X += 32f;
-                    Vector2 v1 = new Vector2(game.fu.Next(32, 384), game.fu.Next(-296, -4));
+                    Vector2 velocity = new Vector2(game.random.Next(32, 384), game.random.Next(-296, -4));
 
-                    int ourParticle = this.game.eo.AddDirectionalExpandingParticle(pos, v1, this.game.em.RosterIconAltTexture, true, true, 0.1f, 3f, new Vector4(1.0f, 0.6f, 0.1f, 1.0f), 0f, 2f, 0.10f, 0f);
+                    int ourParticle = this.game.tintedParticles.AddDirectionalExpandingParticle(pos, velocity, this.game.contentLoader.PuffParticleTexture, true, true, 0.1f, 3f, new Vector4(1.0f, 0.6f, 0.1f, 1.0f), 0f, 2f, 0.10f, 0f);
 
                     if (ourParticle > 0)
                     {
-                        game.eo.maParticle[ourParticle].mbBounceOffZeroY = true;
-                        game.eo.maParticle[ourParticle].WhereIsZeroY = 560;
-                        game.eo.maParticle[ourParticle].mGravityDir.Y = 500;
+                        game.tintedParticles.maParticle[ourParticle].mbBounceOffZeroY = true;
+                        game.tintedParticles.maParticle[ourParticle].WhereIsZeroY = 560;
+                        game.tintedParticles.maParticle[ourParticle].mGravityDir.Y = 500;
                     }
                 }
             }
@@ -608,61 +608,61 @@ public sealed class BossController
     }
 
     /// <summary>
-    /// Called from Update once per landed swing, and only when GetFurthestJumper() returned a Player. It adds the
+    /// Called from Update once per landed swing, and only when GetTopThreatTank() returned a Player. It adds the
     /// boss-specific swing visual: falling bolts for GearBoltGiant, a shock wave plus smoke for
     /// BaronVonSmog, and smoke for WrenchBot.
     /// </summary>
-    private void PendingNPCSkyViewAttackWarning()
+    private void AddSwingEffects()
     {
         if (this.MonsterIndex == (int)BossId.GearBoltGiant)
         {
-            AddSkyViewIonCannon();
+            DropGearBolts();
         }
         if (this.MonsterIndex == (int)BossId.BaronVonSmog)
         {
             // The wave starts 128 px right of and 64 px below Position and moves left at 800 px/s.
             // From a resting x near 950, before HorizontalTweak, it reaches the 320 cutoff after
             // about (950 + 128 − 320)/800 ≈ 0.95 s.
-            ShockWave sa = new ShockWave();
-            sa.mPos = Position;
-            sa.mPos.X += 128;
-            sa.mPos.Y += 64;
-            sa.mVel = new Vector2(-800, 0);
-            sa.mrTimeSinceStart = 0;
+            ShockWave wave = new ShockWave();
+            wave.mPos = Position;
+            wave.mPos.X += 128;
+            wave.mPos.Y += 64;
+            wave.mVel = new Vector2(-800, 0);
+            wave.mrTimeSinceStart = 0;
 
-            ShockWaves.Add(sa);
+            ShockWaves.Add(wave);
 
             // Four smoke columns sit 48 px apart, starting 160 px right of the boss. Each gets a
             // large rotating puff and a smaller facing one that share a velocity and a lifetime of
             // 18.5 to 28.5.
-            for (int xeker = 0; xeker < 4; xeker++)
+            for (int column = 0; column < 4; column++)
             {
                 Vector2 smokePos = Position;
                 smokePos.X += 160;
-                smokePos.X += xeker * 48;
-                Texture2D d = this.game.em.RosterIconTexture;
-                Vector2 v1 = new Vector2(this.game.fu.Next(-40, 40), this.game.fu.Next(-85, -75));
+                smokePos.X += column * 48;
+                Texture2D texture = this.game.contentLoader.SmokeParticleTexture;
+                Vector2 velocity = new Vector2(this.game.random.Next(-40, 40), this.game.random.Next(-85, -75));
 
-                float startingParticleSize = this.game.fu.Next(25, 120) / 100f;
-                float lifetimelength = this.game.fu.Next(1850, 2850) / 100f;
+                float startingParticleSize = this.game.random.Next(25, 120) / 100f;
+                float lifetimelength = this.game.random.Next(1850, 2850) / 100f;
 
-                int tmpp = this.game.eq.AddDirectionalExpandingParticle(smokePos, v1, d, true, true, startingParticleSize * 0.6f, lifetimelength, new Vector4(0.2f, 0.5f, 0.2f, 0.5f), 0f, startingParticleSize, 0.25f, 0f);
-                if (tmpp >= 0)
+                int particle = this.game.smokeParticles.AddDirectionalExpandingParticle(smokePos, velocity, texture, true, true, startingParticleSize * 0.6f, lifetimelength, new Vector4(0.2f, 0.5f, 0.2f, 0.5f), 0f, startingParticleSize, 0.25f, 0f);
+                if (particle >= 0)
                 {
-                    this.game.eq.maParticle[tmpp].mGravityDir.Y = -15.0f;
+                    this.game.smokeParticles.maParticle[particle].mGravityDir.Y = -15.0f;
 
-                    this.game.eq.maParticle[tmpp].mRotSpeed = this.game.fu.Next(-40, 40) / 1000.0f;
-                    this.game.eq.maParticle[tmpp].mbFaceDir = false; // were quads, remember
+                    this.game.smokeParticles.maParticle[particle].mRotSpeed = this.game.random.Next(-40, 40) / 1000.0f;
+                    this.game.smokeParticles.maParticle[particle].mbFaceDir = false; // were quads, remember
                 }
                 // The second particle of each column uses a fifth of the first one's size, and its
                 // first size argument is scaled by 0.01 instead of 0.6.
                 startingParticleSize *= 0.2f;
-                d = this.game.em.PlayerStatusA;
-                tmpp = this.game.ep.AddDirectionalExpandingParticle(smokePos, v1, d, true, true, startingParticleSize * 0.01f, lifetimelength, new Vector4(0.2f, 0.5f, 0.2f, 0.5f), -16.0f, startingParticleSize, 0.05f, 0f);
-                if (tmpp >= 0)
+                texture = this.game.contentLoader.SwingParticleA;
+                particle = this.game.streakParticles.AddDirectionalExpandingParticle(smokePos, velocity, texture, true, true, startingParticleSize * 0.01f, lifetimelength, new Vector4(0.2f, 0.5f, 0.2f, 0.5f), -16.0f, startingParticleSize, 0.05f, 0f);
+                if (particle >= 0)
                 {
-                    this.game.ep.maParticle[tmpp].mGravityDir.Y = -15.0f;
-                    this.game.ep.maParticle[tmpp].mbFaceDir = true;
+                    this.game.streakParticles.maParticle[particle].mGravityDir.Y = -15.0f;
+                    this.game.streakParticles.maParticle[particle].mbFaceDir = true;
                 }
             }
         }
@@ -670,25 +670,25 @@ public sealed class BossController
         {
             // Three slow-rising puffs sit 32 px apart, starting 144 px right of and 40 px below
             // Position.
-            for (int xeker = 0; xeker < 3; xeker++)
+            for (int column = 0; column < 3; column++)
             {
                 Vector2 smokePos = Position;
                 smokePos.X += 8 * 18;
-                smokePos.X += xeker * 32;
+                smokePos.X += column * 32;
                 smokePos.Y += 40;
-                Texture2D d = this.game.em.RosterIconTexture;
-                Vector2 v1 = new Vector2(this.game.fu.Next(-25, 25), this.game.fu.Next(-85, -75));
+                Texture2D texture = this.game.contentLoader.SmokeParticleTexture;
+                Vector2 velocity = new Vector2(this.game.random.Next(-25, 25), this.game.random.Next(-85, -75));
 
-                float startingParticleSize = this.game.fu.Next(25, 35) / 100f;
-                float lifetimelength = this.game.fu.Next(1850, 2850) / 100f;
+                float startingParticleSize = this.game.random.Next(25, 35) / 100f;
+                float lifetimelength = this.game.random.Next(1850, 2850) / 100f;
 
-                int tmpp = this.game.eq.AddDirectionalExpandingParticle(smokePos, v1, d, true, true, startingParticleSize * 0.6f, lifetimelength, new Vector4(0.2f, 0.2f, 0.3f, 0.5f), 0f, startingParticleSize * 4f, 0.25f, 0f);
-                if (tmpp >= 0)
+                int particle = this.game.smokeParticles.AddDirectionalExpandingParticle(smokePos, velocity, texture, true, true, startingParticleSize * 0.6f, lifetimelength, new Vector4(0.2f, 0.2f, 0.3f, 0.5f), 0f, startingParticleSize * 4f, 0.25f, 0f);
+                if (particle >= 0)
                 {
-                    this.game.eq.maParticle[tmpp].mGravityDir.Y = -15.0f;
+                    this.game.smokeParticles.maParticle[particle].mGravityDir.Y = -15.0f;
 
-                    this.game.eq.maParticle[tmpp].mRotSpeed = this.game.fu.Next(-40, 40) / 5000.0f;
-                    this.game.eq.maParticle[tmpp].mbFaceDir = false; // were quads, remember
+                    this.game.smokeParticles.maParticle[particle].mRotSpeed = this.game.random.Next(-40, 40) / 5000.0f;
+                    this.game.smokeParticles.maParticle[particle].mbFaceDir = false; // were quads, remember
                 }
             }
         }
@@ -697,29 +697,29 @@ public sealed class BossController
     /// <summary>
     /// Adds 16 bolts that start at x from -256 to 1535 and y from -300 to -101, above the top edge.
     /// Each falls with an initial downward speed of 100 to 699 under a gravity of 500. Afterwards
-    /// game.fy.nw grows by 25, which the SteamGolem voice check in UpdateAttackEffects compares
+    /// game.boardController.voiceTimerMs grows by 25, which the SteamGolem voice check in UpdateAttackEffects compares
     /// against zero.
     /// </summary>
-    private void AddSkyViewIonCannon()
+    private void DropGearBolts()
     {
-        Texture2D texture = this.game.em.GearBoltTexture;
+        Texture2D texture = this.game.contentLoader.GearBoltTexture;
         for (int i = 0; i < 16; ++i)
         {
-            Vector2 startPos = new Vector2(game.fu.Next(-256, 1536), game.fu.Next(-300, -100));
-            Vector2 groundpos = new Vector2(0, game.fu.Next(100, 700));
+            Vector2 startPos = new Vector2(game.random.Next(-256, 1536), game.random.Next(-300, -100));
+            Vector2 fallVelocity = new Vector2(0, game.random.Next(100, 700));
             float fFadeTime = 2.0f;
 
-            float particleLength = game.fu.Next(50, 150) / 100.0f;
+            float boltScale = game.random.Next(50, 150) / 100.0f;
 
-            texture = this.game.em.GearBoltTexture;
-            int tmpp = this.game.er.AddDirectionalExpandingParticle(startPos, groundpos, texture, true, false, particleLength, fFadeTime, new Vector4(1.0f, 1.0f, 1.0f, 1f), 1.0f, particleLength, 0.05f, 0f);
-            if (tmpp >= 0)
+            texture = this.game.contentLoader.GearBoltTexture;
+            int particle = this.game.particleEngine.AddDirectionalExpandingParticle(startPos, fallVelocity, texture, true, false, boltScale, fFadeTime, new Vector4(1.0f, 1.0f, 1.0f, 1f), 1.0f, boltScale, 0.05f, 0f);
+            if (particle >= 0)
             {
-                this.game.er.maParticle[tmpp].mGravityDir.Y = 500.0f;
-                this.game.er.maParticle[tmpp].mbFaceDir= false;
+                this.game.particleEngine.maParticle[particle].mGravityDir.Y = 500.0f;
+                this.game.particleEngine.maParticle[particle].mbFaceDir= false;
             }
         }
-        this.game.fy.nw += 25f;
+        this.game.boardController.voiceTimerMs += 25f;
     }
 
     /// <summary>
@@ -727,7 +727,7 @@ public sealed class BossController
     /// elapsed seconds. Once it is left of x 320, it sprays 32 debris particles between 92 and 159
     /// px below it under a gravity of 500, and the wave is removed.
     /// </summary>
-    private void UpdatePreexistingSquares(float timeSeconds)
+    private void UpdateShockWaves(float timeSeconds)
     {
         for (int i = 0; i < this.ShockWaves.Count; ++i)
         {
@@ -737,17 +737,17 @@ public sealed class BossController
             {
                 for (int tmp = 0; tmp < 32; tmp++)
                 {
-                    Vector2 tmpar = ShockWaves[i].mPos;
-                    tmpar.Y += game.fu.Next(2 * 46, 160);
-                    Texture2D d = this.game.em.BossPortraitAltTexture;
-                    Vector2 v1 = new Vector2(game.fu.Next(-400, 400), game.fu.Next(-500, -150));
-                    float particleSize = game.fu.Next(25, 120) / 100.0f;
-                    float flifetime = game.fu.Next(50, 350) / 100.0f;
-                    int xsD = game.er.AddDirectionalExpandingParticle(tmpar, v1, d, true, true, particleSize, flifetime, Vector4.One, 0, particleSize, 0, 0);
-                    if (xsD >= 0)
+                    Vector2 debrisPos = ShockWaves[i].mPos;
+                    debrisPos.Y += game.random.Next(2 * 46, 160);
+                    Texture2D texture = this.game.contentLoader.ShockWaveDebrisTexture;
+                    Vector2 velocity = new Vector2(game.random.Next(-400, 400), game.random.Next(-500, -150));
+                    float particleSize = game.random.Next(25, 120) / 100.0f;
+                    float flifetime = game.random.Next(50, 350) / 100.0f;
+                    int particle = game.particleEngine.AddDirectionalExpandingParticle(debrisPos, velocity, texture, true, true, particleSize, flifetime, Vector4.One, 0, particleSize, 0, 0);
+                    if (particle >= 0)
                     {
-                        game.er.maParticle[xsD].mGravityDir.Y = 500;
-                        game.er.maParticle[xsD].mbFaceDir = true;
+                        game.particleEngine.maParticle[particle].mGravityDir.Y = 500;
+                        game.particleEngine.maParticle[particle].mbFaceDir = true;
                     }
                 }
 
@@ -757,13 +757,13 @@ public sealed class BossController
     }
 
     /// <summary>
-    /// Draws every live shock wave at its current position with BossPortraitTexture.
+    /// Draws every live shock wave at its current position with ShockWaveTexture.
     /// </summary>
-    private void BackgroundNormal()
+    private void DrawShockWaves()
     {
         for (int i = 0; i < this.ShockWaves.Count; ++i)
         {
-            this.game.el.Draw(this.game.em.BossPortraitTexture, this.ShockWaves[i].mPos, Color.White);
+            this.game.spriteBatch.Draw(this.game.contentLoader.ShockWaveTexture, this.ShockWaves[i].mPos, Color.White);
         }
     }
     /// <summary>
@@ -771,18 +771,18 @@ public sealed class BossController
     /// and scale = (1 − f²)*2*mrScale. At f = 0.5 that gives frame 2 and scale 1.5. Frame 3 starts
     /// at f = 0.4 and fades: f = 0.2 gives alpha 1 − (0.8 − 0.6)*2.5 = 0.5, and f = 0 gives 0.
     /// </summary>
-    private void BackgroundSparks()
+    private void DrawPotions()
     {
         for (int i = 0; i < this.mhPotions.Count; ++i)
         {
             float fLifetimeScaled01 = this.mhPotions[i].mrTimeUntilEnd / this.mhPotions[i].mrMaxLifetime;
-            int indexpp01 = (int)((1.0f - fLifetimeScaled01) * 5.0f);
+            int frame = (int)((1.0f - fLifetimeScaled01) * 5.0f);
 
             float alpha = 1f;
 
-            if (indexpp01 > 3)
-                indexpp01 = 3;
-            if (indexpp01 > 2)
+            if (frame > 3)
+                frame = 3;
+            if (frame > 2)
             {
                 alpha = 1.0f - fLifetimeScaled01;
                 alpha -= 0.6f;
@@ -798,9 +798,9 @@ public sealed class BossController
             scale *= 2;
             scale *= this.mhPotions[i].mrScale;
             Color col = new Color(1f, 1f, 1f, alpha);
-            if(game.em.GearFrames != null && game.em.GearFrames[indexpp01] != null)
+            if(game.contentLoader.GearFrames != null && game.contentLoader.GearFrames[frame] != null)
             { 
-            this.game.el.Draw(this.game.em.GearFrames[indexpp01], this.mhPotions[i].pos, null, col, angle, new Vector2(8 * 8, 8 * 8), scale, SpriteEffects.None, 0f);
+            this.game.spriteBatch.Draw(this.game.contentLoader.GearFrames[frame], this.mhPotions[i].pos, null, col, angle, new Vector2(8 * 8, 8 * 8), scale, SpriteEffects.None, 0f);
             }
         }
     }
@@ -813,10 +813,10 @@ public sealed class BossController
     /// </summary>
     private void UpdateSpecialAbility(float seconds)
     {
-        // game.fz.xq is reset to 1 on every call, and only a running BaronVonSmog ability sets it
+        // game.tweener.abilityScale is reset to 1 on every call, and only a running BaronVonSmog ability sets it
         // back to the tweak scalar. The raised value therefore lasts only while that ability runs
         // and the fight continues.
-        this.game.fz.xq = 1f;
+        this.game.tweener.abilityScale = 1f;
         // Holding V makes the local seconds ten times larger, so only the cooldown and the time in
         // ability run faster. The swing and other timers in Update are unaffected.
         if (Keyboard.GetState().IsKeyDown(Keys.V))
@@ -827,27 +827,27 @@ public sealed class BossController
         this.mrTimeWhenSpecialAbilityTriggers -= seconds;
         // Sets how long before activation the special sound plays: 1.5 s by default, 3.5 s for
         // Maurader and 2 s for CaptainSkyplunder.
-        float mnDelayTimeAf = 1.5f;
+        float soundLeadTime = 1.5f;
         if (this.MonsterIndex == (int)BossId.Maurader)
         {
-            mnDelayTimeAf = 3.5f;
+            soundLeadTime = 3.5f;
         }
         if (this.MonsterIndex == (int)BossId.CaptainSkyplunder)
         {
-            mnDelayTimeAf = 2f;
+            soundLeadTime = 2f;
         }
         // Fires once per cooldown. The flag is cleared on the activation tick, so the next
         // cooldown can play it again.
-        if (this.mrTimeWhenSpecialAbilityTriggers > 0 && this.mrTimeWhenSpecialAbilityTriggers < mnDelayTimeAf && !mbSpecialSoundPlayed)
+        if (this.mrTimeWhenSpecialAbilityTriggers > 0 && this.mrTimeWhenSpecialAbilityTriggers < soundLeadTime && !mbSpecialSoundPlayed)
         {
             mbSpecialSoundPlayed = true;
 
-            if (this.game.em.BossSpecialSounds[this.MonsterIndex] != null)
+            if (this.game.contentLoader.BossSpecialSounds[this.MonsterIndex] != null)
             {
-                this.game.em.BossSpecialSounds[this.MonsterIndex].Play();
+                this.game.contentLoader.BossSpecialSounds[this.MonsterIndex].Play();
             }
 
-            this.mnPerCarerySpecialAbilityPressed++;
+            this.mnSpecialSoundsPlayed++;
         }
         if (this.mrTimeWhenSpecialAbilityTriggers < 0)
         {
@@ -857,11 +857,11 @@ public sealed class BossController
             {
                 this.mrTimeWhenSpecialAbilityTriggers = this.currentStats.SpecialAbilityCoolTime;
                 this.mrTimeInSpecialAbility = 0;
-                // BaronVonSmog's ability ends by passing HealingPotion to game.fy.nx and
+                // BaronVonSmog's ability ends by passing HealingPotion to game.boardController.ScatterTiles and
                 // returning.
                 if (this.MonsterIndex == (int)BossId.BaronVonSmog)
                 {
-                    this.game.fy.nx(Tile.TileType.HealingPotion);
+                    this.game.boardController.ScatterTiles(Tile.TileType.HealingPotion);
                     return;
                 }
             }
@@ -873,13 +873,13 @@ public sealed class BossController
                 {
                     this.mbSpecialSoundPlayed = false;
                     this.SetAnimState(ContentLoader.MotionState.SpecialPowerActivate, true);
-                    this.game.em.BossAttackSounds[this.MonsterIndex, 5, this.game.fu.Next(0, 3)].Play(1f, 0f, 0f);
+                    this.game.contentLoader.BossSounds[this.MonsterIndex, 5, this.game.random.Next(0, 3)].Play(1f, 0f, 0f);
 
                     this.mrTimeForActiveAbility = this.currentStats.SpecialAbilityLength;
-                    this.game.jd(GameContext.GameEvent.BossSpecialAbility);
-                    if (this.game.gq && this.MonsterIndex == (int)BossId.Archweld && this.mrTimeInSpecialAbility == 0)
+                    this.game.ShowHint(GameContext.GameEvent.BossSpecialAbility);
+                    if (this.game.hardMode && this.MonsterIndex == (int)BossId.Archweld && this.mrTimeInSpecialAbility == 0)
                     {
-                        this.game.jd(GameContext.GameEvent.HardModeArchweldRage);
+                        this.game.ShowHint(GameContext.GameEvent.HardModeArchweldRage);
                     }
                     // BaronVonSmog stays lit for a fixed 5 seconds. DrawSpecialAbilityEffects
                     // divides by the same 5 to scroll its layers.
@@ -887,11 +887,11 @@ public sealed class BossController
                     {
                         this.mrTimeForActiveAbility = 5f;
                     }
-                    // SteamVillains calls ChargeSpecial with 999999 on the first entry of
-                    // game.gb.Jumpers on activation.
+                    // SteamVillains calls TakeDamage with 999999 on the first entry of
+                    // game.encounter.Tanks on activation.
                     if (this.MonsterIndex == (int)BossId.SteamVillains)
                     {
-                        this.game.gb.Jumpers[0].ChargeSpecial(999999);
+                        this.game.encounter.Tanks[0].TakeDamage(999999);
                     }
                 }
                 // Bosses below that call EndSpecialAbility apply their effect on this single tick.
@@ -907,64 +907,64 @@ public sealed class BossController
                 {
                     if (this.mrTimeWhenNextAttackTriggers < this.currentStats.SwingTime)
                     {
-                        this.mrTimeWhenNextAttackTriggers += seconds * ((float)this.game.fu.Next(50, 150) / 100f);
+                        this.mrTimeWhenNextAttackTriggers += seconds * ((float)this.game.random.Next(50, 150) / 100f);
                     }
                     Vector2 newPos = this.Position + new Vector2(150, 150);
 
-                    newPos.X += this.game.fu.Next(-50, 50);
-                    newPos.Y += this.game.fu.Next(-90, -50);
-                    Vector2 v1 = new Vector2(this.game.fu.Next(-400, 400), this.game.fu.Next(-400, -350));
+                    newPos.X += this.game.random.Next(-50, 50);
+                    newPos.Y += this.game.random.Next(-90, -50);
+                    Vector2 velocity = new Vector2(this.game.random.Next(-400, 400), this.game.random.Next(-400, -350));
 
-                    float fSize = this.game.fu.Next(10, 100) / 500.0f;
+                    float fSize = this.game.random.Next(10, 100) / 500.0f;
 
-                    // When game.fu.Next(0, 50) returns 5, the particle gets double horizontal
+                    // When game.random.Next(0, 50) returns 5, the particle gets double horizontal
                     // speed and an extra 1500 upward.
-                    if (game.fu.Next(0, 50) == 5)
+                    if (game.random.Next(0, 50) == 5)
                     {
-                        v1.X *= 2;
-                        v1.Y -= 1500.0f;
+                        velocity.X *= 2;
+                        velocity.Y -= 1500.0f;
                     }
 
-                    fSize = game.fu.Next(10, 100) / 500.0f;
+                    fSize = game.random.Next(10, 100) / 500.0f;
 
-                    int nParticle = this.game.er.AddParticle(newPos, v1, this.game.em.BossPhaseFrames[this.game.fu.Next(0, 3)], true, true, fSize, 2f, Vector4.One);
+                    int nParticle = this.game.particleEngine.AddParticle(newPos, velocity, this.game.contentLoader.BossPhaseFrames[this.game.random.Next(0, 3)], true, true, fSize, 2f, Vector4.One);
                     if (nParticle >= 0)
                     {
-                        this.game.er.maParticle[nParticle].mGravityDir.Y = 5000;
-                        this.game.er.maParticle[nParticle].mbBounceOffZeroY = true;
-                        this.game.er.maParticle[nParticle].WhereIsZeroY = 560.0f;
-                        this.game.er.maParticle[nParticle].mRotSpeed = v1.X / 400f;
+                        this.game.particleEngine.maParticle[nParticle].mGravityDir.Y = 5000;
+                        this.game.particleEngine.maParticle[nParticle].mbBounceOffZeroY = true;
+                        this.game.particleEngine.maParticle[nParticle].WhereIsZeroY = 560.0f;
+                        this.game.particleEngine.maParticle[nParticle].mRotSpeed = velocity.X / 400f;
                     }
                 }
                 // Maurader's ability is instant. Every HealingPotion tile gets a FloatingText at
                 // its center, offset by 36 px, with a lifetime of 0.5 to 1.0 s, and a skull sound
-                // plays per tile. Then game.fy.nx is called with HealingPotion, false and the
+                // plays per tile. Then game.boardController.ScatterTiles is called with HealingPotion, false and the
                 // tweak scalar.
                 if (this.MonsterIndex == (int)BossId.Maurader)
                 {
                     this.EndSpecialAbility();
-                    GameBoard board = this.game.fy.nx();
-                    for (int ixz = 0; ixz < board.BoardSize; ixz++)
+                    GameBoard board = this.game.boardController.GetBoard();
+                    for (int tileX = 0; tileX < board.BoardSize; tileX++)
                     {
-                        for (int abb = 0; abb < board.BoardSize; abb++)
+                        for (int tileY = 0; tileY < board.BoardSize; tileY++)
                         {
-                            if (board.tiles[ixz, abb].kind == Tile.TileType.HealingPotion)
+                            if (board.tiles[tileX, tileY].kind == Tile.TileType.HealingPotion)
                             {
                                 FloatingText potion = new FloatingText();
-                                Vector2 pos = board.tiles[ixz, abb].Position + new Vector2(36f);
+                                Vector2 pos = board.tiles[tileX, tileY].Position + new Vector2(36f);
                                 potion.pos = pos;
-                                potion.mrTimeUntilEnd = 0.5f + (float)this.game.fu.NextDouble() * 0.5f;
+                                potion.mrTimeUntilEnd = 0.5f + (float)this.game.random.NextDouble() * 0.5f;
                                 potion.mrMaxLifetime = potion.mrTimeUntilEnd;
                                 this.mhPotions.Add(potion);
 
-                                this.game.fy.nx().PlaySkullSound();
+                                this.game.boardController.GetBoard().PlaySkullSound();
                             }
                         }
                     }
                     // Clearing the warning flag lets DrawSpecialAbilityEffects play the warning
                     // again before the next activation.
                     this.mbSpecialWarningPlayed = false;
-                    this.game.fy.nx(Tile.TileType.HealingPotion, false, currentStats.SpecialAbilityTweakScalar);
+                    this.game.boardController.ScatterTiles(Tile.TileType.HealingPotion, false, currentStats.SpecialAbilityTweakScalar);
 
                     // The icon stays lit for 1.5 s, and TakeDamage ignores all hits for 1 s.
                     this.mrTimeForActiveAbility = 1.5f;
@@ -980,83 +980,83 @@ public sealed class BossController
                         this.currentStats.mrHealth += seconds * this.currentStats.SpecialAbilityTweakScalar;
                     }
 
-                    Vector2 newPosp = this.Position;
-                    newPosp.X += 192;
-                    newPosp.Y += 192;
-                    Texture2D movingandhealingtexture = this.game.em.RosterIconAltTexture;
-                    Vector2 smokeoffset = new Vector2(game.fu.Next(-400, 400), game.fu.Next(-400, 400));
-                    newPosp -= smokeoffset;
-                    float fSize = this.game.fu.Next(25, 120) / 100f;
-                    float fSizeMod = 1.0f;
-                    int pmaParticle = this.game.eo.AddDirectionalExpandingParticle(newPosp, smokeoffset, movingandhealingtexture, false, false, fSize * 0.6f, fSizeMod, new Vector4(0.2f, 0.5f, 0.2f, 0.5f), 0f, fSize, 0.25f, 0f);
+                    Vector2 particlePos = this.Position;
+                    particlePos.X += 192;
+                    particlePos.Y += 192;
+                    Texture2D movingandhealingtexture = this.game.contentLoader.PuffParticleTexture;
+                    Vector2 smokeoffset = new Vector2(game.random.Next(-400, 400), game.random.Next(-400, 400));
+                    particlePos -= smokeoffset;
+                    float fSize = this.game.random.Next(25, 120) / 100f;
+                    float lifeSpan = 1.0f;
+                    int particle = this.game.tintedParticles.AddDirectionalExpandingParticle(particlePos, smokeoffset, movingandhealingtexture, false, false, fSize * 0.6f, lifeSpan, new Vector4(0.2f, 0.5f, 0.2f, 0.5f), 0f, fSize, 0.25f, 0f);
 
-                    newPosp = this.Position;
-                    // The gauge texture index is 2 + mnTotalFrames % 3, so the flash cycles
+                    particlePos = this.Position;
+                    // The ability frame index is 2 + mnTotalFrames % 3, so the flash cycles
                     // through textures 2, 3 and 4 one tick at a time, centered on the texture's
                     // middle.
-                    newPosp.X += this.game.em.BossGaugeTextures[this.game.gg, 2 + mnTotalFrames % 3].Width / 2;
-                    newPosp.Y += this.game.em.BossGaugeTextures[this.game.gg, 2 + mnTotalFrames % 3].Height / 2;
+                    particlePos.X += this.game.contentLoader.BossAbilityFrames[this.game.selectedBoss, 2 + mnTotalFrames % 3].Width / 2;
+                    particlePos.Y += this.game.contentLoader.BossAbilityFrames[this.game.selectedBoss, 2 + mnTotalFrames % 3].Height / 2;
 
-                    float brightnessIntensity = (float)game.fu.NextDouble();
-                    float g = (float)game.fu.NextDouble();
-                    float b = (float)game.fu.NextDouble();
-                    Vector4 DesiredColors = new Vector4(brightnessIntensity, g, b, 1.0f);
-                    pmaParticle = this.game.ep.AddDirectionalExpandingParticle(newPosp, Vector2.Zero, this.game.em.BossGaugeTextures[this.game.gg, 2 + mnTotalFrames % 3], false, false, 0.01f, 3f, DesiredColors, -134f, 2f, 0.5f, 0f);
-                    if (pmaParticle >= 0)
+                    float red = (float)game.random.NextDouble();
+                    float g = (float)game.random.NextDouble();
+                    float b = (float)game.random.NextDouble();
+                    Vector4 DesiredColors = new Vector4(red, g, b, 1.0f);
+                    particle = this.game.streakParticles.AddDirectionalExpandingParticle(particlePos, Vector2.Zero, this.game.contentLoader.BossAbilityFrames[this.game.selectedBoss, 2 + mnTotalFrames % 3], false, false, 0.01f, 3f, DesiredColors, -134f, 2f, 0.5f, 0f);
+                    if (particle >= 0)
                     {
-                        this.game.ep.maParticle[pmaParticle].mrRotation = 0;
-                        this.game.ep.maParticle[pmaParticle].mRotSpeed = 0;
+                        this.game.streakParticles.maParticle[particle].mrRotation = 0;
+                        this.game.streakParticles.maParticle[particle].mRotSpeed = 0;
                     }
                 }
-                // SteamGolem calls game.fz.ajk with the result of game.fz.xy for each of the three
+                // SteamGolem calls game.tweener.Ease with the result of game.tweener.CurveExponent for each of the three
                 // EasingMode values and ends the ability at once, staying lit for 1.5 s.
                 if (this.MonsterIndex == (int)BossId.SteamGolem)
                 {
-                    this.game.fz.ajk(this.game.fz.xy(p.EasingMode.Medium), p.EasingMode.Medium);
-                    this.game.fz.ajk(this.game.fz.xy(p.EasingMode.Easy), p.EasingMode.Easy);
-                    this.game.fz.ajk(this.game.fz.xy(p.EasingMode.Hard), p.EasingMode.Hard);
+                    this.game.tweener.Ease(this.game.tweener.CurveExponent(Tweener.EasingMode.Medium), Tweener.EasingMode.Medium);
+                    this.game.tweener.Ease(this.game.tweener.CurveExponent(Tweener.EasingMode.Easy), Tweener.EasingMode.Easy);
+                    this.game.tweener.Ease(this.game.tweener.CurveExponent(Tweener.EasingMode.Hard), Tweener.EasingMode.Hard);
                     this.EndSpecialAbility();
                     this.mrTimeForActiveAbility = 1.5f;
                     // Each of the 256 particles starts at an offset of up to 500 px from Position
                     // + (150, 150) and moves along the negated offset, so all of them head back
                     // toward that point.
-                    for (int ozp = 0; ozp < 256; ozp++)
+                    for (int index = 0; index < 256; index++)
                     {
-                        Vector2 yar = new Vector2(game.fu.Next(-500, 500), game.fu.Next(-500, 500));
-                        Vector2 pos = this.Position + new Vector2(150, 150) + yar;
-                        Vector2 givenya = -yar;
-                        Vector4 mizaria = Vector4.One;
-                        // The tint cycles by index: red for ozp % 3 == 0, yellow for 1, blue for
+                        Vector2 offset = new Vector2(game.random.Next(-500, 500), game.random.Next(-500, 500));
+                        Vector2 pos = this.Position + new Vector2(150, 150) + offset;
+                        Vector2 velocity = -offset;
+                        Vector4 tint = Vector4.One;
+                        // The tint cycles by index: red for index % 3 == 0, yellow for 1, blue for
                         // 2.
-                        if (ozp % 3 == 0)
+                        if (index % 3 == 0)
                         { // red tint
-                            mizaria = new Vector4(1, 0, 0, 1);
+                            tint = new Vector4(1, 0, 0, 1);
                         }
-                        if (ozp % 3 == 1)
+                        if (index % 3 == 1)
                         {// yellow
-                            mizaria = new Vector4(1, 1, 0, 1);
+                            tint = new Vector4(1, 1, 0, 1);
                         }
-                        if (ozp % 3 == 2)
+                        if (index % 3 == 2)
                         {//blue
-                            mizaria = new Vector4(0, 0, 1, 1);
+                            tint = new Vector4(0, 0, 1, 1);
                         }
-                        this.game.eo.AddDirectionalExpandingParticle(pos, givenya, this.game.em.RosterIconAltTexture, false, true, 0.5f, 1f, mizaria, -0.5f, 2f, 0.25f, (float)this.game.fu.NextDouble());
+                        this.game.tintedParticles.AddDirectionalExpandingParticle(pos, velocity, this.game.contentLoader.PuffParticleTexture, false, true, 0.5f, 1f, tint, -0.5f, 2f, 0.25f, (float)this.game.random.NextDouble());
                     }
                 }
-                // TickTheTimerKeeper applies BuffRandomPartyMember once and stays lit for 5
+                // TickTheTimerKeeper applies StunRandomPartyMember once and stays lit for 5
                 // seconds, which also drives its ChargeGlow.
                 if (this.MonsterIndex == (int)BossId.TickTheTimerKeeper)
                 {
-                    this.BuffRandomPartyMember();
+                    this.StunRandomPartyMember();
                     this.EndSpecialAbility();
                     this.mrTimeForActiveAbility = 5f;
                 }
-                // CaptainSkyplunder passes Skull, false and the tweak scalar to game.fy.nx once,
+                // CaptainSkyplunder passes Skull, false and the tweak scalar to game.boardController.ScatterTiles once,
                 // stays lit for 1.5 s, and re-arms its warning sound for the next cycle.
                 if (this.MonsterIndex == (int)BossId.CaptainSkyplunder)
                 {
                     this.EndSpecialAbility();
-                    this.game.fy.nx(Tile.TileType.Skull, false, currentStats.SpecialAbilityTweakScalar);
+                    this.game.boardController.ScatterTiles(Tile.TileType.Skull, false, currentStats.SpecialAbilityTweakScalar);
                     this.mrTimeForActiveAbility = 1.5f;
                     this.mbSpecialWarningPlayed = false;
                 }
@@ -1073,54 +1073,54 @@ public sealed class BossController
                     if (this.mrTimeForActiveAbility == this.currentStats.SpecialAbilityLength)
                     {
                         float burstSpeed = 300f;
-                        this.game.er.AddParticle(new Vector2(640f, 360f), new Vector2(0f, -burstSpeed), this.game.em.ShadowStalkerPortrait, false, false, 1f, 1f, Vector4.One);
-                        this.game.er.AddParticle(new Vector2(640f, 360f), new Vector2(0f, burstSpeed), this.game.em.ShadowStalkerPortrait, false, false, 1f, 1f, Vector4.One);
-                        this.game.er.AddParticle(new Vector2(640f, 360f), new Vector2(-burstSpeed, 0f), this.game.em.ShadowStalkerPortrait, false, false, 1f, 1f, Vector4.One);
-                        this.game.er.AddParticle(new Vector2(640f, 360f), new Vector2(burstSpeed, 0f), this.game.em.ShadowStalkerPortrait, false, false, 1f, 1f, Vector4.One);
-                        this.game.er.AddParticle(new Vector2(640f, 360f), new Vector2(-burstSpeed, -burstSpeed), this.game.em.ShadowStalkerPortrait, false, false, 1f, 1f, Vector4.One);
-                        this.game.er.AddParticle(new Vector2(640f, 360f), new Vector2(-burstSpeed, burstSpeed), this.game.em.ShadowStalkerPortrait, false, false, 1f, 1f, Vector4.One);
-                        this.game.er.AddParticle(new Vector2(640f, 360f), new Vector2(burstSpeed, burstSpeed), this.game.em.ShadowStalkerPortrait, false, false, 1f, 1f, Vector4.One);
-                        this.game.er.AddParticle(new Vector2(640f, 360f), new Vector2(burstSpeed, -burstSpeed), this.game.em.ShadowStalkerPortrait, false, false, 1f, 1f, Vector4.One);
+                        this.game.particleEngine.AddParticle(new Vector2(640f, 360f), new Vector2(0f, -burstSpeed), this.game.contentLoader.ShadowStalkerProjectileTexture, false, false, 1f, 1f, Vector4.One);
+                        this.game.particleEngine.AddParticle(new Vector2(640f, 360f), new Vector2(0f, burstSpeed), this.game.contentLoader.ShadowStalkerProjectileTexture, false, false, 1f, 1f, Vector4.One);
+                        this.game.particleEngine.AddParticle(new Vector2(640f, 360f), new Vector2(-burstSpeed, 0f), this.game.contentLoader.ShadowStalkerProjectileTexture, false, false, 1f, 1f, Vector4.One);
+                        this.game.particleEngine.AddParticle(new Vector2(640f, 360f), new Vector2(burstSpeed, 0f), this.game.contentLoader.ShadowStalkerProjectileTexture, false, false, 1f, 1f, Vector4.One);
+                        this.game.particleEngine.AddParticle(new Vector2(640f, 360f), new Vector2(-burstSpeed, -burstSpeed), this.game.contentLoader.ShadowStalkerProjectileTexture, false, false, 1f, 1f, Vector4.One);
+                        this.game.particleEngine.AddParticle(new Vector2(640f, 360f), new Vector2(-burstSpeed, burstSpeed), this.game.contentLoader.ShadowStalkerProjectileTexture, false, false, 1f, 1f, Vector4.One);
+                        this.game.particleEngine.AddParticle(new Vector2(640f, 360f), new Vector2(burstSpeed, burstSpeed), this.game.contentLoader.ShadowStalkerProjectileTexture, false, false, 1f, 1f, Vector4.One);
+                        this.game.particleEngine.AddParticle(new Vector2(640f, 360f), new Vector2(burstSpeed, -burstSpeed), this.game.contentLoader.ShadowStalkerProjectileTexture, false, false, 1f, 1f, Vector4.One);
                     }
                 }
-                // RustScale adds half of game.fz.ajl(tweak × seconds) to mrHasteTime every tick,
+                // RustScale adds half of game.tweener.EaseLinear(tweak × seconds) to mrHasteTime every tick,
                 // which makes Update run the swing countdown at double speed for that long.
                 if (this.MonsterIndex == (int)BossId.RustScale)
                 {
-                    float playerPBnum = this.game.fz.ajl(currentStats.SpecialAbilityTweakScalar * seconds);
+                    float hasteGain = this.game.tweener.EaseLinear(currentStats.SpecialAbilityTweakScalar * seconds);
 
-                    playerPBnum /= 2f;
-                    this.mrHasteTime += playerPBnum;
+                    hasteGain /= 2f;
+                    this.mrHasteTime += hasteGain;
 
                     System.Console.WriteLine("Player is charging up his spell.. " + this.mrHasteTime.ToString("0.00") + StringTable.GetString(409030049));
                 }
                 if (this.MonsterIndex == (int)BossId.BaronVonSmog)
                 {
-                    this.game.fz.xq = currentStats.SpecialAbilityTweakScalar;
+                    this.game.tweener.abilityScale = currentStats.SpecialAbilityTweakScalar;
                 }
             }
         }
     }
 
     /// <summary>
-    /// The role comes from game.fu.Next(0, 3) cast to PartyRole. Each branch hands
-    /// SpecialAbilityTweakScalar to one member method: dt on the Controller, StartFlash on the
-    /// Player, lf on the SpawnerMinerals. A value that matches no branch does nothing.
+    /// The role comes from game.random.Next(0, 3) cast to PartyRole. Each branch hands
+    /// SpecialAbilityTweakScalar to one member method: Stun on the Controller, the
+    /// Player or the SpawnerMinerals. A value that matches no branch does nothing.
     /// </summary>
-    private void BuffRandomPartyMember()
+    private void StunRandomPartyMember()
     {
-        ContentLoader.PartyRole role = (ContentLoader.PartyRole)this.game.fu.Next(0, 3);
+        ContentLoader.PartyRole role = (ContentLoader.PartyRole)this.game.random.Next(0, 3);
         if (role == ContentLoader.PartyRole.DPS)
         {
-            this.game.gb.GetFurthestWalker().dt(currentStats.SpecialAbilityTweakScalar);
+            this.game.encounter.GetTopThreatDamageDealer().Stun(currentStats.SpecialAbilityTweakScalar);
         }
         if (role == ContentLoader.PartyRole.Tank)
         {
-            this.game.gb.GetFurthestJumper().StartFlash(currentStats.SpecialAbilityTweakScalar);
+            this.game.encounter.GetTopThreatTank().Stun(currentStats.SpecialAbilityTweakScalar);
         }
         if (role == ContentLoader.PartyRole.Healer)
         {
-            this.game.gb.GetFurthestRider().lf(currentStats.SpecialAbilityTweakScalar);
+            this.game.encounter.GetTopThreatHealer().Stun(currentStats.SpecialAbilityTweakScalar);
         }
     }
 
@@ -1131,20 +1131,20 @@ public sealed class BossController
     private void SpawnShadowSmoke()
     {
         Vector2 smokePos = Vector2.Zero;
-        smokePos.X = this.game.fu.Next(354, 928);
-        smokePos.Y = this.game.fu.Next(72, 640);
-        float shade = (float)this.game.fu.NextDouble() * 0.05f;
+        smokePos.X = this.game.random.Next(354, 928);
+        smokePos.Y = this.game.random.Next(72, 640);
+        float shade = (float)this.game.random.NextDouble() * 0.05f;
         shade += 0.2f;
         float red = shade;
         float green = shade * 1.1f;
         float blue = shade * 1.4f;
         Vector4 smokeColor = new Vector4(red, green, blue, 0.85f);
-        int particle = this.game.eq.AddDirectionalExpandingParticle(smokePos, Vector2.Zero, this.game.em.RosterIconTexture, false, true, 0.1f, 8f, smokeColor, 4f, 2.75f, 0.5f, 0f);
+        int particle = this.game.smokeParticles.AddDirectionalExpandingParticle(smokePos, Vector2.Zero, this.game.contentLoader.SmokeParticleTexture, false, true, 0.1f, 8f, smokeColor, 4f, 2.75f, 0.5f, 0f);
         if (particle >= 0)
         {
-            this.game.eq.maParticle[particle].mbFaceDir = false;
-            this.game.eq.maParticle[particle].mrRotation = this.game.fu.Next(-100, 100) / 100f;
-            this.game.eq.maParticle[particle].mRotSpeed = this.game.fu.Next(-100, 100) / 5000f;
+            this.game.smokeParticles.maParticle[particle].mbFaceDir = false;
+            this.game.smokeParticles.maParticle[particle].mrRotation = this.game.random.Next(-100, 100) / 100f;
+            this.game.smokeParticles.maParticle[particle].mRotSpeed = this.game.random.Next(-100, 100) / 5000f;
         }
     }
 
@@ -1158,17 +1158,17 @@ public sealed class BossController
     }
 
     /// <summary>
-    /// Order matters here. The game.gg == 11 multiplier applies first, then immunity discards the
+    /// Order matters here. The SteamVillains multiplier applies first, then immunity discards the
     /// hit, then GearBoltGiant's reduction. A hit still lowers health when the fight has not begun,
     /// but death handling and the hurt sound need mbFightHasBegun.
     /// </summary>
     public void TakeDamage(float damage)
     {
-        // When game.gb.HasActivity() is true and game.gg is 11, damage is scaled by the
-        // SpecialAbilityTweakScalar from game.ga.GetStats().
-        if (this.game.gb.HasActivity() && this.game.gg == 11)
+        // When game.encounter.HasActivity() is true and game.selectedBoss is SteamVillains, damage is scaled by the
+        // SpecialAbilityTweakScalar from game.boss.GetStats().
+        if (this.game.encounter.HasActivity() && this.game.selectedBoss == 11)
         {
-            damage *= this.game.ga.GetStats().SpecialAbilityTweakScalar;
+            damage *= this.game.boss.GetStats().SpecialAbilityTweakScalar;
         }
         if (this.mrDamageImmunityTime > 0f)
         {
@@ -1194,25 +1194,25 @@ public sealed class BossController
                 this.BossMusic.Stop();
             }
             // Builds the defeat message from StringTable pieces, the boss name and the fight time
-            // to two decimals, and stores it in game.gf.
-            this.game.gf = string.Concat(StringTable.GetString(409029721), this.currentStats.Name, StringTable.GetString(409029708), this.FightTime.ToString("0.00"), StringTable.GetString(409029732));
+            // to two decimals, and stores it in game.statusLine.
+            this.game.statusLine = string.Concat(StringTable.GetString(409029721), this.currentStats.Name, StringTable.GetString(409029708), this.FightTime.ToString("0.00"), StringTable.GetString(409029732));
             this.SetAnimState(ContentLoader.MotionState.Death, true);
-            // game.gq chooses the hard best-time table and also reports the time through
-            // game.es.PutScoreAsync. Either table is updated only for a strictly faster time. For example,
+            // game.hardMode chooses the hard best-time table and also reports the time through
+            // game.highScoreManager.PutScoreAsync. Either table is updated only for a strictly faster time. For example,
             // 41.20 beats a stored 45.00, while an equal time leaves it.
-            if (this.game.gq)
+            if (this.game.hardMode)
             {
-                this.game.es.PutScoreAsync(this.MonsterIndex, (double)this.FightTime);
-                if (this.FightTime < this.game.gk.GetThisPlayerSaveData().mrBestBossKillTimeHard[this.MonsterIndex])
+                this.game.highScoreManager.PutScoreAsync(this.MonsterIndex, (double)this.FightTime);
+                if (this.FightTime < this.game.saveGameManager.GetThisPlayerSaveData().mrBestBossKillTimeHard[this.MonsterIndex])
                 {
-                    this.game.gk.GetThisPlayerSaveData().mrBestBossKillTimeHard[this.MonsterIndex] = this.FightTime;
+                    this.game.saveGameManager.GetThisPlayerSaveData().mrBestBossKillTimeHard[this.MonsterIndex] = this.FightTime;
                     Console.WriteLine(StringTable.GetString(409029652) + this.FightTime.ToString("0.00"));
                     return;
                 }
             }
-            else if (this.FightTime < this.game.gk.GetThisPlayerSaveData().mrBestBossKillTime[this.MonsterIndex])
+            else if (this.FightTime < this.game.saveGameManager.GetThisPlayerSaveData().mrBestBossKillTime[this.MonsterIndex])
             {
-                this.game.gk.GetThisPlayerSaveData().mrBestBossKillTime[this.MonsterIndex] = this.FightTime;
+                this.game.saveGameManager.GetThisPlayerSaveData().mrBestBossKillTime[this.MonsterIndex] = this.FightTime;
                 Console.WriteLine(StringTable.GetString(409029652) + this.FightTime.ToString("0.00"));
             }
             return;
@@ -1223,8 +1223,8 @@ public sealed class BossController
         if (this.mbFightHasBegun && damage > 50f)
         {
             this.mrTimeSinceHit = 0f;
-            int hurtSound = this.game.fu.Next(0, 5);
-            this.game.em.BossAttackSounds[this.MonsterIndex, 3, hurtSound].Play(0.5f, 0f, 0f);
+            int hurtSound = this.game.random.Next(0, 5);
+            this.game.contentLoader.BossSounds[this.MonsterIndex, 3, hurtSound].Play(0.5f, 0f, 0f);
         }
     }
 
@@ -1246,20 +1246,20 @@ public sealed class BossController
         }
         // Idle is silent. Attack uses slot 8 at half volume, and any other state uses its own enum
         // value as the sound slot at full volume. TickTheTimerKeeper also plays a voice whose
-        // volume argument comes from game.fu.NextDouble()*0.75.
+        // volume argument comes from game.random.NextDouble()*0.75.
         if (newAnimationState != ContentLoader.MotionState.Idle)
         {
             if (newAnimationState != ContentLoader.MotionState.Attack)
             {
-                this.game.em.BossAttackSounds[this.MonsterIndex, (int)newAnimationState, this.game.fu.Next(0, 3)].Play(1f, 0f, 0f);
+                this.game.contentLoader.BossSounds[this.MonsterIndex, (int)newAnimationState, this.game.random.Next(0, 3)].Play(1f, 0f, 0f);
             }
             else
             {
-                this.game.em.BossAttackSounds[this.MonsterIndex, 8, this.game.fu.Next(0, 3)].Play(0.5f, 0f, 0f);
+                this.game.contentLoader.BossSounds[this.MonsterIndex, 8, this.game.random.Next(0, 3)].Play(0.5f, 0f, 0f);
                 if (this.MonsterIndex == (int)BossId.TickTheTimerKeeper)
                 {
-                    float pitch = (float)this.game.fu.NextDouble() * 0.75f;
-                    this.game.em.TimerKeeperVoice[this.game.fu.Next(0, 3)].Play(pitch, 0f, 0f);
+                    float volume = (float)this.game.random.NextDouble() * 0.75f;
+                    this.game.contentLoader.TimerKeeperVoice[this.game.random.Next(0, 3)].Play(volume, 0f, 0f);
                 }
             }
         }
@@ -1271,15 +1271,15 @@ public sealed class BossController
     public void Draw()
     {
         // The boss slides in one pixel per tick from 1280 and stops at 950 after 330 ticks.
-        // IsEntering is true only once that rest point is reached, and UpdateAttackEffects gates
+        // HasEntered is true only once that rest point is reached, and UpdateAttackEffects gates
         // two bursts on it.
         float x = 1280 - this.mnTotalFrames;
         float restingX = 950f;
-        this.IsEntering = false;
+        this.HasEntered = false;
         if (x < restingX)
         {
             x = restingX;
-            this.IsEntering = true;
+            this.HasEntered = true;
         }
         // Horizontal bob of ±4 px on a slow sine of the frame count. A matching cosine is added to
         // y below.
@@ -1309,36 +1309,36 @@ public sealed class BossController
         }
         // Subtracting the frame's height keeps the sprite's bottom edge at y 620 whatever the
         // frame size, before the death sink, the bob and the stat tweaks.
-        float y = 620 - this.game.em.BossMoveFrames[this.game.gg, (int)this.currentMotion, frame].Height + this.mrDeathSinkOffset;
+        float y = 620 - this.game.contentLoader.BossMoveFrames[this.game.selectedBoss, (int)this.currentMotion, frame].Height + this.mrDeathSinkOffset;
         this.Position = new Vector2(x, y + (float)Math.Cos((double)(this.mnTotalFrames / 100f)) * 4f);
         this.Position.X += this.currentStats.HorizontalTweak;
         this.Position.Y += this.currentStats.VerticalTweak;
-        this.game.el.Draw(this.game.em.BossMoveFrames[this.game.gg, (int)this.currentMotion, frame], this.Position, Color.White);
-        this.BackgroundNormal();
-        // The left dial shows the Player's Score as a share of the three members' combined values.
+        this.game.spriteBatch.Draw(this.game.contentLoader.BossMoveFrames[this.game.selectedBoss, (int)this.currentMotion, frame], this.Position, Color.White);
+        this.DrawShockWaves();
+        // The left dial shows the Player's Threat as a share of the three members' combined threat.
         // The total is floored at 1 so the shares never divide by zero.
-        float totalOutput = this.game.gb.GetFurthestWalker().speed + this.game.gb.GetFurthestJumper().Score + this.game.gb.GetFurthestRider().distance;
+        float totalOutput = this.game.encounter.GetTopThreatDamageDealer().Threat + this.game.encounter.GetTopThreatTank().Threat + this.game.encounter.GetTopThreatHealer().Threat;
         if (totalOutput < 1f)
         {
             totalOutput = 1f;
         }
-        float tankShare = this.game.gb.GetFurthestJumper().Score / totalOutput;
-        float dpsShare = this.game.gb.GetFurthestWalker().speed / totalOutput;
+        float tankShare = this.game.encounter.GetTopThreatTank().Threat / totalOutput;
+        float dpsShare = this.game.encounter.GetTopThreatDamageDealer().Threat / totalOutput;
         // Each frame moves the smoothed value a tenth of the way to the current share. For
         // example, 0.5 toward 0.7 becomes 0.52.
-        this.smoothedTankHealth -= (this.smoothedTankHealth - tankShare) / 10f;
+        this.smoothedTankShare -= (this.smoothedTankShare - tankShare) / 10f;
         this.smoothedDpsShare -= (this.smoothedDpsShare - dpsShare) / 10f;
         // Whenever the smoothed DPS share is below 1, the tank value is set straight to the
         // current share, replacing the smoothed one.
         if (this.smoothedDpsShare < 1f)
         {
-            this.smoothedTankHealth = tankShare;
+            this.smoothedTankShare = tankShare;
         }
         Rectangle healthRect = default(Rectangle);
         Color healthColor;
         // Share 0.5 points the needle at 0 radians. Share 1 gives 4, which is clamped to π, and 0
         // gives −4, clamped to −π. Three sines add up to ±0.105 of shake.
-        float angle = this.smoothedTankHealth * 8f - 4f;
+        float angle = this.smoothedTankShare * 8f - 4f;
         angle += (float)Math.Sin((double)(this.mnTotalFrames / 15f)) * 0.035f;
         angle += (float)Math.Sin((double)(this.mnTotalFrames / 5f)) * 0.035f;
         angle += (float)Math.Sin((double)(this.mnTotalFrames / 12f)) * 0.035f;
@@ -1351,12 +1351,12 @@ public sealed class BossController
             angle = -MathHelper.Pi;
         }
         Vector2 dialPos = new Vector2(139f, 238f);
-        this.game.el.Draw(this.game.em.ArrowAltTexture, dialPos, null, Color.White, angle, new Vector2(32f), 1f, SpriteEffects.None, 0f);
-        // TankStruggling is passed to game.jd on every frame that the smoothed share stays below
+        this.game.spriteBatch.Draw(this.game.contentLoader.ArrowAltTexture, dialPos, null, Color.White, angle, new Vector2(32f), 1f, SpriteEffects.None, 0f);
+        // TankStruggling is passed to game.ShowHint on every frame that the smoothed share stays below
         // 0.55, not just once.
-        if (this.smoothedTankHealth < 0.55f)
+        if (this.smoothedTankShare < 0.55f)
         {
-            this.game.jd(GameContext.GameEvent.TankStruggling);
+            this.game.ShowHint(GameContext.GameEvent.TankStruggling);
         }
         // Right-dial value. During the ability it is time in ability over its length, plus up to
         // ±0.015 jitter; otherwise it is the remaining cooldown fraction. Inverted and scaled by
@@ -1384,8 +1384,8 @@ public sealed class BossController
             Vector2 steamPos = new Vector2(1145f, 52f);
             Vector4 steamColor = Vector4.One;
             Vector2 steamVelocity = Vector2.Zero;
-            steamVelocity.X = this.game.fu.Next(50, 150);
-            steamVelocity.Y = this.game.fu.Next(-10, 10);
+            steamVelocity.X = this.game.random.Next(50, 150);
+            steamVelocity.Y = this.game.random.Next(-10, 10);
             float steamChance = cooldown - 1f;
             if (this.mrTimeWhenSpecialAbilityTriggers < 0f)
             {
@@ -1394,12 +1394,12 @@ public sealed class BossController
                 steamColor.Y = 0.25f;
                 steamColor.Z = 0.5f;
             }
-            if (this.game.fu.Next(0, 100) < steamChance * 200f)
+            if (this.game.random.Next(0, 100) < steamChance * 200f)
             {
-                int steamParticle = this.game.eo.AddDirectionalExpandingParticle(steamPos, steamVelocity, this.game.em.RosterIconAltTexture, true, true, 0.1f, 1f, steamColor, 0f, 2f, 0.1f, 0f);
+                int steamParticle = this.game.tintedParticles.AddDirectionalExpandingParticle(steamPos, steamVelocity, this.game.contentLoader.PuffParticleTexture, true, true, 0.1f, 1f, steamColor, 0f, 2f, 0.1f, 0f);
                 if (steamParticle >= 0)
                 {
-                    this.game.eo.maParticle[steamParticle].mGravityDir.Y = -85f;
+                    this.game.tintedParticles.maParticle[steamParticle].mGravityDir.Y = -85f;
                 }
             }
             // The needle is pinned at 1 with a little jitter while the wait is nearly over, and at
@@ -1426,22 +1426,22 @@ public sealed class BossController
         // ability the value is 0.55 and the angle 0.2.
         angle = cooldown * 4f - 2f;
         dialPos = new Vector2(1126f, 107f);
-        this.game.el.Draw(this.game.em.ArrowTexture, dialPos, null, Color.White, angle, new Vector2(32f), 1f, SpriteEffects.None, 0f);
+        this.game.spriteBatch.Draw(this.game.contentLoader.ArrowTexture, dialPos, null, Color.White, angle, new Vector2(32f), 1f, SpriteEffects.None, 0f);
         // The health bar draws the frame at full width, then a fill whose width and color follow
         // the health fraction. For example, 25% gives width 42 and color (0.75, 0.25, 0.1). The
-        // same fraction and geometry are also passed to game.jd.
+        // same fraction and geometry are also passed to game.HighlightBar.
         healthRect.X = 972;
         healthRect.Y = 581;
         healthRect.Width = 170;
         healthRect.Height = 32;
-        this.game.el.Draw(this.game.em.RosterCardTexture, healthRect, Color.White);
+        this.game.spriteBatch.Draw(this.game.contentLoader.HealthBarTexture, healthRect, Color.White);
         float healthPercent = this.currentStats.mrHealth / this.currentStats.MaxHealth;
         healthRect.Width = (int)(healthRect.Width * healthPercent);
         healthColor = new Color(1f - healthPercent, healthPercent, 0.1f, 0.8f);
-        this.game.el.Draw(this.game.em.RosterCardTexture, healthRect, healthColor);
-        this.game.jd(healthPercent, 32, 972, 170, 581, Color.YellowGreen);
+        this.game.spriteBatch.Draw(this.game.contentLoader.HealthBarTexture, healthRect, healthColor);
+        this.game.HighlightBar(healthPercent, 32, 972, 170, 581, Color.YellowGreen);
         Rectangle iconRect = new Rectangle(1024, 63, 76, 60);
-        this.game.el.Draw(this.game.em.BossStateTextures[this.MonsterIndex, 0], iconRect, Color.White);
+        this.game.spriteBatch.Draw(this.game.contentLoader.BossAbilityIcons[this.MonsterIndex, 0], iconRect, Color.White);
         // A black overlay with alpha 192 covers the icon in proportion to the remaining cooldown,
         // capped at 1. For example, half the wait left covers 30 of the 60 px. During the ability
         // nothing is covered.
@@ -1455,17 +1455,17 @@ public sealed class BossController
             }
         }
         iconRect.Height = (int)(60f * cooldownFraction);
-        this.game.el.Draw(this.game.em.BossStateTextures[this.MonsterIndex, 0], iconRect, new Color(0, 0, 0, 192));
-        // While the ability stays lit, the icon cycles BossStateTextures frames 1 to 3, changing
+        this.game.spriteBatch.Draw(this.game.contentLoader.BossAbilityIcons[this.MonsterIndex, 0], iconRect, new Color(0, 0, 0, 192));
+        // While the ability stays lit, the icon cycles BossAbilityIcons frames 1 to 3, changing
         // every 8 ticks.
         if (this.mrTimeForActiveAbility > 0f)
         {
             iconRect = new Rectangle(1024, 63, 76, 60);
             frame = this.mnTotalFrames / 8 % 3 + 1;
-            this.game.el.Draw(this.game.em.BossStateTextures[this.MonsterIndex, frame], iconRect, Color.White);
+            this.game.spriteBatch.Draw(this.game.contentLoader.BossAbilityIcons[this.MonsterIndex, frame], iconRect, Color.White);
         }
         this.DrawSpecialAbilityEffects();
-        this.BackgroundSparks();
+        this.DrawPotions();
     }
 
     /// <summary>
@@ -1493,7 +1493,7 @@ public sealed class BossController
                 {
                     float layerY = layerBase * (1f + layer * 0.25f);
                     layerBase -= 128f;
-                    this.game.el.Draw(this.game.em.BaronFrames[layer], new Vector2(0f, layerY), fade);
+                    this.game.spriteBatch.Draw(this.game.contentLoader.BaronFrames[layer], new Vector2(0f, layerY), fade);
                 }
             }
         }
@@ -1504,7 +1504,7 @@ public sealed class BossController
         {
             if (!this.mbSpecialWarningPlayed)
             {
-                this.game.em.BossAttackSounds[this.MonsterIndex, 6, 0].Play(1f, 0f, 0f);
+                this.game.contentLoader.BossSounds[this.MonsterIndex, 6, 0].Play(1f, 0f, 0f);
                 this.mbSpecialWarningPlayed = true;
             }
             float t = this.mrTimeWhenSpecialAbilityTriggers;
@@ -1516,13 +1516,13 @@ public sealed class BossController
             shadowPos.X = center.X * (1f - t) + bossPos.X * t;
             shadowPos.Y = center.Y * (1f - t) + bossPos.Y * t;
             shadowPos.Y -= (float)Math.Sin(t * Math.PI) * 256f;
-            this.game.el.Draw(this.game.em.ShadowStalkerPortrait, shadowPos, Color.White);
+            this.game.spriteBatch.Draw(this.game.contentLoader.ShadowStalkerProjectileTexture, shadowPos, Color.White);
             this.SpawnTrailSmoke(shadowPos);
         }
         // In the last 3 seconds before activation, a portrait leaves the boss toward each
         // HealingPotion tile as progress falls from 1 to 0. Its arc peaks at 256 + 16×tileX, it
         // turns from 2π down to π, and it shrinks from scale 1 to 0.5. Smoke is dropped 32 px
-        // along game.en.AngleToVector of the rotation.
+        // along game.uvCoord.AngleToVector of the rotation.
         if (this.MonsterIndex == (int)BossId.Maurader)
         {
             float duration = 3f;
@@ -1530,11 +1530,11 @@ public sealed class BossController
             {
                 if (!this.mbSpecialWarningPlayed && this.mrTimeWhenSpecialAbilityTriggers < 3f)
                 {
-                    this.game.em.BossAttackSounds[this.MonsterIndex, 6, 0].Play(1f, 0f, 0f);
+                    this.game.contentLoader.BossSounds[this.MonsterIndex, 6, 0].Play(1f, 0f, 0f);
                     this.mbSpecialWarningPlayed = true;
                 }
                 float progress = this.mrTimeWhenSpecialAbilityTriggers / duration;
-                GameBoard board = this.game.fy.nx();
+                GameBoard board = this.game.boardController.GetBoard();
                 for (int tileX = 0; tileX < board.BoardSize; tileX++)
                 {
                     for (int tileY = 0; tileY < board.BoardSize; tileY++)
@@ -1553,8 +1553,8 @@ public sealed class BossController
                             float rotation = progress * MathHelper.Pi;
                             rotation += MathHelper.Pi;
                             float scale = 0.5f + progress / 2f;
-                            this.game.el.Draw(this.game.em.MauraderPortrait, potionPos, null, Color.White, rotation, new Vector2(64f, 64f), scale, SpriteEffects.None, 0f);
-                            Vector2 direction = this.game.en.AngleToVector(rotation);
+                            this.game.spriteBatch.Draw(this.game.contentLoader.MauraderProjectileTexture, potionPos, null, Color.White, rotation, new Vector2(64f, 64f), scale, SpriteEffects.None, 0f);
+                            Vector2 direction = this.game.uvCoord.AngleToVector(rotation);
                             potionPos += direction * 32f;
                             this.SpawnTrailSmoke(potionPos);
                         }
@@ -1579,10 +1579,10 @@ public sealed class BossController
             {
                 if (!this.mbSpecialWarningPlayed && this.mrTimeWhenSpecialAbilityTriggers < duration)
                 {
-                    this.game.em.BossAttackSounds[this.MonsterIndex, 6, 0].Play(1f, 0f, 0f);
+                    this.game.contentLoader.BossSounds[this.MonsterIndex, 6, 0].Play(1f, 0f, 0f);
                     this.mbSpecialWarningPlayed = true;
                 }
-                GameBoard board = this.game.fy.nx();
+                GameBoard board = this.game.boardController.GetBoard();
                 for (int tileX = 0; tileX < board.BoardSize; tileX++)
                 {
                     for (int tileY = 0; tileY < board.BoardSize; tileY++)
@@ -1596,7 +1596,7 @@ public sealed class BossController
                         {
                             this.mbSkullsCollected = true;
                             burstNow = true;
-                            this.game.em.CaptainSkyplunderSound.Play(1f, 0f, 0f);
+                            this.game.contentLoader.CaptainSkyplunderSound.Play(1f, 0f, 0f);
                         }
                         progress = 1f - progress;
                         progress *= 1.5f;
@@ -1627,28 +1627,28 @@ public sealed class BossController
                             float scale = 0.5f + progress / 2f;
                             int skullFrame = tileX + tileY + this.mnTotalFrames / 5;
                             skullFrame %= 4;
-                            this.game.el.Draw(this.game.em.SkyplunderFrames[skullFrame], skullPos, null, Color.White, rotation, new Vector2(64f, 64f), scale, SpriteEffects.None, 0f);
+                            this.game.spriteBatch.Draw(this.game.contentLoader.SkyplunderFrames[skullFrame], skullPos, null, Color.White, rotation, new Vector2(64f, 64f), scale, SpriteEffects.None, 0f);
                             // At the burst, each skull adds 32 scattering particles and increments
                             // a count. From the 25th skull on, every further skull calls
-                            // game.fa.cu with SkullHoarder and false.
+                            // game.resourceTable.SetLocked with SkullHoarder and false.
                             if (burstNow)
                             {
                                 skullCount++;
                                 if (skullCount >= 25)
                                 {
-                                    this.game.fa.cu(ResourceTable.ResourceKind.SkullHoarder, false);
+                                    this.game.resourceTable.SetLocked(ResourceTable.ResourceKind.SkullHoarder, false);
                                 }
                                 Console.WriteLine(StringTable.GetString(409029680) + skullCount + StringTable.GetString(409029666));
                                 for (int n = 0; n < 32; n++)
                                 {
-                                    Vector2 burstVelocity = new Vector2(this.game.fu.Next(-1000, 1000) / 1f, this.game.fu.Next(10, 1000) / 3f);
-                                    int burstParticle = this.game.er.AddDirectionalExpandingParticle(skullPos, burstVelocity, this.game.em.SkyplunderPortrait, true, true, 1f, 5f, Vector4.One, 0f, 1f, 0f, 0f);
+                                    Vector2 burstVelocity = new Vector2(this.game.random.Next(-1000, 1000) / 1f, this.game.random.Next(10, 1000) / 3f);
+                                    int burstParticle = this.game.particleEngine.AddDirectionalExpandingParticle(skullPos, burstVelocity, this.game.contentLoader.SkyplunderBurstTexture, true, true, 1f, 5f, Vector4.One, 0f, 1f, 0f, 0f);
                                     if (burstParticle >= 0)
                                     {
-                                        this.game.er.maParticle[burstParticle].mrFriction = 0.95f;
-                                        this.game.er.maParticle[burstParticle].mbFaceDir = false;
-                                        this.game.er.maParticle[burstParticle].mGravityDir.Y = 128f;
-                                        this.game.er.maParticle[burstParticle].mRotSpeed = this.game.fu.Next(-100, 100) / 1000f;
+                                        this.game.particleEngine.maParticle[burstParticle].mrFriction = 0.95f;
+                                        this.game.particleEngine.maParticle[burstParticle].mbFaceDir = false;
+                                        this.game.particleEngine.maParticle[burstParticle].mGravityDir.Y = 128f;
+                                        this.game.particleEngine.maParticle[burstParticle].mRotSpeed = this.game.random.Next(-100, 100) / 1000f;
                                     }
                                 }
                             }
@@ -1669,12 +1669,12 @@ public sealed class BossController
                                     pulse = -pulse;
                                 }
                                 skullPos = board.tiles[tileX, tileY].Position;
-                                this.game.el.Draw(this.game.em.ProfileTexture, skullPos + new Vector2(36f), null, Color.White, 0f, new Vector2(64f), pulse, SpriteEffects.None, 0f);
+                                this.game.spriteBatch.Draw(this.game.contentLoader.ProfileTexture, skullPos + new Vector2(36f), null, Color.White, 0f, new Vector2(64f), pulse, SpriteEffects.None, 0f);
                             }
                             else
                             {
                                 float smallScale = 0.5f;
-                                this.game.el.Draw(this.game.em.ProfileTexture, skullPos + new Vector2(8f, 64f), null, Color.White, 0f, new Vector2(64f), smallScale, SpriteEffects.None, 0f);
+                                this.game.spriteBatch.Draw(this.game.contentLoader.ProfileTexture, skullPos + new Vector2(8f, 64f), null, Color.White, 0f, new Vector2(64f), smallScale, SpriteEffects.None, 0f);
                             }
                         }
                     }
@@ -1689,24 +1689,24 @@ public sealed class BossController
     /// </summary>
     private Vector2 SpawnTrailSmoke(Vector2 trailPos)
     {
-        float shade = (float)this.game.fu.NextDouble() * 0.05f;
+        float shade = (float)this.game.random.NextDouble() * 0.05f;
         shade += 0.2f;
         float red = shade;
         float green = shade * 1.1f;
         float blue = shade * 1.4f;
         Vector4 smokeColor = new Vector4(red, green, blue, 0.85f);
-        int particle = this.game.eq.AddDirectionalExpandingParticle(trailPos, Vector2.Zero, this.game.em.RosterIconTexture, false, true, 0.1f, 2f, smokeColor, 0f, 1.25f, 0.95f, 0f);
+        int particle = this.game.smokeParticles.AddDirectionalExpandingParticle(trailPos, Vector2.Zero, this.game.contentLoader.SmokeParticleTexture, false, true, 0.1f, 2f, smokeColor, 0f, 1.25f, 0.95f, 0f);
         if (particle >= 0)
         {
-            this.game.eq.maParticle[particle].mbFaceDir = false;
-            this.game.eq.maParticle[particle].mrRotation = this.game.fu.Next(-100, 100) / 100f;
-            this.game.eq.maParticle[particle].mRotSpeed = this.game.fu.Next(-100, 100) / 5000f;
+            this.game.smokeParticles.maParticle[particle].mbFaceDir = false;
+            this.game.smokeParticles.maParticle[particle].mrRotation = this.game.random.Next(-100, 100) / 100f;
+            this.game.smokeParticles.maParticle[particle].mRotSpeed = this.game.random.Next(-100, 100) / 5000f;
         }
         return trailPos;
     }
 
     /// <summary>
-    /// Draws the gauge over the boss while the ability runs or stays lit. The frame is time × 8: 0
+    /// Draws the ability frame over the boss while the ability runs or stays lit. The frame is time × 8: 0
     /// and 1 for the first quarter second, then cycling 2 to 4. For example, 0.25 s gives 4, 0.375
     /// s gives 2, 0.5 s gives 3. After a hit, the hurt frames play in the first 0.25 s, sliding
     /// right at 32 px/s.
@@ -1724,26 +1724,26 @@ public sealed class BossController
                     frame %= 3;
                     frame += 2;
                 }
-                this.game.el.Draw(this.game.em.BossGaugeTextures[this.game.gg, frame], this.Position, Color.White);
+                this.game.spriteBatch.Draw(this.game.contentLoader.BossAbilityFrames[this.game.selectedBoss, frame], this.Position, Color.White);
                 // On every other tick of RustScale's ability, a faint copy with alpha 0.1 of the
-                // current gauge frame is placed at x 360 to 859, y 264 to 564.
+                // current ability frame is placed at x 360 to 859, y 264 to 564.
                 if (this.MonsterIndex == (int)BossId.RustScale && this.mnTotalFrames % 2 == 0)
                 {
-                    float echoX = this.game.fu.Next(160, 700);
-                    float echoY = this.game.fu.Next(64, 365);
+                    float echoX = this.game.random.Next(160, 700);
+                    float echoY = this.game.random.Next(64, 365);
                     Vector2 echoPos = new Vector2(echoX, echoY) + new Vector2(200f);
-                    int echoParticle = this.game.ep.AddParticle(echoPos, Vector2.Zero, this.game.em.BossGaugeTextures[this.game.gg, frame], false, false, 1f, 1f, Vector4.One);
+                    int echoParticle = this.game.streakParticles.AddParticle(echoPos, Vector2.Zero, this.game.contentLoader.BossAbilityFrames[this.game.selectedBoss, frame], false, false, 1f, 1f, Vector4.One);
                     if (echoParticle >= 0)
                     {
-                        this.game.ep.maParticle[echoParticle].mRotSpeed *= 0.001f;
-                        this.game.ep.maParticle[echoParticle].mrAlpha = 0.1f;
+                        this.game.streakParticles.maParticle[echoParticle].mRotSpeed *= 0.001f;
+                        this.game.streakParticles.maParticle[echoParticle].mrAlpha = 0.1f;
                     }
                 }
             }
         }
         else if (this.mrTimeForActiveAbility > 0f)
         {
-            // After the ability ends, the gauge frame follows the remaining lit time, so the same
+            // After the ability ends, the ability frame follows the remaining lit time, so the same
             // frame sequence plays while that time counts down.
             frame = (int)(this.mrTimeForActiveAbility * 8f);
             if (frame > 1)
@@ -1751,14 +1751,14 @@ public sealed class BossController
                 frame %= 3;
                 frame += 2;
             }
-            this.game.el.Draw(this.game.em.BossGaugeTextures[this.game.gg, frame], this.Position, Color.White);
+            this.game.spriteBatch.Draw(this.game.contentLoader.BossAbilityFrames[this.game.selectedBoss, frame], this.Position, Color.White);
         }
         if (this.mrTimeSinceHit < 1f)
         {
             int hurtFrame = (int)(this.mrTimeSinceHit * 12f);
             if (hurtFrame < 3)
             {
-                this.game.el.Draw(this.game.em.BossMoveFrames[this.game.gg, 3, hurtFrame], this.Position + new Vector2(this.mrTimeSinceHit * 32f, 0f), Color.White);
+                this.game.spriteBatch.Draw(this.game.contentLoader.BossMoveFrames[this.game.selectedBoss, 3, hurtFrame], this.Position + new Vector2(this.mrTimeSinceHit * 32f, 0f), Color.White);
             }
         }
         this.DrawOverlayEffects();
@@ -1777,15 +1777,15 @@ public sealed class BossController
             if (sinceSwing < 0.25f)
             {
                 SpriteEffects flip = SpriteEffects.None;
-                if (this.game.fu.Next(0, 4) == 0)
+                if (this.game.random.Next(0, 4) == 0)
                 {
                     flip = SpriteEffects.FlipVertically;
                 }
-                if (this.game.fu.Next(0, 4) == 0)
+                if (this.game.random.Next(0, 4) == 0)
                 {
                     flip = SpriteEffects.FlipHorizontally;
                 }
-                this.game.el.Draw(this.game.em.OpeningPortrait, Vector2.Zero, null, new Color(1f, 1f, 1f, 1f), 0f, Vector2.Zero, 1f, flip, 0f);
+                this.game.spriteBatch.Draw(this.game.contentLoader.WrenchBotFlashTexture, Vector2.Zero, null, new Color(1f, 1f, 1f, 1f), 0f, Vector2.Zero, 1f, flip, 0f);
             }
         }
         // In Maurader's 3-second warning window, each HealingPotion tile shows a spinning marker.
@@ -1797,7 +1797,7 @@ public sealed class BossController
             if (this.mrTimeWhenSpecialAbilityTriggers > 0f && this.mrTimeWhenSpecialAbilityTriggers < duration)
             {
                 float progress = this.mrTimeWhenSpecialAbilityTriggers / duration;
-                GameBoard board = this.game.fy.nx();
+                GameBoard board = this.game.boardController.GetBoard();
                 for (int tileX = 0; tileX < board.BoardSize; tileX++)
                 {
                     for (int tileY = 0; tileY < board.BoardSize; tileY++)
@@ -1812,7 +1812,7 @@ public sealed class BossController
                             {
                                 scale = 1f;
                             }
-                            this.game.el.Draw(this.game.em.MauraderPortraitAlt, potionPos, null, Color.White, spin, new Vector2(64f, 64f), scale, SpriteEffects.None, 0f);
+                            this.game.spriteBatch.Draw(this.game.contentLoader.MauraderMarkerTexture, potionPos, null, Color.White, spin, new Vector2(64f, 64f), scale, SpriteEffects.None, 0f);
                         }
                     }
                 }
@@ -1828,7 +1828,7 @@ public sealed class BossController
     /// </summary>
     public void SelectMonster(int index)
     {
-        this.mnPerCarerySpecialAbilityPressed = 0;
+        this.mnSpecialSoundsPlayed = 0;
         this.MonsterIndex = index;
         this.currentStats = this.Monsters[index];
         this.currentStats.mrHealth = this.currentStats.MaxHealth;

@@ -159,29 +159,29 @@ public sealed class ContentLoader
 	public Texture2D ScrollTexture;
 	public Texture2D ScrollEdgeTexture;
 	public Texture2D WideBannerTexture;
-	public Texture2D BossPortraitTexture;
-	public Texture2D BossPortraitAltTexture;
+	public Texture2D ShockWaveTexture;
+	public Texture2D ShockWaveDebrisTexture;
 	public Texture2D[] BaronFrames;
 	public Texture2D[] TickFrames;
 	public Texture2D[] GearFrames;
-	public Texture2D MauraderPortrait;
-	public Texture2D MauraderPortraitAlt;
+	public Texture2D MauraderProjectileTexture;
+	public Texture2D MauraderMarkerTexture;
 	public Texture2D[] SkyplunderFrames;
-	public Texture2D SkyplunderPortrait;
+	public Texture2D SkyplunderBurstTexture;
 	public Texture2D ProgressBarTexture;
 	public Texture2D TickPortrait;
 	public Texture2D TickPortraitAlt;
-	public Texture2D RosterIconTexture;
-	public Texture2D RosterIconAltTexture;
-	public Texture2D RosterCardTexture;
+	public Texture2D SmokeParticleTexture;
+	public Texture2D PuffParticleTexture;
+	public Texture2D HealthBarTexture;
 	public Texture2D[] RosterFrames;
 	public Texture2D[] HeroIconFrames;
-	public Texture2D OpeningPortrait;
-	public Texture2D ShadowStalkerPortrait;
+	public Texture2D WrenchBotFlashTexture;
+	public Texture2D ShadowStalkerProjectileTexture;
 	public Texture2D TargetTexture;
-	public Texture2D PlayerStatusA;
-	public Texture2D PlayerStatusB;
-	public Texture2D PlayerStatusC;
+	public Texture2D SwingParticleA;
+	public Texture2D SwingParticleB;
+	public Texture2D SwingParticleC;
 	public Texture2D HudFrameTexture;
 	public Texture2D HudBackTexture;
 	public Texture2D HudBarTexture;
@@ -195,9 +195,9 @@ public sealed class ContentLoader
 	public Texture2D ToggleTexture;
 	public Texture2D[] BossPhaseFrames;
 	public Texture2D ToggleAltTexture;
-	public Texture2D[] BossIdleFrames;
-	public Texture2D[] BossHitFrames;
-	public Texture2D[,,] BossAttackFrames;
+	public Texture2D[] PartyIdleFrames;
+	public Texture2D[] PartyHitFrames;
+	public Texture2D[,,] PartyMotionFrames;
 	public Texture2D[] BossPreviewTextures;
 	public Texture2D[] BossThumbnails;
 	public Texture2D[] BossPosterTextures;
@@ -209,11 +209,11 @@ public sealed class ContentLoader
 	public Song[] BossThemes;
 	public Texture2D[] BossCardTextures;
 	public Texture2D[] CharacterPortraits;
-	public Texture2D[,] BossStateTextures;
-	public Texture2D[,] BossGaugeTextures;
+	public Texture2D[,] BossAbilityIcons;
+	public Texture2D[,] BossAbilityFrames;
 	public Texture2D[] SettingsIcons;
 	public SoundEffect CaptainSkyplunderSound;
-	public SoundEffect[,,] BossAttackSounds;
+	public SoundEffect[,,] BossSounds;
 	public SoundEffect[] BossSpecialSounds;
 	public SoundEffect[] BossIntroSounds;
 	public SoundEffect[] BossAttackSoundA;
@@ -234,7 +234,7 @@ public sealed class ContentLoader
 	public Texture2D ProfileTexture;
 	public Texture2D RoomTexture;
 	public Texture2D RoomAltTexture;
-	public bool[] BossDefeated;
+	public bool[] BossAssetsLoaded;
 	public string StatusText = StringTable.GetString(409028991);
 	public Texture2D[,,] BossMoveFrames;
 	public bool IsLoadComplete;
@@ -248,12 +248,12 @@ public sealed class ContentLoader
 	public Texture2D[] PlayerThumbnails;
 	public volatile bool IsBossLoading;
 	public Thread BossLoadThread;
-	public Thread MenuLoadThread;
+	public Thread RosterLoadThread;
 	public Texture2D ButtonBackTexture;
-	public Texture2D ScrollbarTexture;
+	public Texture2D OrbitSpriteTexture;
 	public Texture2D ScrollbarThumbTexture;
 	public Texture2D MenuBannerTexture;
-	public SoundEffect[] BossIntroLines;
+	public SoundEffect[] WrenchBotVoice;
 	public SoundEffect[] SteamGolemVoice;
 	public SoundEffect[] TimerKeeperVoice;
 	public Texture2D[] PartyMemberPortraits;
@@ -302,7 +302,7 @@ public sealed class ContentLoader
 		ShaderEffect = game.Content.Load<Effect>(StringTable.GetString(409028895));
 		BackdropTexture = game.Content.Load<Texture2D>(StringTable.GetString(409028915));
 		LoadFontAssets();
-		BossAttackSounds = new SoundEffect[12, 10, 6];
+		BossSounds = new SoundEffect[12, 10, 6];
 		StatusText = StringTable.GetString(409028901);
 		mainMenuSong = game.Content.Load<Song>(StringTable.GetString(409029060));
 		StatusText = StringTable.GetString(409029115);
@@ -369,7 +369,7 @@ public sealed class ContentLoader
 		LoadIntroTextures();
 		LoadTitleAssets();
 		LogLoadComplete();
-		game.jl();
+		game.OnLoadSequenceDone();
 		SequenceThread = null;
 		timer.Dispose();
 		timerState.SequenceTimer.Dispose();
@@ -419,9 +419,9 @@ public sealed class ContentLoader
 		IsRosterLoading = true;
 		Console.WriteLine(StringTable.GetString(409029277));
 		StatusText = StringTable.GetString(409029284);
-		PlayerStatusC = game.Content.Load<Texture2D>(StringTable.GetString(409040195));
-		PlayerStatusB = game.Content.Load<Texture2D>(StringTable.GetString(409040249));
-		PlayerStatusA = game.Content.Load<Texture2D>(StringTable.GetString(409040157));
+		SwingParticleC = game.Content.Load<Texture2D>(StringTable.GetString(409040195));
+		SwingParticleB = game.Content.Load<Texture2D>(StringTable.GetString(409040249));
+		SwingParticleA = game.Content.Load<Texture2D>(StringTable.GetString(409040157));
 		RosterPanelTexture = game.Content.Load<Texture2D>(StringTable.GetString(409040189));
 		StatusText = StringTable.GetString(409040338);
 		RosterFrames = new Texture2D[5];
@@ -457,7 +457,7 @@ public sealed class ContentLoader
 		CursorTexture = game.Content.Load<Texture2D>(StringTable.GetString(409040396));
 		FrameTexture = game.Content.Load<Texture2D>(StringTable.GetString(409040423));
 		HighlightTexture = game.Content.Load<Texture2D>(StringTable.GetString(409040597));
-		ScrollbarTexture = game.Content.Load<Texture2D>(StringTable.GetString(409040578));
+		OrbitSpriteTexture = game.Content.Load<Texture2D>(StringTable.GetString(409040578));
 		StatusText = StringTable.GetString(409040637);
 		StatusIconTexture = game.Content.Load<Texture2D>(StringTable.GetString(409040531));
 		StatusIconAltTexture = game.Content.Load<Texture2D>(StringTable.GetString(409040525));
@@ -509,17 +509,17 @@ public sealed class ContentLoader
 		{
 			BossMoveFrames[(int)currentBoss, 0, idleFrame - 1] = game.Content.Load<Texture2D>(StringTable.GetString(409028390) + bossIndex + StringTable.GetString(409039720) + idleFrame);
 		}
-		for (int gauge = 0; gauge < 5; gauge++)
+		for (int abilityFrame = 0; abilityFrame < 5; abilityFrame++)
 		{
-			StatusText = StringTable.GetString(409039642) + gauge;
-			int gaugeNumber = gauge + 1;
-			BossGaugeTextures[(int)currentBoss, gauge] = game.Content.Load<Texture2D>(StringTable.GetString(409028390) + bossIndex + StringTable.GetString(409039628) + gaugeNumber);
+			StatusText = StringTable.GetString(409039642) + abilityFrame;
+			int abilityFrameNumber = abilityFrame + 1;
+			BossAbilityFrames[(int)currentBoss, abilityFrame] = game.Content.Load<Texture2D>(StringTable.GetString(409028390) + bossIndex + StringTable.GetString(409039628) + abilityFrameNumber);
 		}
 		StatusText = StringTable.GetString(409039679);
-		BossStateTextures[(int)currentBoss, 0] = game.Content.Load<Texture2D>(StringTable.GetString(409028390) + bossIndex + StringTable.GetString(409039651));
-		BossStateTextures[(int)currentBoss, 1] = game.Content.Load<Texture2D>(StringTable.GetString(409028390) + bossIndex + StringTable.GetString(409039834));
-		BossStateTextures[(int)currentBoss, 2] = game.Content.Load<Texture2D>(StringTable.GetString(409028390) + bossIndex + StringTable.GetString(409039861));
-		BossStateTextures[(int)currentBoss, 3] = game.Content.Load<Texture2D>(StringTable.GetString(409028390) + bossIndex + StringTable.GetString(409039852));
+		BossAbilityIcons[(int)currentBoss, 0] = game.Content.Load<Texture2D>(StringTable.GetString(409028390) + bossIndex + StringTable.GetString(409039651));
+		BossAbilityIcons[(int)currentBoss, 1] = game.Content.Load<Texture2D>(StringTable.GetString(409028390) + bossIndex + StringTable.GetString(409039834));
+		BossAbilityIcons[(int)currentBoss, 2] = game.Content.Load<Texture2D>(StringTable.GetString(409028390) + bossIndex + StringTable.GetString(409039861));
+		BossAbilityIcons[(int)currentBoss, 3] = game.Content.Load<Texture2D>(StringTable.GetString(409028390) + bossIndex + StringTable.GetString(409039852));
 		StatusText = StringTable.GetString(409039751);
 		BossCardTextures[(int)currentBoss] = game.Content.Load<Texture2D>(StringTable.GetString(409028390) + bossIndex + StringTable.GetString(409039753));
 		BossPosterTextures[(int)currentBoss] = game.Content.Load<Texture2D>(StringTable.GetString(409028390) + bossIndex + StringTable.GetString(409039780));
@@ -552,8 +552,8 @@ public sealed class ContentLoader
 			BaronFrames[2] = game.Content.Load<Texture2D>(StringTable.GetString(409042235));
 			BaronFrames[3] = game.Content.Load<Texture2D>(StringTable.GetString(409042396));
 			BaronFrames[4] = game.Content.Load<Texture2D>(StringTable.GetString(409042417));
-			BossPortraitTexture = game.Content.Load<Texture2D>(StringTable.GetString(409042322));
-			BossPortraitAltTexture = game.Content.Load<Texture2D>(StringTable.GetString(409042313));
+			ShockWaveTexture = game.Content.Load<Texture2D>(StringTable.GetString(409042322));
+			ShockWaveDebrisTexture = game.Content.Load<Texture2D>(StringTable.GetString(409042313));
 		}
 		if (currentBoss == BossId.CaptainSkyplunder)
 		{
@@ -562,23 +562,23 @@ public sealed class ContentLoader
 			SkyplunderFrames[1] = game.Content.Load<Texture2D>(StringTable.GetString(409041987));
 			SkyplunderFrames[2] = game.Content.Load<Texture2D>(StringTable.GetString(409042040));
 			SkyplunderFrames[3] = game.Content.Load<Texture2D>(StringTable.GetString(409041937));
-			SkyplunderPortrait = game.Content.Load<Texture2D>(StringTable.GetString(409041974));
+			SkyplunderBurstTexture = game.Content.Load<Texture2D>(StringTable.GetString(409041974));
 		}
 		if ((int)currentBoss == 0)
 		{
-			OpeningPortrait = game.Content.Load<Texture2D>(StringTable.GetString(409041966));
+			WrenchBotFlashTexture = game.Content.Load<Texture2D>(StringTable.GetString(409041966));
 			BossPhaseFrames[2] = game.Content.Load<Texture2D>(StringTable.GetString(409042127));
 		}
 		if (currentBoss == BossId.ShadowStalker)
 		{
-			ShadowStalkerPortrait = game.Content.Load<Texture2D>(StringTable.GetString(409042169));
+			ShadowStalkerProjectileTexture = game.Content.Load<Texture2D>(StringTable.GetString(409042169));
 		}
 		if (currentBoss == BossId.Maurader)
 		{
-			MauraderPortrait = game.Content.Load<Texture2D>(StringTable.GetString(409042077));
-			MauraderPortraitAlt = game.Content.Load<Texture2D>(StringTable.GetString(409042100));
+			MauraderProjectileTexture = game.Content.Load<Texture2D>(StringTable.GetString(409042077));
+			MauraderMarkerTexture = game.Content.Load<Texture2D>(StringTable.GetString(409042100));
 		}
-		BossDefeated[(int)currentBoss] = true;
+		BossAssetsLoaded[(int)currentBoss] = true;
 		BossLoadThread = null;
 		IsBossLoading = false;
 		StatusText = StringTable.GetString(409042775);
@@ -605,7 +605,7 @@ public sealed class ContentLoader
 	public void BeginBossLoad(BossId boss)
 	{
 		EventHandler<ExitingEventArgs> abortHandler = null;
-		if (BossDefeated[(int)boss])
+		if (BossAssetsLoaded[(int)boss])
 		{
 			return;
 		}
@@ -629,11 +629,11 @@ public sealed class ContentLoader
 	public void BeginRosterLoad()
 	{
 		EventHandler<ExitingEventArgs> abortHandler = null;
-		if (MenuLoadThread == null)
+		if (RosterLoadThread == null)
 		{
 			Console.Out.WriteLine(StringTable.GetString(409042910));
-			MenuLoadThread = new Thread(LoadRosterAssets) { IsBackground = true };
-			MenuLoadThread.Start();
+			RosterLoadThread = new Thread(LoadRosterAssets) { IsBackground = true };
+			RosterLoadThread.Start();
 			GameContext context = game;
 			if (abortHandler == null)
 			{
@@ -650,25 +650,25 @@ public sealed class ContentLoader
 		CreditsTexture = game.Content.Load<Texture2D>(StringTable.GetString(409042870));
 		ScrollbarThumbTexture = game.Content.Load<Texture2D>(StringTable.GetString(409042852));
 		ButtonBackTexture = game.Content.Load<Texture2D>(StringTable.GetString(409042525));
-		RosterIconAltTexture = game.Content.Load<Texture2D>(StringTable.GetString(409042545));
+		PuffParticleTexture = game.Content.Load<Texture2D>(StringTable.GetString(409042545));
 		WideBannerTexture = game.Content.Load<Texture2D>(StringTable.GetString(409042455));
-		RosterCardTexture = game.Content.Load<Texture2D>(StringTable.GetString(409042442));
+		HealthBarTexture = game.Content.Load<Texture2D>(StringTable.GetString(409042442));
 		HudBarTexture = game.Content.Load<Texture2D>(StringTable.GetString(409042470));
-		RosterIconTexture = game.Content.Load<Texture2D>(StringTable.GetString(409042653));
+		SmokeParticleTexture = game.Content.Load<Texture2D>(StringTable.GetString(409042653));
 		HudBackTexture = game.Content.Load<Texture2D>(StringTable.GetString(409042678));
 		HudBarAltTexture = game.Content.Load<Texture2D>(StringTable.GetString(409042669));
 		BossMoveFrames = new Texture2D[12, 10, 4];
 		PlayerPortraits = new Texture2D[12];
 		PlayerThumbnails = new Texture2D[12];
 		CharacterPortraits = new Texture2D[12];
-		BossDefeated = new bool[12];
+		BossAssetsLoaded = new bool[12];
 		BossPreviewTextures = new Texture2D[12];
 		BossPosterTextures = new Texture2D[12];
 		BossBannerTextures = new Texture2D[12];
 		BossThumbnails = new Texture2D[12];
 		BossCardTextures = new Texture2D[12];
-		BossStateTextures = new Texture2D[12, 4];
-		BossGaugeTextures = new Texture2D[12, 5];
+		BossAbilityIcons = new Texture2D[12, 4];
+		BossAbilityFrames = new Texture2D[12, 5];
 		IntroStepFrames = new Texture2D[12];
 		IntroFrameSet = new Texture2D[12];
 		LoadBossPreview(0);
@@ -707,9 +707,9 @@ public sealed class ContentLoader
 			IntroStepFrames[step] = game.Content.Load<Texture2D>(step + StringTable.GetString(409041031));
 		}
 		FadeTexture = game.Content.Load<Texture2D>(StringTable.GetString(409041079));
-		BossIdleFrames = new Texture2D[3];
-		BossHitFrames = new Texture2D[3];
-		BossAttackFrames = new Texture2D[3, 10, 4];
+		PartyIdleFrames = new Texture2D[3];
+		PartyHitFrames = new Texture2D[3];
+		PartyMotionFrames = new Texture2D[3, 10, 4];
 		ProgressBarTexture = game.Content.Load<Texture2D>(StringTable.GetString(409041069));
 		loadPartyAttackFrames = true;
 		LoadPartyRoleAssets(PartyRole.DPS);
@@ -792,11 +792,11 @@ public sealed class ContentLoader
 		if ((int)boss == 0)
 		{
 			BossSpecialSounds[0] = game.Content.Load<SoundEffect>(StringTable.GetString(409036240));
-			BossIntroLines = new SoundEffect[4];
-			BossIntroLines[0] = game.Content.Load<SoundEffect>(StringTable.GetString(409036278));
-			BossIntroLines[1] = game.Content.Load<SoundEffect>(StringTable.GetString(409036266));
-			BossIntroLines[2] = game.Content.Load<SoundEffect>(StringTable.GetString(409036174));
-			BossIntroLines[3] = game.Content.Load<SoundEffect>(StringTable.GetString(409036194));
+			WrenchBotVoice = new SoundEffect[4];
+			WrenchBotVoice[0] = game.Content.Load<SoundEffect>(StringTable.GetString(409036278));
+			WrenchBotVoice[1] = game.Content.Load<SoundEffect>(StringTable.GetString(409036266));
+			WrenchBotVoice[2] = game.Content.Load<SoundEffect>(StringTable.GetString(409036174));
+			WrenchBotVoice[3] = game.Content.Load<SoundEffect>(StringTable.GetString(409036194));
 		}
 		if (boss == BossId.SteamGolem)
 		{
@@ -819,21 +819,21 @@ public sealed class ContentLoader
 		}
 		for (int variant = 0; variant < 3; variant++)
 		{
-			BossAttackSounds[(int)boss, 2, variant] = game.Content.Load<SoundEffect>(StringTable.GetString(409036052) + bossIndex + StringTable.GetString(409039023) + variant);
-			BossAttackSounds[(int)boss, 1, variant] = game.Content.Load<SoundEffect>(StringTable.GetString(409036052) + bossIndex + StringTable.GetString(409036658));
-			BossAttackSounds[(int)boss, 4, variant] = game.Content.Load<SoundEffect>(StringTable.GetString(409036052) + bossIndex + StringTable.GetString(409036644));
-			BossAttackSounds[(int)boss, 5, variant] = game.Content.Load<SoundEffect>(StringTable.GetString(409036052) + bossIndex + StringTable.GetString(409036566));
-			BossAttackSounds[(int)boss, 7, variant] = game.Content.Load<SoundEffect>(StringTable.GetString(409036052) + bossIndex + StringTable.GetString(409036552) + variant);
-			BossAttackSounds[(int)boss, 8, variant] = game.Content.Load<SoundEffect>(StringTable.GetString(409036052) + bossIndex + StringTable.GetString(409036581) + variant);
+			BossSounds[(int)boss, 2, variant] = game.Content.Load<SoundEffect>(StringTable.GetString(409036052) + bossIndex + StringTable.GetString(409039023) + variant);
+			BossSounds[(int)boss, 1, variant] = game.Content.Load<SoundEffect>(StringTable.GetString(409036052) + bossIndex + StringTable.GetString(409036658));
+			BossSounds[(int)boss, 4, variant] = game.Content.Load<SoundEffect>(StringTable.GetString(409036052) + bossIndex + StringTable.GetString(409036644));
+			BossSounds[(int)boss, 5, variant] = game.Content.Load<SoundEffect>(StringTable.GetString(409036052) + bossIndex + StringTable.GetString(409036566));
+			BossSounds[(int)boss, 7, variant] = game.Content.Load<SoundEffect>(StringTable.GetString(409036052) + bossIndex + StringTable.GetString(409036552) + variant);
+			BossSounds[(int)boss, 8, variant] = game.Content.Load<SoundEffect>(StringTable.GetString(409036052) + bossIndex + StringTable.GetString(409036581) + variant);
 		}
-		BossAttackSounds[(int)boss, 6, 0] = game.Content.Load<SoundEffect>(StringTable.GetString(409036052) + bossIndex + StringTable.GetString(409036753));
-		BossAttackSounds[(int)boss, 9, 0] = game.Content.Load<SoundEffect>(StringTable.GetString(409036052) + bossIndex + StringTable.GetString(409036785));
+		BossSounds[(int)boss, 6, 0] = game.Content.Load<SoundEffect>(StringTable.GetString(409036052) + bossIndex + StringTable.GetString(409036753));
+		BossSounds[(int)boss, 9, 0] = game.Content.Load<SoundEffect>(StringTable.GetString(409036052) + bossIndex + StringTable.GetString(409036785));
 		int step;
 		for (step = 0; step < 5; step++)
 		{
 			string stepPath = StringTable.GetString(409036052) + bossIndex + StringTable.GetString(409039711) + step;
 			int slot = step;
-			BossAttackSounds[(int)boss, 3, slot] = game.Content.Load<SoundEffect>(stepPath);
+			BossSounds[(int)boss, 3, slot] = game.Content.Load<SoundEffect>(stepPath);
 		}
 	}
 
@@ -856,11 +856,11 @@ public sealed class ContentLoader
 			{
 				StatusText = StringTable.GetString(409036783) + role + StringTable.GetString(409033422) + frame + StringTable.GetString(409034189);
 				texturePath = StringTable.GetString(409036702) + role + StringTable.GetString(409039023) + frame;
-				BossAttackFrames[(int)role, 2, frame - 1] = game.Content.Load<Texture2D>(texturePath);
+				PartyMotionFrames[(int)role, 2, frame - 1] = game.Content.Load<Texture2D>(texturePath);
 				texturePath = StringTable.GetString(409036702) + role + StringTable.GetString(409039720) + frame;
-				BossAttackFrames[(int)role, 0, frame - 1] = game.Content.Load<Texture2D>(texturePath);
+				PartyMotionFrames[(int)role, 0, frame - 1] = game.Content.Load<Texture2D>(texturePath);
 				texturePath = StringTable.GetString(409036702) + role + StringTable.GetString(409039711) + frame;
-				BossAttackFrames[(int)role, 3, frame - 1] = game.Content.Load<Texture2D>(texturePath);
+				PartyMotionFrames[(int)role, 3, frame - 1] = game.Content.Load<Texture2D>(texturePath);
 			}
 			return;
 		}
@@ -872,7 +872,7 @@ public sealed class ContentLoader
 		for (int frame = 1; frame < 4; frame++)
 		{
 			string framePath = StringTable.GetString(409036702) + role + StringTable.GetString(409039681) + frame;
-			BossAttackFrames[(int)role, 1, frame - 1] = game.Content.Load<Texture2D>(framePath);
+			PartyMotionFrames[(int)role, 1, frame - 1] = game.Content.Load<Texture2D>(framePath);
 		}
 		StatusText = StringTable.GetString(409028915) + role + StringTable.GetString(409036674);
 		var texturePath = StringTable.GetString(409036702) + role + StringTable.GetString(409036680);
@@ -882,10 +882,10 @@ public sealed class ContentLoader
 		PartyMemberThumbnails[(int)role] = game.Content.Load<Texture2D>(texturePath);
 		StatusText = texturePath;
 		texturePath = StringTable.GetString(409036702) + role + StringTable.GetString(409036717);
-		BossIdleFrames[(int)role] = game.Content.Load<Texture2D>(texturePath);
+		PartyIdleFrames[(int)role] = game.Content.Load<Texture2D>(texturePath);
 		StatusText = texturePath;
 		texturePath = StringTable.GetString(409036702) + role + StringTable.GetString(409036353);
-		BossHitFrames[(int)role] = game.Content.Load<Texture2D>(texturePath);
+		PartyHitFrames[(int)role] = game.Content.Load<Texture2D>(texturePath);
 		StatusText = texturePath;
 	}
 
@@ -978,24 +978,24 @@ public sealed class ContentLoader
 
 	public void DrawSparkles()
 	{
-		game.el.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
-		var sourceRect = new Rectangle(game.fu.Next(0, 20), game.fu.Next(0, 20), game.fu.Next(game.screenWidth - 20, game.screenWidth),
-			game.fu.Next(game.screenHeight - 20, game.screenHeight));
-		float brightness = (float)game.fu.NextDouble();
+		game.spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);
+		var sourceRect = new Rectangle(game.random.Next(0, 20), game.random.Next(0, 20), game.random.Next(game.screenWidth - 20, game.screenWidth),
+			game.random.Next(game.screenHeight - 20, game.screenHeight));
+		float brightness = (float)game.random.NextDouble();
 		brightness /= 2f;
 		brightness += 0.5f;
 		var tint = new Color(brightness, brightness, brightness, 0.125f);
 		SpriteEffects flip = SpriteEffects.None;
-		if (game.fu.Next(0, 100) < 50)
+		if (game.random.Next(0, 100) < 50)
 		{
 			flip = SpriteEffects.FlipHorizontally;
 		}
-		if (game.fu.Next(0, 100) < 50)
+		if (game.random.Next(0, 100) < 50)
 		{
 			flip |= SpriteEffects.FlipVertically;
 		}
-		game.el.Draw(ParticleTexture, new Rectangle(0, 0, game.screenWidth, game.screenHeight), sourceRect, tint, 0f, Vector2.Zero, flip, 0f);
-		game.el.End();
+		game.spriteBatch.Draw(ParticleTexture, new Rectangle(0, 0, game.screenWidth, game.screenHeight), sourceRect, tint, 0f, Vector2.Zero, flip, 0f);
+		game.spriteBatch.End();
 	}
 
 	private void LoadEndScreens()

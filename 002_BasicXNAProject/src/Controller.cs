@@ -5,100 +5,100 @@ public sealed class Controller
 {
 	private GameContext gameEngine;
 	public TuningValues tuning;
-	public float speed;
-	public bool isActive;
+	public float Threat;
+	public bool IsAlive;
 	private int counter;
-	private float stage;
+	private float stunTimer;
 	private float elapsed;
-	private float timer;
+	private float animationTimer;
 	private bool grounded;
-	public float gravityScale;
+	public float HealthRatio;
 	private float velocity;
 	public string label;
-	public float jumpHeight;
+	public float ActivityTimer;
 	private float positionX;
 	private float positionY;
 	private ContentLoader.MotionState motionState;
 	private float targetX;
 	private float targetY;
-	private float threshold = 0.5f;
+	private float animationLength = 0.5f;
 	public Controller(GameContext par_gameEngine)
 	{
 		this.gameEngine = par_gameEngine;
 		this.tuning = new TuningValues();
-		this.tuning.JumpForce = 110f;
-		this.tuning.Damping = 0.95f;
-		this.tuning.InitialScale = 100f;
-		this.tuning.Capacity = 100f;
-		this.tuning.Reserve = 100f;
-		this.tuning.Bias = 0f;
-		this.tuning.MinLimit = 0f;
+		this.tuning.AttackPower = 110f;
+		this.tuning.AttackInterval = 0.95f;
+		this.tuning.Health = 100f;
+		this.tuning.MaxHealth = 100f;
+		this.tuning.MaxGauge = 100f;
+		this.tuning.ThreatBonus = 0f;
+		this.tuning.Gauge = 0f;
 		this.tuning.Offset = 0f;
-		this.tuning.Multiplier = 1f;
-		this.tuning.Lifetime = 60f;
-		this.tuning.DefaultDamping = this.tuning.Damping;
-		this.stage = 0f;
-		this.isActive = true;
+		this.tuning.ThreatMultiplier = 1f;
+		this.tuning.AttackCost = 60f;
+		this.tuning.AttackTimer = this.tuning.AttackInterval;
+		this.stunTimer = 0f;
+		this.IsAlive = true;
 	}
 	public void Reset()
 	{
-		this.tuning.InitialScale = this.tuning.Capacity;
-		this.gravityScale = this.tuning.InitialScale / this.tuning.Capacity;
-		this.tuning.Cache = 0f;
-		this.tuning.Snapshot = 0f;
-		this.isActive = true;
-		this.speed = 0f;
-		this.stage = 0f;
+		this.tuning.Health = this.tuning.MaxHealth;
+		this.HealthRatio = this.tuning.Health / this.tuning.MaxHealth;
+		this.tuning.PendingDamage = 0f;
+		this.tuning.PendingHealing = 0f;
+		this.IsAlive = true;
+		this.Threat = 0f;
+		this.stunTimer = 0f;
 		this.positionX = 0f;
 		this.positionY = 180f;
-		this.tuning.DefaultDamping = this.tuning.Damping;
+		this.tuning.AttackTimer = this.tuning.AttackInterval;
 	}
 	public void Update(float elapsed)
 	{
-		if (this.stage > 0f)
+		if (this.stunTimer > 0f)
 		{
-			this.stage -= elapsed;
+			this.stunTimer -= elapsed;
 			return;
 		}
 		this.updateAnimation(elapsed);
-		this.jumpHeight -= elapsed;
-		if (!this.isActive)
+		this.ActivityTimer -= elapsed;
+		if (!this.IsAlive)
 		{
-			this.speed = 0f;
-			this.gravityScale = 0f;
+			this.Threat = 0f;
+			this.HealthRatio = 0f;
 			return;
 		}
 		this.tuning.Update(elapsed);
-		if (this.tuning.InitialScale < 0f)
+		if (this.tuning.Health < 0f)
 		{
-			this.isActive = false;
+			this.IsAlive = false;
 		}
-		this.gravityScale = this.tuning.InitialScale / this.tuning.Capacity;
-		if (this.tuning.MinLimit < this.tuning.Reserve)
+		this.HealthRatio = this.tuning.Health / this.tuning.MaxHealth;
+		if (this.tuning.Gauge < this.tuning.MaxGauge)
 		{
-			float amount = this.tuning.Reserve * elapsed;
-			if (amount + this.tuning.MinLimit > this.tuning.Reserve)
+			float amount = this.tuning.MaxGauge * elapsed;
+			if (amount + this.tuning.Gauge > this.tuning.MaxGauge)
 			{
-				amount = this.tuning.Reserve - this.tuning.MinLimit;
+				amount = this.tuning.MaxGauge - this.tuning.Gauge;
 			}
-			this.tuning.MinLimit += this.gameEngine.fz.ajk(amount, p.EasingMode.Linear);
+			this.tuning.Gauge += this.gameEngine.tweener.Ease(amount, Tweener.EasingMode.Linear);
 		}
-		this.tuning.DefaultDamping -= elapsed;
-		if (this.tuning.DefaultDamping < 0f)
+		this.tuning.AttackTimer -= elapsed;
+		if (this.tuning.AttackTimer < 0f)
 		{
-			if (this.tuning.MinLimit >= this.tuning.Lifetime)
+			if (this.tuning.Gauge >= this.tuning.AttackCost)
 			{
-				this.gameEngine.ga.TakeDamage(this.tuning.JumpForce);
-				this.tuning.MinLimit -= this.tuning.Lifetime;
-				this.speed += this.tuning.JumpForce * this.tuning.Multiplier + this.tuning.Bias;
+				this.gameEngine.boss.TakeDamage(this.tuning.AttackPower);
+				this.tuning.Gauge -= this.tuning.AttackCost;
+				this.Threat += this.tuning.AttackPower * this.tuning.ThreatMultiplier + this.tuning.ThreatBonus;
 				this.SetState(ContentLoader.MotionState.Attack);
 			}
-			this.tuning.DefaultDamping = this.tuning.Damping;
+			this.tuning.AttackTimer = this.tuning.AttackInterval;
 		}
 	}
 	public void Draw()
 	{
-		int frame = (int)((1f - this.timer / this.threshold) * 3f);
+		int frame = (int)((1f - this.animationTimer / this.animationLength) * 3f);
 		if (frame >= 3)
 		{
 			frame = 2;
@@ -108,33 +108,33 @@ public sealed class Controller
 			frame = 0;
 		}
 		Rectangle dest = new Rectangle((int)this.positionX, (int)this.positionY, 240, 240);
-		this.gameEngine.el.Draw(this.gameEngine.em.BossAttackFrames[(int)ContentLoader.PartyRole.DPS, (int)this.motionState, frame], dest, Color.White);
+		this.gameEngine.spriteBatch.Draw(this.gameEngine.contentLoader.PartyMotionFrames[(int)ContentLoader.PartyRole.DPS, (int)this.motionState, frame], dest, Color.White);
 	}
 	/// <summary>
 	/// Heals: the amount joins the pending healing.
 	/// </summary>
-	public void Spawn(float amount)
+	public void Heal(float amount)
 	{
-		this.tuning.Snapshot += amount;
+		this.tuning.PendingHealing += amount;
 	}
 	/// <summary>
 	/// Stuns: no update for that many seconds.
 	/// </summary>
-	public void dt(float seconds)
+	public void Stun(float seconds)
 	{
-		this.stage = seconds;
+		this.stunTimer = seconds;
 	}
 	private void SetState(ContentLoader.MotionState state)
 	{
-		this.timer = this.threshold;
+		this.animationTimer = this.animationLength;
 		this.motionState = state;
 	}
 	private void updateAnimation(float elapsed)
 	{
-		this.timer -= elapsed;
-		if (this.timer < 0f)
+		this.animationTimer -= elapsed;
+		if (this.animationTimer < 0f)
 		{
-			if (this.isActive)
+			if (this.IsAlive)
 			{
 				this.SetState(ContentLoader.MotionState.Idle);
 			}
@@ -147,41 +147,41 @@ public sealed class Controller
 }
 public sealed class TuningValues
 {
-	public float Capacity;
-	public float Reserve;
-	public float Damping;
-	public float JumpForce;
+	public float MaxHealth;
+	public float MaxGauge;
+	public float AttackInterval;
+	public float AttackPower;
 	public float Offset;
-	public float Bias;
-	public float Lifetime;
+	public float ThreatBonus;
+	public float AttackCost;
 	[XmlIgnore]
-	public float InitialScale;
+	public float Health;
 	[XmlIgnore]
-	public float MinLimit;
+	public float Gauge;
 	[XmlIgnore]
-	public float Multiplier;
+	public float ThreatMultiplier;
 	[XmlIgnore]
-	public float DefaultDamping;
+	public float AttackTimer;
 	[XmlIgnore]
-	public float Cache;
+	public float PendingDamage;
 	[XmlIgnore]
-	public float Snapshot;
+	public float PendingHealing;
 	/// <summary>
-	/// Pending damage (Cache) and healing (Snapshot) flow into health (InitialScale) at up to
-	/// Capacity per second each; health stays at or below Capacity.
+	/// PendingDamage and PendingHealing flow into Health at up to
+	/// MaxHealth per second each; Health stays at or below MaxHealth.
 	/// </summary>
 	public void Update(float elapsed)
 	{
-		float step = this.Capacity * elapsed;
-		float damage = Math.Min(this.Cache, step);
-		this.Cache -= damage;
-		this.InitialScale -= damage;
-		float heal = Math.Min(this.Snapshot, step);
-		this.Snapshot -= heal;
-		this.InitialScale += heal;
-		if (this.InitialScale > this.Capacity)
+		float step = this.MaxHealth * elapsed;
+		float damage = Math.Min(this.PendingDamage, step);
+		this.PendingDamage -= damage;
+		this.Health -= damage;
+		float heal = Math.Min(this.PendingHealing, step);
+		this.PendingHealing -= heal;
+		this.Health += heal;
+		if (this.Health > this.MaxHealth)
 		{
-			this.InitialScale = this.Capacity;
+			this.Health = this.MaxHealth;
 		}
 	}
 }

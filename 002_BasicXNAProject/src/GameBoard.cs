@@ -32,13 +32,13 @@ public sealed class GameBoard
             {
                 tiles[x, y] = new Tile();
                 tiles[x, y].Position = new Vector2(354 + 72 * x, 72 + 72 * y);
-                tiles[x, y].kind = (Tile.TileType)game.fu.Next(0, 3);
+                tiles[x, y].kind = (Tile.TileType)game.random.Next(0, 3);
             }
         }
     }
 
     public void PlaySkullSound()
     {
-        game.em.ItemPickupSound.Play();
+        game.contentLoader.ItemPickupSound.Play();
     }
 }

@@ -44,28 +44,28 @@ public sealed class GameContext : Game
     public GraphicsDeviceManager graphics;
     public int screenWidth = 1280;
     public int screenHeight = 720;
-    public SpriteBatch el;
-    public ContentLoader em;
-    public XNAUVCoord en;
-    public PG2DParticleSystem eo;
-    public PG2DParticleSystem ep;
-    public PG2DParticleSystem eq;
-    public PG2DParticleSystem er;
-    public HighScoreManager es;
-    public ResourceTable fa;
-    public Random fu;
-    public BoardController fy;
-    public p fz;
-    public BossController ga;
-    public Encounter gb;
-    public string gf = string.Empty;
-    public int gg;
-    public SaveGameManager gk;
-    public bool gq;
+    public SpriteBatch spriteBatch;
+    public ContentLoader contentLoader;
+    public XNAUVCoord uvCoord;
+    public PG2DParticleSystem tintedParticles;
+    public PG2DParticleSystem streakParticles;
+    public PG2DParticleSystem smokeParticles;
+    public PG2DParticleSystem particleEngine;
+    public HighScoreManager highScoreManager;
+    public ResourceTable resourceTable;
+    public Random random;
+    public BoardController boardController;
+    public Tweener tweener;
+    public BossController boss;
+    public Encounter encounter;
+    public string statusLine = string.Empty;
+    public int selectedBoss;
+    public SaveGameManager saveGameManager;
+    public bool hardMode;
     public int gameRunning;
     public float attackCooldown;
     public XNAInputController inputController;
-    public TexturedParticlePool sound;
+    public TexturedParticlePool texturedParticles;
 
     public MenuScreen titleMenu;
     public MenuScreen endMenu;
@@ -88,80 +88,80 @@ public sealed class GameContext : Game
     protected override void Initialize()
     {
         XNALog.Init();
-        fu = new Random();
-        en = new XNAUVCoord();
-        em = new ContentLoader(this);
+        random = new Random();
+        uvCoord = new XNAUVCoord();
+        contentLoader = new ContentLoader(this);
         inputController = new XNAInputController();
-        es = new HighScoreManager(this);
-        gk = new SaveGameManager(this);
-        gk.mPostLoadCallback = () => XNALog.debug("Records loaded: " + gk.GetNumScores() + "\n");
-        gk.SetActivePlayer(PlayerIndex.One);
-        gk.RequestLoadGameData();
-        fa = new ResourceTable(this);
-        ga = new BossController(this);
-        gb = new Encounter(this);
-        fy = new BoardController(this);
-        fz = new p();
-        sound = new TexturedParticlePool(this);
+        highScoreManager = new HighScoreManager(this);
+        saveGameManager = new SaveGameManager(this);
+        saveGameManager.mPostLoadCallback = () => XNALog.debug("Records loaded: " + saveGameManager.GetNumScores() + "\n");
+        saveGameManager.SetActivePlayer(PlayerIndex.One);
+        saveGameManager.RequestLoadGameData();
+        resourceTable = new ResourceTable(this);
+        boss = new BossController(this);
+        encounter = new Encounter(this);
+        boardController = new BoardController(this);
+        tweener = new Tweener();
+        texturedParticles = new TexturedParticlePool(this);
         trails = new ParticlePool(this);
 
         titleMenu = new MenuScreen(this, string.Empty, false);
-        titleMenu.AddActionItem(ContentLoader.MenuOption.StoryMode.ToString());
-        RangeSelectorMenuItem bossItem = new RangeSelectorMenuItem(titleMenu, this, "Boss", false, value => gg = value);
+        titleMenu.AddStartFightItem(ContentLoader.MenuOption.StoryMode.ToString());
+        RangeSelectorMenuItem bossItem = new RangeSelectorMenuItem(titleMenu, this, "Boss", false, value => selectedBoss = value);
         bossItem.FillRange(0, (int)BossController.BossId.eNumMonsters);
         titleMenu.AddMenuItem(bossItem);
         MenuStringSelectItem difficultyItem = new MenuStringSelectItem(titleMenu, this, "Difficulty", false, SetDifficulty);
         difficultyItem.addString("Normal");
         difficultyItem.addString("Hard");
         titleMenu.AddMenuItem(difficultyItem);
-        titleMenu.AddOptionItem("ResetRecords");
+        titleMenu.AddResetRecordsItem("ResetRecords");
         titleMenu.AddExitItem(ContentLoader.MenuOption.AbandonQuest.ToString());
 
         endMenu = new MenuScreen(this, string.Empty, false);
-        endMenu.AddActionItem("FightAgain");
+        endMenu.AddStartFightItem("FightAgain");
         endMenu.AddBackItem("Title");
         base.Initialize();
     }
 
     protected override void LoadContent()
     {
-        el = new SpriteBatch(GraphicsDevice);
+        spriteBatch = new SpriteBatch(GraphicsDevice);
         whitePixel = new Texture2D(GraphicsDevice, 1, 1);
         whitePixel.SetData(new[] { Color.White });
-        em.LoadIntroAssets();
-        eo = new PG2DParticleSystem();
-        ep = new PG2DParticleSystem();
-        eq = new PG2DParticleSystem();
-        er = new PG2DParticleSystem();
-        eo.InitWithThreading(this, GraphicsDevice.Viewport.AspectRatio, Content, el, 1024, "eo");
-        ep.InitWithThreading(this, GraphicsDevice.Viewport.AspectRatio, Content, el, 1024, "ep");
-        eq.InitWithThreading(this, GraphicsDevice.Viewport.AspectRatio, Content, el, 1024, "eq");
-        er.InitWithThreading(this, GraphicsDevice.Viewport.AspectRatio, Content, el, 2048, "er");
+        contentLoader.LoadIntroAssets();
+        tintedParticles = new PG2DParticleSystem();
+        streakParticles = new PG2DParticleSystem();
+        smokeParticles = new PG2DParticleSystem();
+        particleEngine = new PG2DParticleSystem();
+        tintedParticles.InitWithThreading(this, GraphicsDevice.Viewport.AspectRatio, Content, spriteBatch, 1024, "eo");
+        streakParticles.InitWithThreading(this, GraphicsDevice.Viewport.AspectRatio, Content, spriteBatch, 1024, "ep");
+        smokeParticles.InitWithThreading(this, GraphicsDevice.Viewport.AspectRatio, Content, spriteBatch, 1024, "eq");
+        particleEngine.InitWithThreading(this, GraphicsDevice.Viewport.AspectRatio, Content, spriteBatch, 2048, "er");
         titleMenu.LoadContent();
         endMenu.LoadContent();
-        em.StartSequenceThread();
+        contentLoader.StartSequenceThread();
     }
 
     protected override void Update(GameTime gameTime)
     {
         float elapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
         inputController.Update();
-        gk.Update();
-        if (quitRequested && !gk.mbSaveRequested && gk.mSavingThread == null)
+        saveGameManager.Update();
+        if (quitRequested && !saveGameManager.mbSaveRequested && saveGameManager.mSavingThread == null)
             Exit();
 
-        if (screen == Screen.Loading && em.IsLoadComplete)
+        if (screen == Screen.Loading && contentLoader.IsLoadComplete)
             screen = Screen.NameEntry;
         if (screen == Screen.NameEntry)
         {
-            if (es.playerName.Length == 0)
-                es.HandleKeyboard();
-            if (es.isDirty)
+            if (highScoreManager.playerName.Length == 0)
+                highScoreManager.HandleKeyboard();
+            if (highScoreManager.isDirty)
             {
-                es.SaveIfDirty();
-                gk.SetActivePlayer(PlayerIndex.One);
+                highScoreManager.SaveIfDirty();
+                saveGameManager.SetActivePlayer(PlayerIndex.One);
             }
-            if (es.playerName.Length > 0)
+            if (highScoreManager.playerName.Length > 0)
             {
                 screen = Screen.Menus;
                 titleMenu.SetOpen(true);
@@ -169,8 +169,8 @@ public sealed class GameContext : Game
         }
         else if (screen == Screen.Menus)
         {
-            if (titleMenu.IsOpen && fu.Next(0, 30) == 0)
-                trails.Spawn(new Vector2(fu.Next(0, screenWidth), screenHeight), new Vector2(fu.Next(0, screenWidth), 0f), 2f, new Vector4(1f, 0.6f, 0.2f, 1f));
+            if (titleMenu.IsOpen && random.Next(0, 30) == 0)
+                trails.Spawn(new Vector2(random.Next(0, screenWidth), screenHeight), new Vector2(random.Next(0, screenWidth), 0f), 2f, new Vector4(1f, 0.6f, 0.2f, 1f));
             trails.Update(elapsed);
         }
         else if (screen == Screen.Fight)
@@ -180,10 +180,10 @@ public sealed class GameContext : Game
 
         if (screen != Screen.Loading)
         {
-            eo.UpdateAsync(elapsed);
-            ep.UpdateAsync(elapsed);
-            eq.UpdateAsync(elapsed);
-            er.UpdateAsync(elapsed);
+            tintedParticles.UpdateAsync(elapsed);
+            streakParticles.UpdateAsync(elapsed);
+            smokeParticles.UpdateAsync(elapsed);
+            particleEngine.UpdateAsync(elapsed);
         }
         titleMenu.Update(elapsed);
         endMenu.Update(elapsed);
@@ -192,18 +192,18 @@ public sealed class GameContext : Game
 
     void UpdateFight(float elapsed)
     {
-        if (em.IsBossLoading)
+        if (contentLoader.IsBossLoading)
             return;
-        ga.Update(elapsed);
-        gb.Update(elapsed);
-        sound.Update(elapsed);
-        bool bossDead = ga.IsDead();
-        if (!bossDead && gb.HasActiveJumper())
+        boss.Update(elapsed);
+        encounter.Update(elapsed);
+        texturedParticles.Update(elapsed);
+        bool bossDead = boss.IsDead();
+        if (!bossDead && encounter.HasLivingTank())
             return;
         if (bossDead)
         {
-            gk.RequestSaveGameData();
-            es.RequestSync();
+            saveGameManager.RequestSaveGameData();
+            highScoreManager.RequestSync();
         }
         gameRunning = 0;
         screen = Screen.Menus;
@@ -213,125 +213,125 @@ public sealed class GameContext : Game
     protected override void Draw(GameTime gameTime)
     {
         GraphicsDevice.Clear(Color.Black);
-        el.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
+        spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
         if (screen == Screen.NameEntry)
-            es.DrawPrompt(el);
-        else if (screen == Screen.Fight && !em.IsBossLoading)
+            highScoreManager.DrawPrompt(spriteBatch);
+        else if (screen == Screen.Fight && !contentLoader.IsBossLoading)
             DrawFight();
         else if (screen == Screen.Loading || screen == Screen.Fight)
-            SuperAlphaBlendDrawString(em.MainFont, new Vector2(screenWidth / 2, screenHeight / 2), em.StatusText, Color.White, 1f);
-        el.End();
+            SuperAlphaBlendDrawString(contentLoader.MainFont, new Vector2(screenWidth / 2, screenHeight / 2), contentLoader.StatusText, Color.White, 1f);
+        spriteBatch.End();
 
         if (screen != Screen.Loading)
         {
-            eo.Render(BlendState.NonPremultiplied, 1f, Vector2.Zero);
-            ep.Render(BlendState.NonPremultiplied, 1f, Vector2.Zero);
-            eq.Render(BlendState.NonPremultiplied, 1f, Vector2.Zero);
-            er.Render(BlendState.NonPremultiplied, 1f, Vector2.Zero);
+            tintedParticles.Render(BlendState.NonPremultiplied, 1f, Vector2.Zero);
+            streakParticles.Render(BlendState.NonPremultiplied, 1f, Vector2.Zero);
+            smokeParticles.Render(BlendState.NonPremultiplied, 1f, Vector2.Zero);
+            particleEngine.Render(BlendState.NonPremultiplied, 1f, Vector2.Zero);
         }
 
-        el.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
-        if (screen == Screen.Fight && !em.IsBossLoading)
-            SuperAlphaBlendDrawString(em.MainFont, new Vector2(screenWidth / 2, screenHeight - 24), gf, Color.White, 0.8f);
+        spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
+        if (screen == Screen.Fight && !contentLoader.IsBossLoading)
+            SuperAlphaBlendDrawString(contentLoader.MainFont, new Vector2(screenWidth / 2, screenHeight - 24), statusLine, Color.White, 0.8f);
         if (titleMenu.IsOpen)
             DrawRecords();
         titleMenu.Draw();
         endMenu.Draw();
-        el.End();
+        spriteBatch.End();
         if (titleMenu.IsOpen)
-            em.DrawSparkles();
+            contentLoader.DrawSparkles();
         base.Draw(gameTime);
     }
 
     void DrawFight()
     {
-        GameBoard board = fy.nx();
+        GameBoard board = boardController.GetBoard();
         for (int x = 0; x < board.BoardSize; x++)
             for (int y = 0; y < board.BoardSize; y++)
             {
                 Tile tile = board.tiles[x, y];
                 Color tint = tile.kind == Tile.TileType.Skull ? Color.DarkRed : tile.kind == Tile.TileType.HealingPotion ? Color.Green : Color.SteelBlue;
-                el.Draw(whitePixel, new Rectangle((int)tile.Position.X + 2, (int)tile.Position.Y + 2, 68, 68), tint);
+                spriteBatch.Draw(whitePixel, new Rectangle((int)tile.Position.X + 2, (int)tile.Position.Y + 2, 68, 68), tint);
             }
-        ga.Draw();
-        gb.Draw();
-        ga.DrawAbilityIcons();
-        sound.Draw();
+        boss.Draw();
+        encounter.Draw();
+        boss.DrawAbilityIcons();
+        texturedParticles.Draw();
     }
 
     void DrawRecords()
     {
-        BossRankingInfo info = gk.GetBossRankingInfo(gg, gq);
-        gk.BuildBossRankingList(gg, gq);
-        string line = (BossController.BossId)gg + (gq ? " (hard)" : string.Empty);
+        BossRankingInfo info = saveGameManager.GetBossRankingInfo(selectedBoss, hardMode);
+        saveGameManager.BuildBossRankingList(selectedBoss, hardMode);
+        string line = (BossController.BossId)selectedBoss + (hardMode ? " (hard)" : string.Empty);
         if (info.mrScore < 999f)
             line += "  best " + info.mrScore.ToString("0.0") + "s  rank " + (info.mnNumScoresBelow + 1) + "/" + info.mnNumScoresCompared + "  percentile " + (info.mrPercentile * 100f).ToString("0");
         Vector2 position = new Vector2(screenWidth / 2, screenHeight - 180);
-        SuperAlphaBlendDrawString(em.MainFont, position, line, Color.Yellow, 0.8f);
-        for (int i = 0; i < gk.mBossRankingList.Count && i < 3; i++)
+        SuperAlphaBlendDrawString(contentLoader.MainFont, position, line, Color.Yellow, 0.8f);
+        for (int i = 0; i < saveGameManager.mBossRankingList.Count && i < 3; i++)
         {
             position.Y += 26;
-            SuperAlphaBlendDrawString(em.MainFont, position, (i + 1) + ". " + gk.mBossRankingList[i].mName + "  " + gk.mBossRankingList[i].mDefeatTime.ToString("0.0") + "s", Color.White, 0.7f);
+            SuperAlphaBlendDrawString(contentLoader.MainFont, position, (i + 1) + ". " + saveGameManager.mBossRankingList[i].mName + "  " + saveGameManager.mBossRankingList[i].mDefeatTime.ToString("0.0") + "s", Color.White, 0.7f);
         }
     }
 
     void SetDifficulty(int index)
     {
-        gq = index == 1;
-        if (gq)
-            ga.SelectHardMonsters();
+        hardMode = index == 1;
+        if (hardMode)
+            boss.SelectHardMonsters();
         else
-            ga.SelectNormalMonsters();
+            boss.SelectNormalMonsters();
     }
 
     /// <summary>
     /// Shows a hint the first time an event comes: the log gets it and the status line shows its name.
     /// </summary>
-    public void jd(GameEvent gameEvent)
+    public void ShowHint(GameEvent gameEvent)
     {
         if (eventsSeen[(int)gameEvent])
             return;
         eventsSeen[(int)gameEvent] = true;
         XNALog.debug("Hint: " + gameEvent + "\n");
-        gf = gameEvent.ToString();
+        statusLine = gameEvent.ToString();
     }
 
     /// <summary>
     /// Draws a 2-pixel outline in color around the filled part of a bar.
     /// </summary>
-    public void jd(float ratio, int height, int x, int width, int y, Color color)
+    public void HighlightBar(float ratio, int height, int x, int width, int y, Color color)
     {
         int filled = (int)(width * ratio);
-        el.Draw(whitePixel, new Rectangle(x, y, filled, 2), color);
-        el.Draw(whitePixel, new Rectangle(x, y + height - 2, filled, 2), color);
-        el.Draw(whitePixel, new Rectangle(x, y, 2, height), color);
-        el.Draw(whitePixel, new Rectangle(x + filled - 2, y, 2, height), color);
+        spriteBatch.Draw(whitePixel, new Rectangle(x, y, filled, 2), color);
+        spriteBatch.Draw(whitePixel, new Rectangle(x, y + height - 2, filled, 2), color);
+        spriteBatch.Draw(whitePixel, new Rectangle(x, y, 2, height), color);
+        spriteBatch.Draw(whitePixel, new Rectangle(x + filled - 2, y, 2, height), color);
     }
 
     /// <summary>
     /// Called by ContentLoader.LoadSequence, on its thread, when the intro and title assets are in.
     /// </summary>
-    public void jl()
+    public void OnLoadSequenceDone()
     {
-        em.BeginRosterLoad();
-        em.LoadSoundAssets();
-        em.LoadUiAssets();
-        em.BeginTitleLoad();
+        contentLoader.BeginRosterLoad();
+        contentLoader.LoadSoundAssets();
+        contentLoader.LoadUiAssets();
+        contentLoader.BeginTitleLoad();
     }
 
     public void SuperAlphaBlendDrawString(SpriteFont font, Vector2 position, string text, Color color, float scale)
     {
         Vector2 origin = font.MeasureString(text) / 2f;
-        el.DrawString(font, text, position, color, 0f, origin, scale, SpriteEffects.None, 0f);
+        spriteBatch.DrawString(font, text, position, color, 0f, origin, scale, SpriteEffects.None, 0f);
     }
 
-    public void doLoadStore()
+    public void doStartFight()
     {
-        em.BeginBossLoad((BossController.BossId)gg);
-        gb.Reset();
-        ga.SelectMonster(gg);
+        contentLoader.BeginBossLoad((BossController.BossId)selectedBoss);
+        encounter.Reset();
+        boss.SelectMonster(selectedBoss);
         gameRunning = 1;
-        gf = string.Empty;
+        statusLine = string.Empty;
         screen = Screen.Fight;
     }
 
@@ -340,16 +340,16 @@ public sealed class GameContext : Game
         titleMenu.SetOpen(true);
     }
 
-    public void doResetGAME()
+    public void doResetRecords()
     {
-        gk.ResetData();
-        gk.RequestSaveGameData();
+        saveGameManager.ResetData();
+        saveGameManager.RequestSaveGameData();
         titleMenu.SetOpen(true);
     }
 
-    public void doLoadSave()
+    public void doSaveAndQuit()
     {
-        gk.RequestSaveGameData();
+        saveGameManager.RequestSaveGameData();
         quitRequested = true;
     }
 

@@ -26,13 +26,13 @@ public sealed class HighScoreManager
 
     public bool isDirty;
     KeyboardState oldKeyboardState;
-    int consoleCountDelay;
+    int backspaceDelay;
 
     public string playerName = string.Empty;
     string userNameEdit = string.Empty;
-    public HighScoreManager(GameContext g)
+    public HighScoreManager(GameContext game)
     {
-        app = g;
+        app = game;
         Initialize();
     }
 
@@ -67,12 +67,12 @@ public sealed class HighScoreManager
     /// </summary>
     ScoresLib.Store.IScoreStore GetScoreStore()
     {
-        AsyncHttpScoreStore ss = new AsyncHttpScoreStore();
-        ss.APIKey = "YOUR_API_KEY";
-        ss.ASync = false;
-        ss.ServerUrl = Environment.GetEnvironmentVariable("SCORES_URL") ?? "http://scores.example/rest/open";
+        AsyncHttpScoreStore httpStore = new AsyncHttpScoreStore();
+        httpStore.APIKey = "YOUR_API_KEY";
+        httpStore.ASync = false;
+        httpStore.ServerUrl = Environment.GetEnvironmentVariable("SCORES_URL") ?? "http://scores.example/rest/open";
 
-        return ss;
+        return httpStore;
     }
 
     /// <summary>
@@ -101,19 +101,19 @@ public sealed class HighScoreManager
     {
         try
         {
-            SaveData sal = app.gk.GetThisPlayerSaveData();
+            SaveData playerData = app.saveGameManager.GetThisPlayerSaveData();
             int i;
 
             //save our new score
             for (i = 0; i < _leaderBoards.Length; i++)
             {
-                float thisBestTime = sal.mrBestBossKillTimeHard[i];
+                float thisBestTime = playerData.mrBestBossKillTimeHard[i];
 
                 if (thisBestTime < float.MaxValue)
                 {
                     try
                     {
-                        PutScore(i, sal.mrBestBossKillTimeHard[i]);
+                        PutScore(i, playerData.mrBestBossKillTimeHard[i]);
                     }
                     catch (Exception e)
                     {
@@ -132,28 +132,28 @@ public sealed class HighScoreManager
                 }
             }
 
-            string chrset = string.Empty;
-            for (int h = 0; h < _leaderBoards.Length; h++)
+            string cleanName = string.Empty;
+            for (int boardIndex = 0; boardIndex < _leaderBoards.Length; boardIndex++)
             {
                 //get 10 elements from it.
-                for (int o = 0; o < _leaderBoards[h].SubsetCount; o++)
+                for (int scoreIndex = 0; scoreIndex < _leaderBoards[boardIndex].SubsetCount; scoreIndex++)
                 {
-                    Score skor = _leaderBoards[h][o];
-                    Console.WriteLine("Best Score Retrieval. Name: " + skor.FriendlyName + " " + skor.Value);
+                    Score score = _leaderBoards[boardIndex][scoreIndex];
+                    Console.WriteLine("Best Score Retrieval. Name: " + score.FriendlyName + " " + score.Value);
 
                     //Take only alphanumerics...
                     {
-                        chrset = skor.FriendlyName;
+                        cleanName = score.FriendlyName;
 
-                        char[] ff = chrset.ToCharArray();
+                        char[] nameChars = cleanName.ToCharArray();
 
-                        ff = Array.FindAll<char>(ff, (c => (Char.IsLetterOrDigit(c) || Char.IsWhiteSpace(c))));
-                        chrset = new String(ff);
+                        nameChars = Array.FindAll<char>(nameChars, (c => (Char.IsLetterOrDigit(c) || Char.IsWhiteSpace(c))));
+                        cleanName = new String(nameChars);
                     }
 
-                    SaveData dat = app.gk.AddSaveData(chrset);
-                    double dblcsval = Convert.ToDouble(skor.Value);
-                    dat.mrBestBossKillTimeHard[h] = (float)dblcsval;
+                    SaveData holderData = app.saveGameManager.AddSaveData(cleanName);
+                    double bestTime = Convert.ToDouble(score.Value);
+                    holderData.mrBestBossKillTimeHard[boardIndex] = (float)bestTime;
                 }
             }
         }
@@ -223,28 +223,28 @@ public sealed class HighScoreManager
     /// <summary>
     /// public update leader boards method.
     /// </summary>
-    public void PutScore(int i, double score)
+    public void PutScore(int boardIndex, double score)
     {
         ScoresLib.Store.IScoreStore _store = store;
-        string boardName = boardNames[i];
-        ScoresLib.Model.Score t = new ScoresLib.Model.Score();
-        t.FriendlyName = playerName;
-        t.UserId = playerName;
-        t.Value = score;
-        _store.Put(boardName, t);
+        string boardName = boardNames[boardIndex];
+        ScoresLib.Model.Score newScore = new ScoresLib.Model.Score();
+        newScore.FriendlyName = playerName;
+        newScore.UserId = playerName;
+        newScore.Value = score;
+        _store.Put(boardName, newScore);
     }
 
     /// <summary>
     /// public Update leader boards async method.
     /// </summary>
-    public void PutScoreAsync(int i, double score)
+    public void PutScoreAsync(int boardIndex, double score)
     {
         using (AsyncHttpScoreStore asyncHttpScoreStore = (AsyncHttpScoreStore)GetScoreStore())
         {
             asyncHttpScoreStore.ASync = true;
             asyncHttpScoreStore.Start();
 
-            asyncHttpScoreStore.Put(boardNames[i], new Score { FriendlyName = playerName, UserId = playerName, Value = score });
+            asyncHttpScoreStore.Put(boardNames[boardIndex], new Score { FriendlyName = playerName, UserId = playerName, Value = score });
         }
     }
 
@@ -259,10 +259,10 @@ public sealed class HighScoreManager
         if (File.Exists(filePath))
         {
             System.IO.Stream objStream = File.Open(filePath, FileMode.Open);
-            XmlSerializer binFormat = new XmlSerializer(typeof(string));
+            XmlSerializer serializer = new XmlSerializer(typeof(string));
             try
             {
-                usrname = (string)binFormat.Deserialize(objStream);
+                usrname = (string)serializer.Deserialize(objStream);
             }
             catch (Exception)
             {
@@ -308,8 +308,8 @@ public sealed class HighScoreManager
             Console.WriteLine("User File was not there, it has been created.");
         }
 
-        XmlSerializer binFormat = new XmlSerializer(typeof(string));
-        binFormat.Serialize(objStream, playerName);
+        XmlSerializer serializer = new XmlSerializer(typeof(string));
+        serializer.Serialize(objStream, playerName);
         objStream.Close();
         Console.WriteLine("Saved User ID.");
         isDirty = false;
@@ -321,9 +321,9 @@ public sealed class HighScoreManager
     public void HandleKeyboard()
     {
         KeyboardState newKeyboardState = Keyboard.GetState();
-        if (consoleCountDelay > 0)
+        if (backspaceDelay > 0)
         {
-            consoleCountDelay--;
+            backspaceDelay--;
         }
 
         if (newKeyboardState != oldKeyboardState || newKeyboardState.IsKeyDown(Keys.Back))
@@ -339,90 +339,90 @@ public sealed class HighScoreManager
     /// </summary>
     public void ProcessKeys(KeyboardState newKeyboardState)
     {
-        string consoleInputString = string.Empty;
+        string typedText = string.Empty;
 
-        bool capsOrShft = newKeyboardState.IsKeyDown(Keys.LeftShift) || newKeyboardState.IsKeyDown(Keys.RightShift);
+        bool shiftHeld = newKeyboardState.IsKeyDown(Keys.LeftShift) || newKeyboardState.IsKeyDown(Keys.RightShift);
 
         bool endInput = false;
         if (newKeyboardState.IsKeyDown(Keys.A) && !oldKeyboardState.IsKeyDown(Keys.A))
-            consoleInputString = "A";
+            typedText = "A";
         else if (newKeyboardState.IsKeyDown(Keys.B) && !oldKeyboardState.IsKeyDown(Keys.B))
-            consoleInputString = "B";
+            typedText = "B";
         else if (newKeyboardState.IsKeyDown(Keys.C) && !oldKeyboardState.IsKeyDown(Keys.C))
-            consoleInputString = "C";
+            typedText = "C";
         else if (newKeyboardState.IsKeyDown(Keys.D) && !oldKeyboardState.IsKeyDown(Keys.D))
-            consoleInputString = "D";
+            typedText = "D";
         else if (newKeyboardState.IsKeyDown(Keys.E) && !oldKeyboardState.IsKeyDown(Keys.E))
-            consoleInputString = "E";
+            typedText = "E";
         else if (newKeyboardState.IsKeyDown(Keys.F) && !oldKeyboardState.IsKeyDown(Keys.F))
-            consoleInputString = "F";
+            typedText = "F";
         else if (newKeyboardState.IsKeyDown(Keys.G) && !oldKeyboardState.IsKeyDown(Keys.G))
-            consoleInputString = "G";
+            typedText = "G";
         else if (newKeyboardState.IsKeyDown(Keys.H) && !oldKeyboardState.IsKeyDown(Keys.H))
-            consoleInputString = "H";
+            typedText = "H";
         else if (newKeyboardState.IsKeyDown(Keys.I) && !oldKeyboardState.IsKeyDown(Keys.I))
-            consoleInputString = "I";
+            typedText = "I";
         else if (newKeyboardState.IsKeyDown(Keys.J) && !oldKeyboardState.IsKeyDown(Keys.J))
-            consoleInputString = "J";
+            typedText = "J";
         else if (newKeyboardState.IsKeyDown(Keys.K) && !oldKeyboardState.IsKeyDown(Keys.K))
-            consoleInputString = "K";
+            typedText = "K";
         else if (newKeyboardState.IsKeyDown(Keys.L) && !oldKeyboardState.IsKeyDown(Keys.L))
-            consoleInputString = "L";
+            typedText = "L";
         else if (newKeyboardState.IsKeyDown(Keys.M) && !oldKeyboardState.IsKeyDown(Keys.M))
-            consoleInputString = "M";
+            typedText = "M";
         else if (newKeyboardState.IsKeyDown(Keys.N) && !oldKeyboardState.IsKeyDown(Keys.N))
-            consoleInputString = "N";
+            typedText = "N";
         else if (newKeyboardState.IsKeyDown(Keys.O) && !oldKeyboardState.IsKeyDown(Keys.O))
-            consoleInputString = "O";
+            typedText = "O";
         else if (newKeyboardState.IsKeyDown(Keys.P) && !oldKeyboardState.IsKeyDown(Keys.P))
-            consoleInputString = "P";
+            typedText = "P";
         else if (newKeyboardState.IsKeyDown(Keys.Q) && !oldKeyboardState.IsKeyDown(Keys.Q))
-            consoleInputString = "Q";
+            typedText = "Q";
         else if (newKeyboardState.IsKeyDown(Keys.R) && !oldKeyboardState.IsKeyDown(Keys.R))
-            consoleInputString = "R";
+            typedText = "R";
         else if (newKeyboardState.IsKeyDown(Keys.S) && !oldKeyboardState.IsKeyDown(Keys.S))
-            consoleInputString = "S";
+            typedText = "S";
         else if (newKeyboardState.IsKeyDown(Keys.T) && !oldKeyboardState.IsKeyDown(Keys.T))
-            consoleInputString = "T";
+            typedText = "T";
         else if (newKeyboardState.IsKeyDown(Keys.U) && !oldKeyboardState.IsKeyDown(Keys.U))
-            consoleInputString = "U";
+            typedText = "U";
         else if (newKeyboardState.IsKeyDown(Keys.V) && !oldKeyboardState.IsKeyDown(Keys.V))
-            consoleInputString = "V";
+            typedText = "V";
         else if (newKeyboardState.IsKeyDown(Keys.W) && !oldKeyboardState.IsKeyDown(Keys.W))
-            consoleInputString = "W";
+            typedText = "W";
         else if (newKeyboardState.IsKeyDown(Keys.X) && !oldKeyboardState.IsKeyDown(Keys.X))
-            consoleInputString = "X";
+            typedText = "X";
         else if (newKeyboardState.IsKeyDown(Keys.Y) && !oldKeyboardState.IsKeyDown(Keys.Y))
-            consoleInputString = "Y";
+            typedText = "Y";
         else if (newKeyboardState.IsKeyDown(Keys.Z) && !oldKeyboardState.IsKeyDown(Keys.Z))
-            consoleInputString = "Z";
+            typedText = "Z";
         else if (newKeyboardState.IsKeyDown(Keys.D1) && !oldKeyboardState.IsKeyDown(Keys.D1))
-            consoleInputString = "1";
+            typedText = "1";
         else if (newKeyboardState.IsKeyDown(Keys.D2) && !oldKeyboardState.IsKeyDown(Keys.D2))
-            consoleInputString = "2";
+            typedText = "2";
         else if (newKeyboardState.IsKeyDown(Keys.D3) && !oldKeyboardState.IsKeyDown(Keys.D3))
-            consoleInputString = "3";
+            typedText = "3";
         else if (newKeyboardState.IsKeyDown(Keys.D4) && !oldKeyboardState.IsKeyDown(Keys.D4))
-            consoleInputString = "4";
+            typedText = "4";
         else if (newKeyboardState.IsKeyDown(Keys.D5) && !oldKeyboardState.IsKeyDown(Keys.D5))
-            consoleInputString = "5";
+            typedText = "5";
         else if (newKeyboardState.IsKeyDown(Keys.D6) && !oldKeyboardState.IsKeyDown(Keys.D6))
-            consoleInputString = "6";
+            typedText = "6";
         else if (newKeyboardState.IsKeyDown(Keys.D7) && !oldKeyboardState.IsKeyDown(Keys.D7))
-            consoleInputString = "7";
+            typedText = "7";
         else if (newKeyboardState.IsKeyDown(Keys.D8) && !oldKeyboardState.IsKeyDown(Keys.D8))
-            consoleInputString = "8";
+            typedText = "8";
         else if (newKeyboardState.IsKeyDown(Keys.D9) && !oldKeyboardState.IsKeyDown(Keys.D9))
-            consoleInputString = "9";
+            typedText = "9";
         else if (newKeyboardState.IsKeyDown(Keys.D0) && !oldKeyboardState.IsKeyDown(Keys.D0))
-            consoleInputString = "0";
+            typedText = "0";
         else if (newKeyboardState.IsKeyDown(Keys.Space) && !oldKeyboardState.IsKeyDown(Keys.Space))
-            consoleInputString = " ";
+            typedText = " ";
         else if(newKeyboardState.IsKeyDown(Keys.Back))
         {
-            if (consoleCountDelay <= 0)
+            if (backspaceDelay <= 0)
             {
-                consoleCountDelay = 5;
+                backspaceDelay = 5;
                 if (userNameEdit.Length > 0)
                 {
                     userNameEdit = userNameEdit.Remove(userNameEdit.Length - 1, 1);
@@ -441,19 +441,19 @@ public sealed class HighScoreManager
                 playerName = userNameEdit;
                 isDirty = true;
 
-                char[] ff = playerName.ToCharArray();
+                char[] nameChars = playerName.ToCharArray();
 
-                ff = Array.FindAll<char>(ff, (c => (Char.IsLetterOrDigit(c) || Char.IsWhiteSpace(c))));
-                playerName = new String(ff);
+                nameChars = Array.FindAll<char>(nameChars, (c => (Char.IsLetterOrDigit(c) || Char.IsWhiteSpace(c))));
+                playerName = new String(nameChars);
             }
         }
         else
         {
-            if (capsOrShft)
-                consoleInputString = consoleInputString.ToUpper();
+            if (shiftHeld)
+                typedText = typedText.ToUpper();
 
             if (userNameEdit.Length < 16)
-                userNameEdit += consoleInputString;
+                userNameEdit += typedText;
         }
     }
 
@@ -462,14 +462,14 @@ public sealed class HighScoreManager
     /// </summary>
     public void DrawPrompt(SpriteBatch spriteBatch)
     {
-        Vector2 endVec2 = new Vector2(app.em.PanelTexture.Width / 2f, app.em.PanelTexture.Height / 2f);
-        Vector2 nVec = new Vector2(640, (float)((int)(app.screenHeight * 0.71f)));
+        Vector2 panelOrigin = new Vector2(app.contentLoader.PanelTexture.Width / 2f, app.contentLoader.PanelTexture.Height / 2f);
+        Vector2 promptPos = new Vector2(640, (float)((int)(app.screenHeight * 0.71f)));
 
-        spriteBatch.Draw(app.em.PanelTexture, nVec, null, Color.White, 0f, endVec2, 1, SpriteEffects.None, 0);
+        spriteBatch.Draw(app.contentLoader.PanelTexture, promptPos, null, Color.White, 0f, panelOrigin, 1, SpriteEffects.None, 0);
 
-        app.SuperAlphaBlendDrawString(app.em.MainFont, nVec + new Vector2(0,-60), "BEST FIVE COMBINED HEROES", Color.White, 0.7f);
-        app.SuperAlphaBlendDrawString(app.em.MainFont, nVec + new Vector2(0, -20), "ALL TIME CHALLENGE", Color.White, 0.7f);
-        app.SuperAlphaBlendDrawString(app.em.MainFont, nVec + new Vector2(0, 80), userNameEdit, Color.White, 0.55f);
+        app.SuperAlphaBlendDrawString(app.contentLoader.MainFont, promptPos + new Vector2(0,-60), "BEST FIVE COMBINED HEROES", Color.White, 0.7f);
+        app.SuperAlphaBlendDrawString(app.contentLoader.MainFont, promptPos + new Vector2(0, -20), "ALL TIME CHALLENGE", Color.White, 0.7f);
+        app.SuperAlphaBlendDrawString(app.contentLoader.MainFont, promptPos + new Vector2(0, 80), userNameEdit, Color.White, 0.55f);
     }
 
     /// <summary>

@@ -88,8 +88,8 @@ class MenuItem
         c.A = (byte)(255f * alpha); 
 
         if(selected)
-            game.SuperAlphaBlendDrawString(game.em.MainFont, position, Text, c, scale);
+            game.SuperAlphaBlendDrawString(game.contentLoader.MainFont, position, Text, c, scale);
         else
-            game.SuperAlphaBlendDrawString(game.em.MainFont, position, Text, c, scale);
+            game.SuperAlphaBlendDrawString(game.contentLoader.MainFont, position, Text, c, scale);
     }
 }

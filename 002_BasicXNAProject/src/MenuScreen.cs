@@ -12,7 +12,7 @@ public sealed class MenuScreen
     public bool IsOpen;
 
     string displayText;
-    Microsoft.Xna.Framework.Vector2 goalTitle;
+    Microsoft.Xna.Framework.Vector2 titlePosition;
     bool horizontal;//If horizontal is true, entries are laid out in a row and the selected one is kept centred
     List<MenuItem> menuEntries;
     int hovering;//hovering will store the index of the option that is currently being selected in the menu
@@ -53,11 +53,11 @@ public sealed class MenuScreen
         whiteTexture.SetData<Microsoft.Xna.Framework.Color>(colors);
         slideX = game.screenWidth + 50;
     }
-    public void SetOpen(bool t)
+    public void SetOpen(bool open)
     {
-        if (IsOpen != t)
+        if (IsOpen != open)
         {
-            if (t)
+            if (open)
             {
                 hovering = 0;
                 int i = 0;
@@ -69,7 +69,7 @@ public sealed class MenuScreen
                 }
             }
         }
-        IsOpen = t;
+        IsOpen = open;
     }
     public void AddItem(string name)
     {
@@ -88,17 +88,17 @@ public sealed class MenuScreen
         menuEntries.Add(entry);
         assignPositions();
     }
-    public void FadeIn(float amount, GameContext.Callback callback)
+    public void FadeIn(float duration, GameContext.Callback callback)
     {
         isFading = true;
-        fadeDuration = amount;
+        fadeDuration = duration;
         OnFadeComplete = callback;
     }
-    public void Update(float fadeScale)
+    public void Update(float elapsed)
     {
         if (isFadingOut)
         {
-            fadeTimer -= fadeScale;
+            fadeTimer -= elapsed;
             if (fadeTimer < 0)
             {
                 fadeTimer = 0;
@@ -107,7 +107,7 @@ public sealed class MenuScreen
         }
         else if (isFading)
         {
-            fadeTimer += fadeScale;
+            fadeTimer += elapsed;
             if (fadeTimer > fadeDuration)
             {
                 fadeTimer = fadeDuration;
@@ -123,7 +123,7 @@ public sealed class MenuScreen
         if (!IsOpen)
         {
             if (idleTime < 10)
-                idleTime += fadeScale;
+                idleTime += elapsed;
 
             return;
         }
@@ -152,7 +152,7 @@ public sealed class MenuScreen
                 OnCancel();
         }
         if (UsesSlideIn)
-            slideX -= (int)(150 * fadeScale);
+            slideX -= (int)(150 * elapsed);
         else
             slideX = game.screenWidth + 50;
         if (scrollElapsed > 0)
@@ -178,7 +178,7 @@ public sealed class MenuScreen
         int i = 0;
         foreach (MenuItem entry in menuEntries)
         {
-            entry.Animate(fadeScale, i == hovering);
+            entry.Animate(elapsed, i == hovering);
             i += 1;
         }
         float xMove;
@@ -187,13 +187,13 @@ public sealed class MenuScreen
             xMove = 0;
             if (menuEntries[hovering].position.X < game.screenWidth / 2)
             {
-                xMove = 1500 * fadeScale;
+                xMove = 1500 * elapsed;
                 if (menuEntries[hovering].position.X + xMove > game.screenWidth / 2)
                     xMove = game.screenWidth / 2 - menuEntries[hovering].position.X;
             }
             else if (menuEntries[hovering].position.X > game.screenWidth / 2)
             {
-                xMove = -1500 * fadeScale;
+                xMove = -1500 * elapsed;
                 if (menuEntries[hovering].position.X + xMove < game.screenWidth / 2)
                     xMove = game.screenWidth / 2 - menuEntries[hovering].position.X;
             }
@@ -202,7 +202,7 @@ public sealed class MenuScreen
                 entry.position.X += xMove;
         }
         idleTime = 0;
-        scrollElapsed += fadeScale;
+        scrollElapsed += elapsed;
     }
 
     public void Reset()
@@ -213,7 +213,7 @@ public sealed class MenuScreen
         if (IsOpen)
         {
             drawHeader(1f);
-            game.SuperAlphaBlendDrawString(game.em.MainFont, goalTitle, displayText, Color.White, 1f);
+            game.SuperAlphaBlendDrawString(game.contentLoader.MainFont, titlePosition, displayText, Color.White, 1f);
             foreach (MenuItem entry in menuEntries)
                 entry.Draw(1f);
         }
@@ -221,7 +221,7 @@ public sealed class MenuScreen
         {
             Color fade = Color.Black;
             fade.A = (byte)(255 * (fadeTimer / fadeDuration));
-            game.el.Draw(whiteTexture, new Rectangle(0, 0, game.screenWidth, game.screenHeight), fade);
+            game.spriteBatch.Draw(whiteTexture, new Rectangle(0, 0, game.screenWidth, game.screenHeight), fade);
         }
     }
     private void drawHeader(float prog)
@@ -229,7 +229,7 @@ public sealed class MenuScreen
         int height = game.screenHeight / 6;
         int shadowHeight = game.screenHeight / 9;
         Rectangle rect = new Rectangle(0, (-height) + (int)(height * prog), game.screenWidth, height);
-        game.el.Draw(whiteTexture, rect, Color.Black);
+        game.spriteBatch.Draw(whiteTexture, rect, Color.Black);
         if (UsesSlideIn)
         {
             Color colfooter = Color.Black;
@@ -240,13 +240,13 @@ public sealed class MenuScreen
             game.screenWidth,
                 height - shadowHeight);
 
-            game.el.Draw(whiteTexture, rectfooter, colfooter);
+            game.spriteBatch.Draw(whiteTexture, rectfooter, colfooter);
             Color textCol = Color.White;
             textCol.A = (byte)(255 * prog);
             Vector2 foot = new Vector2(slideX, 25 + game.screenHeight - height + shadowHeight - (int)(shadowHeight * prog));
         }
         Rectangle rectbottom = new Rectangle(0, shadowHeight - (int)(shadowHeight * prog) + game.screenHeight - shadowHeight, game.screenWidth, shadowHeight);
-        game.el.Draw(whiteTexture, rectbottom, Color.Black);
+        game.spriteBatch.Draw(whiteTexture, rectbottom, Color.Black);
     }
     private void assignPositions()
     {
@@ -254,7 +254,7 @@ public sealed class MenuScreen
         {
             int drawX = game.screenWidth / 2;//The X axis can stay the same
             int drawY = verticalOffset + game.screenHeight / 2 - (menuEntries.Count / 2) * ItemSpacing;
-            goalTitle = new Vector2(drawX, drawY - 70);//We work out where we want the Title to be
+            titlePosition = new Vector2(drawX, drawY - 70);//We work out where we want the Title to be
 
             foreach (MenuItem entry in menuEntries)
             {
@@ -267,7 +267,7 @@ public sealed class MenuScreen
         {
             int drawUntilX = game.screenWidth / 2 - menuEntries.Count / 2 * ItemSpacing;
             int drawY = verticalOffset + game.screenHeight - (game.screenHeight / 6);
-            goalTitle = new Vector2(drawUntilX, drawY - 70);
+            titlePosition = new Vector2(drawUntilX, drawY - 70);
             foreach (MenuItem entry in menuEntries)
             {
                 drawUntilX += (int)((entry.Text.Length / 2) * ItemSpacing);
@@ -276,17 +276,17 @@ public sealed class MenuScreen
             }
         }
     }
-    public void AddActionItem(string text)
+    public void AddStartFightItem(string text)
     {
-        ActionMenuItem entry = new ActionMenuItem(this, game, text, menuEntries.Count() == 0, new GameContext.Callback(game.doLoadStore));
+        ActionMenuItem entry = new ActionMenuItem(this, game, text, menuEntries.Count() == 0, new GameContext.Callback(game.doStartFight));
         entry.useTransition = true;
         entry.closeOnActivate = true;
         menuEntries.Add(entry);
         assignPositions();
     }
-    public void AddOptionItem(string text)
+    public void AddResetRecordsItem(string text)
     {
-        ActionMenuItem entry = new ActionMenuItem(this, game, text, menuEntries.Count() == 0, new GameContext.Callback(game.doResetGAME));
+        ActionMenuItem entry = new ActionMenuItem(this, game, text, menuEntries.Count() == 0, new GameContext.Callback(game.doResetRecords));
         entry.useTransition = true;
         entry.closeOnActivate = true;
         menuEntries.Add(entry);
@@ -302,7 +302,7 @@ public sealed class MenuScreen
     }
     public void AddExitItem(string text)
     {
-        ActionMenuItem entry = new ActionMenuItem(this, game, text, menuEntries.Count() == 0, new GameContext.Callback(game.doLoadSave));
+        ActionMenuItem entry = new ActionMenuItem(this, game, text, menuEntries.Count() == 0, new GameContext.Callback(game.doSaveAndQuit));
         entry.useTransition = true;
         menuEntries.Add(entry);
         assignPositions();

@@ -5,8 +5,8 @@ public sealed class ParticlePool
 {
     GameContext _gameInstance;
     Particle[] _Particles;
-    int[] _ActiveParticlesFlags;
-    int _ParticlesActive;
+    int[] _FreeSlots;
+    int _FreeSlotTop;
     int _CurrentTime;
     int _MaxParticles = 512;
 
@@ -17,14 +17,14 @@ public sealed class ParticlePool
     {
         _gameInstance = gameInstance;
         _Particles = new Particle[_MaxParticles];
-        _ActiveParticlesFlags = new int[_MaxParticles];
+        _FreeSlots = new int[_MaxParticles];
         for (int e = 0; e < _MaxParticles; e++)
         {
             _Particles[e] = new Particle();
             _Particles[e].IsAlive = false;
-            _ActiveParticlesFlags[e] = _MaxParticles - 1 - e;
+            _FreeSlots[e] = _MaxParticles - 1 - e;
         }
-        _ParticlesActive = _MaxParticles - 1;
+        _FreeSlotTop = _MaxParticles - 1;
     }
 
     /// <summary>
@@ -44,26 +44,26 @@ public sealed class ParticlePool
                 // Move the particle, handling direction calculation
                 Particle p = _Particles[i];
                 // Handle smooth direction transition
-                Vector2 desiredDirectionFacing = p.Acceleration - p.Position;
-                p.Size.X += (desiredDirectionFacing.X - p.Size.X) / 50;
-                p.Size.Y += (desiredDirectionFacing.Y - p.Size.Y) / 50;
+                Vector2 desiredDirectionFacing = p.Target - p.Position;
+                p.Direction.X += (desiredDirectionFacing.X - p.Direction.X) / 50;
+                p.Direction.Y += (desiredDirectionFacing.Y - p.Direction.Y) / 50;
                 // Move the particle
-                p.Position.X += p.Size.X * p.Rotation * deltaTime;
-                p.Position.Y += p.Size.Y * p.Rotation * deltaTime;
+                p.Position.X += p.Direction.X * p.Speed * deltaTime;
+                p.Position.Y += p.Direction.Y * p.Speed * deltaTime;
                 // Handle Kills
-                if ((p.Position - p.Acceleration).Length() < 16)
+                if ((p.Position - p.Target).Length() < 16)
                 {
                     Release(i);
                 }
                 if (_Particles[i].Position.X >= 0 && _Particles[i].Position.Y >= 0 && _Particles[i].Position.X <= 1280 && _Particles[i].Position.Y <= 720 && !(_gameInstance.gameRunning > 0) && (_CurrentTime + i) % 4 == 0)
                 {
                     // Generate a random Vector2 component.
-                    Vector2 pp = new Vector2(_gameInstance.fu.Next(-25, 25), _gameInstance.fu.Next(-25, 25));
+                    Vector2 trailMomentum = new Vector2(_gameInstance.random.Next(-25, 25), _gameInstance.random.Next(-25, 25));
                     // Based on the direction the particle Is heading In, we Change tHe posiTion Of the "random" Component.
-                    pp.X -= p.Size.X / 10f;
-                    pp.Y -= p.Size.Y / 10f;
+                    trailMomentum.X -= p.Direction.X / 10f;
+                    trailMomentum.Y -= p.Direction.Y / 10f;
                     // Add the new particle.
-                    _gameInstance.er.AddDirectionalExpandingParticle(p.Position, pp, _gameInstance.em.ParticleTexture, false, true, 2.5E-03f, 1f, p.Tint, 0f, 0.35f, 1.1f, 0f);
+                    _gameInstance.particleEngine.AddDirectionalExpandingParticle(p.Position, trailMomentum, _gameInstance.contentLoader.ParticleTexture, false, true, 2.5E-03f, 1f, p.Tint, 0f, 0.35f, 1.1f, 0f);
                 }
             }
         }
@@ -85,16 +85,16 @@ public sealed class ParticlePool
         int newParticleSlot = GetParticSlot();
         if (newParticleSlot != -1)
         {
-            Vector2 pp = endLocation - startLocation;
-            Particle pat = _Particles[newParticleSlot];
+            Vector2 direction = endLocation - startLocation;
+            Particle particle = _Particles[newParticleSlot];
             // Set Up some defaults.
-            pat.Position = startLocation;
-            pat.Velocity = startLocation;
-            pat.Acceleration = endLocation;
-            pat.Size = pp;
-            pat.Rotation = particleSpeed;
-            pat.IsAlive = true;
-            pat.Tint = particleColor; 
+            particle.Position = startLocation;
+            particle.Origin = startLocation;
+            particle.Target = endLocation;
+            particle.Direction = direction;
+            particle.Speed = particleSpeed;
+            particle.IsAlive = true;
+            particle.Tint = particleColor; 
         }
     }
 
@@ -111,15 +111,15 @@ public sealed class ParticlePool
         int newParticleSlot = GetParticSlot();
         if (newParticleSlot != -1)
         {
-            Particle pat = _Particles[newParticleSlot];
+            Particle particle = _Particles[newParticleSlot];
             // Set Up some defaults.
-            pat.Position = startLocation;
-            pat.Velocity = startLocation;
-            pat.Acceleration = endLocation;
-            pat.Size = particleDirectionFacing;
-            pat.Rotation = particleSpeed;
-            pat.IsAlive = true;
-            pat.Tint = particleColor;
+            particle.Position = startLocation;
+            particle.Origin = startLocation;
+            particle.Target = endLocation;
+            particle.Direction = particleDirectionFacing;
+            particle.Speed = particleSpeed;
+            particle.IsAlive = true;
+            particle.Tint = particleColor;
         }
     }
 
@@ -129,17 +129,17 @@ public sealed class ParticlePool
     private int GetParticSlot()
     {
         // Look For Next Active Slot
-        if (_ParticlesActive < 0)
+        if (_FreeSlotTop < 0)
         {
             return -1;
         }
         else
         {
             // Get the free slot at the end of the array.
-            int f = _ActiveParticlesFlags[_ParticlesActive];
-            _ParticlesActive -= 1;
+            int slot = _FreeSlots[_FreeSlotTop];
+            _FreeSlotTop -= 1;
 
-            return f;
+            return slot;
         }
     }
 
@@ -151,8 +151,8 @@ public sealed class ParticlePool
     {
         _Particles[particleIndex].IsAlive = false;
         // Free slot above...
-        _ParticlesActive += 1;
+        _FreeSlotTop += 1;
         // Offer As A candidate...
-        _ActiveParticlesFlags[_ParticlesActive] = particleIndex;
+        _FreeSlots[_FreeSlotTop] = particleIndex;
     }
 }

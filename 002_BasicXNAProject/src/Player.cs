@@ -6,16 +6,16 @@ public sealed class Player
 {
     GameContext game;
     public TuningValues Stats;
-    public float Score;
+    public float Threat;
     public bool IsAlive;
     float baseX;
     float swayOffset;
     float swayRange;
     bool swayingRight;
     public float HealthRatio;
-    public float OrbitTimer;
-    float flashTimer;
-    float flashDuration;
+    public float ActivityTimer;
+    float stunTimer;
+    float stunDuration;
     float animationTimer;
     float stateLockTimer;
     ContentLoader.MotionState motionState;
@@ -25,89 +25,89 @@ public sealed class Player
     {
         game = context;
         Stats = new TuningValues();
-        Stats.JumpForce = 5f;
-        Stats.Damping = 0.5f;
-        Stats.InitialScale = 200f;
-        Stats.Capacity = 200f;
-        Stats.Reserve = 100f;
-        Stats.Bias = 85f;
-        Stats.MinLimit = 0f;
+        Stats.AttackPower = 5f;
+        Stats.AttackInterval = 0.5f;
+        Stats.Health = 200f;
+        Stats.MaxHealth = 200f;
+        Stats.MaxGauge = 100f;
+        Stats.ThreatBonus = 85f;
+        Stats.Gauge = 0f;
         Stats.Offset = 0f;
-        Stats.Multiplier = 1f;
-        Stats.Lifetime = 25f;
-        Stats.DefaultDamping = 0f;
+        Stats.ThreatMultiplier = 1f;
+        Stats.AttackCost = 25f;
+        Stats.AttackTimer = 0f;
         Reset();
     }
 
     public void Reset()
     {
-        Stats.InitialScale = Stats.Capacity;
-        HealthRatio = Stats.InitialScale / Stats.Capacity;
-        Stats.Cache = 0f;
+        Stats.Health = Stats.MaxHealth;
+        HealthRatio = Stats.Health / Stats.MaxHealth;
+        Stats.PendingDamage = 0f;
         IsAlive = true;
-        Score = 50f;
+        Threat = 50f;
         baseX = 112f;
-        flashTimer = 0f;
-        Stats.DefaultDamping = 0f;
-        Stats.Cache = 0f;
+        stunTimer = 0f;
+        Stats.AttackTimer = 0f;
+        Stats.PendingDamage = 0f;
     }
 
     public void Update(float elapsed)
     {
-        if (flashTimer > 0f)
+        if (stunTimer > 0f)
         {
-            flashTimer -= elapsed;
+            stunTimer -= elapsed;
             return;
         }
         updateAnimation(elapsed);
-        OrbitTimer -= elapsed;
+        ActivityTimer -= elapsed;
         if (!IsAlive)
         {
-            Score = 0f;
+            Threat = 0f;
             HealthRatio = 0f;
             return;
         }
         float gained = 0f;
-        if (elapsed == 0f && flashTimer > 0f)
+        if (elapsed == 0f && stunTimer > 0f)
             Stats.Update(1f / 60f);
         else
             Stats.Update(elapsed);
-        if (Stats.InitialScale < 0f)
+        if (Stats.Health < 0f)
             IsAlive = false;
-        HealthRatio = Stats.InitialScale / Stats.Capacity;
-        if (Stats.MinLimit < Stats.Reserve)
+        HealthRatio = Stats.Health / Stats.MaxHealth;
+        if (Stats.Gauge < Stats.MaxGauge)
         {
-            float amount = Stats.Reserve * elapsed;
-            if (amount + Stats.MinLimit > Stats.Reserve)
-                amount = Stats.Reserve - Stats.MinLimit;
-            gained = game.fz.ajk(amount, p.EasingMode.Linear);
-            Stats.MinLimit += gained;
-            if (Stats.MinLimit > Stats.Reserve)
+            float amount = Stats.MaxGauge * elapsed;
+            if (amount + Stats.Gauge > Stats.MaxGauge)
+                amount = Stats.MaxGauge - Stats.Gauge;
+            gained = game.tweener.Ease(amount, Tweener.EasingMode.Linear);
+            Stats.Gauge += gained;
+            if (Stats.Gauge > Stats.MaxGauge)
                 throw new Exception(StringTable.GetString(409034210));
         }
-        Stats.DefaultDamping -= elapsed;
-        if (OrbitTimer > 0f)
+        Stats.AttackTimer -= elapsed;
+        if (ActivityTimer > 0f)
         {
-            Stats.DefaultDamping -= elapsed;
-            Stats.DefaultDamping -= elapsed;
-            if (Stats.MinLimit < Stats.Lifetime)
-                Stats.MinLimit = Stats.Lifetime;
-            Stats.MinLimit += elapsed * 20f;
-            if (Stats.MinLimit > Stats.Reserve)
-                Stats.MinLimit = Stats.Reserve;
+            Stats.AttackTimer -= elapsed;
+            Stats.AttackTimer -= elapsed;
+            if (Stats.Gauge < Stats.AttackCost)
+                Stats.Gauge = Stats.AttackCost;
+            Stats.Gauge += elapsed * 20f;
+            if (Stats.Gauge > Stats.MaxGauge)
+                Stats.Gauge = Stats.MaxGauge;
         }
-        if (game.attackCooldown <= 0f && Stats.DefaultDamping < 0f)
+        if (game.attackCooldown <= 0f && Stats.AttackTimer < 0f)
         {
-            if (Stats.MinLimit >= Stats.Lifetime)
+            if (Stats.Gauge >= Stats.AttackCost)
             {
-                game.ga.TakeDamage(Stats.JumpForce);
-                Stats.DefaultDamping = Stats.Damping;
-                Stats.MinLimit -= Stats.Lifetime;
-                Score += Stats.JumpForce * Stats.Multiplier;
-                Score += Stats.Bias;
+                game.boss.TakeDamage(Stats.AttackPower);
+                Stats.AttackTimer = Stats.AttackInterval;
+                Stats.Gauge -= Stats.AttackCost;
+                Threat += Stats.AttackPower * Stats.ThreatMultiplier;
+                Threat += Stats.ThreatBonus;
                 SetState(ContentLoader.MotionState.Attack, true);
             }
-            Stats.DefaultDamping = Stats.Damping;
+            Stats.AttackTimer = Stats.AttackInterval;
         }
         if (swayingRight)
         {
@@ -120,7 +120,7 @@ public sealed class Player
             swayOffset -= swayRange / 90f;
             if (swayOffset <= -swayRange)
             {
-                swayRange = game.fu.Next(5, 64);
+                swayRange = game.random.Next(5, 64);
                 swayingRight = true;
             }
         }
@@ -137,72 +137,72 @@ public sealed class Player
         int row = 2;
         int state = (int)motionState;
         Rectangle dest = new Rectangle((int)(baseX + swayOffset / 8f), 340, 240, 240);
-        if (game.ga.IsDead())
-            game.el.Draw(game.em.PartyMemberThumbnails[2], dest, Color.White);
+        if (game.boss.IsDead())
+            game.spriteBatch.Draw(game.contentLoader.PartyMemberThumbnails[2], dest, Color.White);
         else
-            game.el.Draw(game.em.BossAttackFrames[row, state, frame], dest, Color.White);
-        if (flashTimer > 0f)
+            game.spriteBatch.Draw(game.contentLoader.PartyMotionFrames[row, state, frame], dest, Color.White);
+        if (stunTimer > 0f)
         {
-            float flashElapsed = flashDuration - flashTimer;
-            int tick = (int)(flashElapsed * 4f);
+            float stunElapsed = stunDuration - stunTimer;
+            int tick = (int)(stunElapsed * 4f);
             if (tick > 1)
             {
                 tick %= 3;
                 tick += 2;
             }
-            game.el.Draw(game.em.TickFrames[tick], new Rectangle((int)(baseX + swayOffset), 340, 240, 240), new Color(1f, 1f, 1f, 0.75f));
+            game.spriteBatch.Draw(game.contentLoader.TickFrames[tick], new Rectangle((int)(baseX + swayOffset), 340, 240, 240), new Color(1f, 1f, 1f, 0.75f));
         }
-        if (OrbitTimer > 0f)
+        if (ActivityTimer > 0f)
         {
-            float alpha = OrbitTimer;
+            float alpha = ActivityTimer;
             if (alpha > 1f)
                 alpha = 1f;
-            if (OrbitTimer > 4f)
-                alpha = 1f - (OrbitTimer - 4f);
+            if (ActivityTimer > 4f)
+                alpha = 1f - (ActivityTimer - 4f);
             Vector2 origin = new Vector2(baseX + swayOffset / 8f, 340f);
             for (int i = 0; i < 8; i++)
             {
-                Vector2 offset = new Vector2((float)Math.Sin(OrbitTimer + i), (float)Math.Cos(2.5f * OrbitTimer + i));
+                Vector2 offset = new Vector2((float)Math.Sin(ActivityTimer + i), (float)Math.Cos(2.5f * ActivityTimer + i));
                 offset *= 64f;
                 offset += new Vector2(75f, 75f);
-                float scale = (float)Math.Sin(OrbitTimer + i);
+                float scale = (float)Math.Sin(ActivityTimer + i);
                 if (scale < 0f)
                     scale = -scale;
                 Color color = new Color(1f, 1f, 1f, alpha);
-                game.el.Draw(game.em.ScrollbarTexture, offset + origin, null, color, 0f, Vector2.Zero, scale * 0.5f, SpriteEffects.None, 0f);
+                game.spriteBatch.Draw(game.contentLoader.OrbitSpriteTexture, offset + origin, null, color, 0f, Vector2.Zero, scale * 0.5f, SpriteEffects.None, 0f);
             }
         }
     }
 
-    public void ChargeSpecial(float amount)
+    public void TakeDamage(float amount)
     {
-        if (game.gb.HasActivity() && game.gg == 11)
-            amount *= game.ga.GetStats().SpecialAbilityTweakScalar;
+        if (game.encounter.HasActivity() && game.selectedBoss == 11)
+            amount *= game.boss.GetStats().SpecialAbilityTweakScalar;
         if (!IsAlive)
             return;
-        if (OrbitTimer > 0f)
+        if (ActivityTimer > 0f)
             amount /= 2f;
-        Stats.Cache += amount;
-        if (Stats.InitialScale > 0f)
+        Stats.PendingDamage += amount;
+        if (Stats.Health > 0f)
             SetState(ContentLoader.MotionState.Hit, true);
     }
 
-    public void AddGauge(float amount)
+    public void Heal(float amount)
     {
-        Stats.Snapshot += amount;
+        Stats.PendingHealing += amount;
     }
 
-    public void Hit(int amount)
+    public void AddActivityTime(int amount)
     {
-        if (OrbitTimer < 0f)
-            OrbitTimer = 0f;
-        OrbitTimer += 5f;
+        if (ActivityTimer < 0f)
+            ActivityTimer = 0f;
+        ActivityTimer += 5f;
     }
 
-    public void StartFlash(float duration)
+    public void Stun(float duration)
     {
-        flashDuration = duration;
-        flashTimer = duration;
+        stunDuration = duration;
+        stunTimer = duration;
     }
 
     public void SetState(ContentLoader.MotionState state, bool force)

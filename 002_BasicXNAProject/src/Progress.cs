@@ -3,9 +3,9 @@ using System.Linq;
 
 public sealed class Encounter
 {
-    public List<Controller> Walkers;
-    public List<SpawnerMinerals> Riders;
-    public List<Player> Jumpers;
+    public List<Controller> DamageDealers;
+    public List<SpawnerMinerals> Healers;
+    public List<Player> Tanks;
 
     private GameContext context;
 
@@ -15,12 +15,12 @@ public sealed class Encounter
     public Encounter(GameContext context)
     {
         this.context = context;
-        Walkers = new List<Controller>();
-        Walkers.Add(new Controller(this.context));
-        Jumpers = new List<Player>();
-        Jumpers.Add(new Player(this.context));
-        Riders = new List<SpawnerMinerals>();
-        Riders.Add(new SpawnerMinerals(this.context));
+        DamageDealers = new List<Controller>();
+        DamageDealers.Add(new Controller(this.context));
+        Tanks = new List<Player>();
+        Tanks.Add(new Player(this.context));
+        Healers = new List<SpawnerMinerals>();
+        Healers.Add(new SpawnerMinerals(this.context));
     }
 
     public void Update(float elapsed)
@@ -29,36 +29,36 @@ public sealed class Encounter
 
         tickCount++;
         Countdown -= elapsed;
-        for (var i = 0; i < Walkers.Count(); i++) Walkers[i].Update(elapsed);
-        for (var i = 0; i < Riders.Count(); i++) Riders[i].Update(elapsed);
-        for (var i = 0; i < Jumpers.Count(); i++) Jumpers[i].Update(elapsed);
+        for (var i = 0; i < DamageDealers.Count(); i++) DamageDealers[i].Update(elapsed);
+        for (var i = 0; i < Healers.Count(); i++) Healers[i].Update(elapsed);
+        for (var i = 0; i < Tanks.Count(); i++) Tanks[i].Update(elapsed);
         if (Countdown < 0f)
         {
-            if (context.ga.smoothedTankHealth < 0.5f)
+            if (context.boss.smoothedTankShare < 0.5f)
             {
-                if (context.em.TitleCardTexture != null)
-                    context.sound.Spawn(new Microsoft.Xna.Framework.Vector2(640 - context.em.TitleCardTexture.Width/2, 36f),
-                        new Microsoft.Xna.Framework.Vector2(640 - context.em.TitleCardTexture.Width/2, 36f) + new
+                if (context.contentLoader.TitleCardTexture != null)
+                    context.texturedParticles.Spawn(new Microsoft.Xna.Framework.Vector2(640 - context.contentLoader.TitleCardTexture.Width/2, 36f),
+                        new Microsoft.Xna.Framework.Vector2(640 - context.contentLoader.TitleCardTexture.Width/2, 36f) + new
                             Microsoft.Xna.Framework.Vector2(0, 128), 1f, Microsoft.Xna.Framework.Vector4.One,
-                        context.em.TitleCardTexture);
+                        context.contentLoader.TitleCardTexture);
                 Countdown = 10;
             }
-            else if (Jumpers[0].HealthRatio < 0.2f)
+            else if (Tanks[0].HealthRatio < 0.2f)
             {
-                if (context.em.TitleCardAltTexture != null)
-                    context.sound.Spawn(new Microsoft.Xna.Framework.Vector2(640 - context.em.TitleCardAltTexture.Width/2, 36f),
-                        new Microsoft.Xna.Framework.Vector2(640 - context.em.TitleCardAltTexture.Width/2, 36f) + new
+                if (context.contentLoader.TitleCardAltTexture != null)
+                    context.texturedParticles.Spawn(new Microsoft.Xna.Framework.Vector2(640 - context.contentLoader.TitleCardAltTexture.Width/2, 36f),
+                        new Microsoft.Xna.Framework.Vector2(640 - context.contentLoader.TitleCardAltTexture.Width/2, 36f) + new
                             Microsoft.Xna.Framework.Vector2(0, 128), 1f, Microsoft.Xna.Framework.Vector4.One,
-                        context.em.TitleCardAltTexture);
+                        context.contentLoader.TitleCardAltTexture);
                 Countdown = 10;
             }
-            else if (context.gb.GetNearestDistance() == 1f)
+            else if (context.encounter.GetLowestHealthRatio() == 1f)
             {
-                if (context.em.TitleCardBackTexture != null)
-                    context.sound.Spawn(new Microsoft.Xna.Framework.Vector2(640 - context.em.TitleCardBackTexture.Width/2, 36f),
-                        new Microsoft.Xna.Framework.Vector2(640 - context.em.TitleCardBackTexture.Width/2, 36f) + new
+                if (context.contentLoader.TitleCardBackTexture != null)
+                    context.texturedParticles.Spawn(new Microsoft.Xna.Framework.Vector2(640 - context.contentLoader.TitleCardBackTexture.Width/2, 36f),
+                        new Microsoft.Xna.Framework.Vector2(640 - context.contentLoader.TitleCardBackTexture.Width/2, 36f) + new
                             Microsoft.Xna.Framework.Vector2(0, 128), 1f, Microsoft.Xna.Framework.Vector4.One,
-                        context.em.TitleCardBackTexture);
+                        context.contentLoader.TitleCardBackTexture);
                 Countdown = 10;
             }
         }
@@ -66,9 +66,9 @@ public sealed class Encounter
 
     public void Draw()
     {
-        for (var i = 0; i < Riders.Count(); i++) Riders[i].Draw();
-        for (var i = 0; i < Walkers.Count(); i++) Walkers[i].Draw();
-        for (var i = 0; i < Jumpers.Count(); i++) Jumpers[i].Draw();
+        for (var i = 0; i < Healers.Count(); i++) Healers[i].Draw();
+        for (var i = 0; i < DamageDealers.Count(); i++) DamageDealers[i].Draw();
+        for (var i = 0; i < Tanks.Count(); i++) Tanks[i].Draw();
         Microsoft.Xna.Framework.Rectangle bar;
         bar = default(Microsoft.Xna.Framework.Rectangle);
         bar.X = 100;
@@ -80,180 +80,180 @@ public sealed class Encounter
         bar.Y = 581;
         bar.Height = 32;
         bar.Width = 170;
-        for (var i = 0; i < Jumpers.Count(); i++)
+        for (var i = 0; i < Tanks.Count(); i++)
         {
-            if (Jumpers[i].HealthRatio < 0.35f) context.jd(GameContext.GameEvent.TankStruggling);
-            bar.Width = (int) (170*Jumpers[i].HealthRatio);
-            context.el.Draw(context.em.BarTexture, bar, Microsoft.Xna.Framework.Color.Green);
+            if (Tanks[i].HealthRatio < 0.35f) context.ShowHint(GameContext.GameEvent.TankStruggling);
+            bar.Width = (int) (170*Tanks[i].HealthRatio);
+            context.spriteBatch.Draw(context.contentLoader.BarTexture, bar, Microsoft.Xna.Framework.Color.Green);
             bar.X = bar.X + spacing;
         }
 
-        context.jd(Jumpers[0].HealthRatio, 32, 139, 170, 581, Microsoft.Xna.Framework.Color.YellowGreen);
+        context.HighlightBar(Tanks[0].HealthRatio, 32, 139, 170, 581, Microsoft.Xna.Framework.Color.YellowGreen);
     }
 
     public void Reset()
     {
-        for (var i = 0; i < Walkers.Count(); i++) Walkers[i].Reset();
-        for (var i = 0; i < Riders.Count(); i++) Riders[i].Reset();
-        for (var i = 0; i < Jumpers.Count(); i++) Jumpers[i].Reset();
+        for (var i = 0; i < DamageDealers.Count(); i++) DamageDealers[i].Reset();
+        for (var i = 0; i < Healers.Count(); i++) Healers[i].Reset();
+        for (var i = 0; i < Tanks.Count(); i++) Tanks[i].Reset();
     }
 
-    public float GetNearestDistance()
+    public float GetLowestHealthRatio()
     {
         var best = 1f;
-        Controller gSpawn = null;
-        SpawnerMinerals mSpawn = null;
-        Player pSpawn = null;
-        for (var i = 0; i < Walkers.Count(); i++)
-            if (Walkers[i].isActive && Walkers[i].gravityScale < best)
+        Controller damageDealer = null;
+        SpawnerMinerals healer = null;
+        Player tank = null;
+        for (var i = 0; i < DamageDealers.Count(); i++)
+            if (DamageDealers[i].IsAlive && DamageDealers[i].HealthRatio < best)
             {
-                gSpawn = Walkers[i];
-                best = gSpawn.gravityScale;
-                mSpawn = null;
-                pSpawn = null;
+                damageDealer = DamageDealers[i];
+                best = damageDealer.HealthRatio;
+                healer = null;
+                tank = null;
             }
 
-        for (var i = 0; i < Riders.Count(); i++)
-            if (Riders[i].Ability && Riders[i].length < best)
+        for (var i = 0; i < Healers.Count(); i++)
+            if (Healers[i].IsAlive && Healers[i].HealthRatio < best)
             {
-                mSpawn = Riders[i];
-                best = mSpawn.length;
-                gSpawn = null;
-                pSpawn = null;
+                healer = Healers[i];
+                best = healer.HealthRatio;
+                damageDealer = null;
+                tank = null;
             }
 
-        for (var i = 0; i < Jumpers.Count(); i++)
-            if (Jumpers[i].IsAlive && Jumpers[i].HealthRatio < best)
+        for (var i = 0; i < Tanks.Count(); i++)
+            if (Tanks[i].IsAlive && Tanks[i].HealthRatio < best)
             {
-                pSpawn = Jumpers[i];
-                best = pSpawn.HealthRatio;
-                mSpawn = null;
-                gSpawn = null;
+                tank = Tanks[i];
+                best = tank.HealthRatio;
+                healer = null;
+                damageDealer = null;
             }
 
         return best;
     }
 
-    public bool ApplyToNearest(float amount)
+    public bool HealMostHurt(float amount)
     {
         var best = 1f;
-        Controller gSpawn = null;
-        SpawnerMinerals mSpawn = null;
-        Player pSpawn = null;
-        for (var i = 0; i < Walkers.Count(); i++)
-            if (Walkers[i].isActive && Walkers[i].gravityScale < best)
+        Controller damageDealer = null;
+        SpawnerMinerals healer = null;
+        Player tank = null;
+        for (var i = 0; i < DamageDealers.Count(); i++)
+            if (DamageDealers[i].IsAlive && DamageDealers[i].HealthRatio < best)
             {
-                gSpawn = Walkers[i];
-                best = gSpawn.gravityScale;
-                mSpawn = null;
-                pSpawn = null;
+                damageDealer = DamageDealers[i];
+                best = damageDealer.HealthRatio;
+                healer = null;
+                tank = null;
             }
 
-        for (var i = 0; i < Riders.Count(); i++)
-            if (Riders[i].Ability && Riders[i].length < best)
+        for (var i = 0; i < Healers.Count(); i++)
+            if (Healers[i].IsAlive && Healers[i].HealthRatio < best)
             {
-                mSpawn = Riders[i];
-                best = mSpawn.length;
-                gSpawn = null;
-                pSpawn = null;
+                healer = Healers[i];
+                best = healer.HealthRatio;
+                damageDealer = null;
+                tank = null;
             }
 
-        for (var i = 0; i < Jumpers.Count(); i++)
-            if (Jumpers[i].IsAlive && Jumpers[i].HealthRatio < best)
+        for (var i = 0; i < Tanks.Count(); i++)
+            if (Tanks[i].IsAlive && Tanks[i].HealthRatio < best)
             {
-                pSpawn = Jumpers[i];
-                best = pSpawn.HealthRatio;
-                mSpawn = null;
-                gSpawn = null;
+                tank = Tanks[i];
+                best = tank.HealthRatio;
+                healer = null;
+                damageDealer = null;
             }
 
-        if (gSpawn != null)
+        if (damageDealer != null)
         {
-            gSpawn.Spawn(amount);
+            damageDealer.Heal(amount);
             return true;
         }
 
-        if (mSpawn != null)
+        if (healer != null)
         {
-            mSpawn.Spawn(amount);
+            healer.Heal(amount);
             return true;
         }
 
-        if (pSpawn != null)
+        if (tank != null)
         {
-            pSpawn.AddGauge(amount);
+            tank.Heal(amount);
             return true;
         }
 
         return false;
     }
 
-    public Controller GetFurthestWalker()
+    public Controller GetTopThreatDamageDealer()
     {
-        var res = -1f;
-        Controller pc = null;
-        for (var i = 0; i < Walkers.Count(); i++)
-            if (Walkers[i].speed > res)
+        var topThreat = -1f;
+        Controller top = null;
+        for (var i = 0; i < DamageDealers.Count(); i++)
+            if (DamageDealers[i].Threat > topThreat)
             {
-                pc = Walkers[i];
-                res = pc.speed;
+                top = DamageDealers[i];
+                topThreat = top.Threat;
             }
 
-        if (pc == null) throw new System.Exception("No ghost spawners");
-        return pc;
+        if (top == null) throw new System.Exception("No ghost spawners");
+        return top;
     }
 
-    public SpawnerMinerals GetFurthestRider()
+    public SpawnerMinerals GetTopThreatHealer()
     {
-        var res = -1f;
-        SpawnerMinerals s = null;
-        for (var i = 0; i < Riders.Count(); i++)
-            if (Riders[i].distance > res)
+        var topThreat = -1f;
+        SpawnerMinerals top = null;
+        for (var i = 0; i < Healers.Count(); i++)
+            if (Healers[i].Threat > topThreat)
             {
-                s = Riders[i];
-                res = s.distance;
+                top = Healers[i];
+                topThreat = top.Threat;
             }
 
-        if (s == null) throw new System.Exception("No mining spawners");
-        return s;
+        if (top == null) throw new System.Exception("No mining spawners");
+        return top;
     }
 
-    public bool HasActiveJumper()
+    public bool HasLivingTank()
     {
-        for (var i = 0; i < Jumpers.Count(); i++)
-            if (Jumpers[i].IsAlive)
+        for (var i = 0; i < Tanks.Count(); i++)
+            if (Tanks[i].IsAlive)
                 return true;
 
         return false;
     }
 
-    public Player GetFurthestJumper()
+    public Player GetTopThreatTank()
     {
-        var res = -1f;
-        Player s = null;
-        for (var i = 0; i < Jumpers.Count(); i++)
-            if (Jumpers[i].Score > res)
+        var topThreat = -1f;
+        Player top = null;
+        for (var i = 0; i < Tanks.Count(); i++)
+            if (Tanks[i].Threat > topThreat)
             {
-                s = Jumpers[i];
-                res = s.Score;
+                top = Tanks[i];
+                topThreat = top.Threat;
             }
 
-        if (s == null) throw new System.Exception("No egg spawners");
-        return s;
+        if (top == null) throw new System.Exception("No egg spawners");
+        return top;
     }
 
     public bool HasActivity()
     {
-        for (var i = 0; i < Walkers.Count(); i++)
-            if (Walkers[i].jumpHeight > 0f)
+        for (var i = 0; i < DamageDealers.Count(); i++)
+            if (DamageDealers[i].ActivityTimer > 0f)
                 return true;
 
-        for (var i = 0; i < Riders.Count(); i++)
-            if (Riders[i].activity > 0f)
+        for (var i = 0; i < Healers.Count(); i++)
+            if (Healers[i].ActivityTimer > 0f)
                 return true;
 
-        for (var i = 0; i < Jumpers.Count(); i++)
-            if (Jumpers[i].OrbitTimer > 0f)
+        for (var i = 0; i < Tanks.Count(); i++)
+            if (Tanks[i].ActivityTimer > 0f)
                 return true;
 
         return false;

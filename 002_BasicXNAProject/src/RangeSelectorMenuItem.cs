@@ -13,9 +13,9 @@ sealed class RangeSelectorMenuItem : SelectorMenuItem
         _options = new List<int>();
     }
 
-    public void FillRange(int min, int max)
+    public void FillRange(int min, int count)
     {
-        for (int w = min; w < (min + max); w++)
+        for (int w = min; w < (min + count); w++)
             _options.Add(w);
         optionCount = _options.Count();
     }
@@ -36,6 +36,6 @@ sealed class RangeSelectorMenuItem : SelectorMenuItem
 
        c.A = (byte) (255f * alpha);
        
-       game.SuperAlphaBlendDrawString(game.em.MainFont, position, Text + ":"+ _options[selectedIndex], c, scale);
+       game.SuperAlphaBlendDrawString(game.contentLoader.MainFont, position, Text + ":"+ _options[selectedIndex], c, scale);
    }
 }

@@ -43,14 +43,14 @@ public sealed partial class ResourceTable
 	/// <summary>
 	/// Fills the record of that kind; it starts locked.
 	/// </summary>
-	private void AddItemToCollisionDictionary(ResourceKind kind, string title, string description, int priority)
+	private void AddRecord(ResourceKind kind, string title, string description, int priority)
 	{
 		this.entries[(int)kind].isEnabled = false;
 		this.entries[(int)kind].title = title;
 		this.entries[(int)kind].description = description;
 		this.entries[(int)kind].priority = priority;
 	}
-	public void cu(ResourceKind kind, bool locked)
+	public void SetLocked(ResourceKind kind, bool locked)
 	{
 		this.entries[(int)kind].isEnabled = !locked;
 	}

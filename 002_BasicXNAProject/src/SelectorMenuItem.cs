@@ -23,7 +23,7 @@ class SelectorMenuItem : MenuItem
 
     public override void Animate(float ellapsed, bool isActive)
     {
-        int _updatedIndex = selectedIndex;
+        int previousIndex = selectedIndex;
 
         if (selected)
         {
@@ -60,7 +60,7 @@ class SelectorMenuItem : MenuItem
                 }
             }
 
-            if(selectedIndex != _updatedIndex)
+            if(selectedIndex != previousIndex)
             {
                 holdTime = 0;
                 OnSelectionChanged();

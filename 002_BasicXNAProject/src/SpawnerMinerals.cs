@@ -1,17 +1,17 @@
 using Microsoft.Xna.Framework;
 
 /// <summary>
-/// The party's healer: every Damping seconds, while someone is hurt and the gauge holds Lifetime,
-/// it heals the member with the lowest health share by JumpForce.
+/// The party's healer: every AttackInterval seconds, while someone is hurt and the gauge holds AttackCost,
+/// it heals the member with the lowest health share by AttackPower.
 /// </summary>
 public sealed class SpawnerMinerals
 {
     GameContext game;
     public TuningValues Stats;
-    public float distance;
-    public bool Ability;
-    public float length;
-    public float activity;
+    public float Threat;
+    public bool IsAlive;
+    public float HealthRatio;
+    public float ActivityTimer;
     float stunTimer;
     float animationTimer;
     ContentLoader.MotionState motionState;
@@ -21,30 +21,30 @@ public sealed class SpawnerMinerals
     {
         game = context;
         Stats = new TuningValues();
-        Stats.JumpForce = 30f;
-        Stats.Damping = 1f;
-        Stats.InitialScale = 100f;
-        Stats.Capacity = 100f;
-        Stats.Reserve = 100f;
-        Stats.Bias = 0f;
-        Stats.MinLimit = 0f;
+        Stats.AttackPower = 30f;
+        Stats.AttackInterval = 1f;
+        Stats.Health = 100f;
+        Stats.MaxHealth = 100f;
+        Stats.MaxGauge = 100f;
+        Stats.ThreatBonus = 0f;
+        Stats.Gauge = 0f;
         Stats.Offset = 0f;
-        Stats.Multiplier = 1f;
-        Stats.Lifetime = 40f;
-        Stats.DefaultDamping = Stats.Damping;
+        Stats.ThreatMultiplier = 1f;
+        Stats.AttackCost = 40f;
+        Stats.AttackTimer = Stats.AttackInterval;
         Reset();
     }
 
     public void Reset()
     {
-        Stats.InitialScale = Stats.Capacity;
-        length = Stats.InitialScale / Stats.Capacity;
-        Stats.Cache = 0f;
-        Stats.Snapshot = 0f;
-        Ability = true;
-        distance = 0f;
+        Stats.Health = Stats.MaxHealth;
+        HealthRatio = Stats.Health / Stats.MaxHealth;
+        Stats.PendingDamage = 0f;
+        Stats.PendingHealing = 0f;
+        IsAlive = true;
+        Threat = 0f;
         stunTimer = 0f;
-        Stats.DefaultDamping = Stats.Damping;
+        Stats.AttackTimer = Stats.AttackInterval;
     }
 
     public void Update(float elapsed)
@@ -55,35 +55,35 @@ public sealed class SpawnerMinerals
             return;
         }
         updateAnimation(elapsed);
-        activity -= elapsed;
-        if (!Ability)
+        ActivityTimer -= elapsed;
+        if (!IsAlive)
         {
-            distance = 0f;
-            length = 0f;
+            Threat = 0f;
+            HealthRatio = 0f;
             return;
         }
         Stats.Update(elapsed);
-        if (Stats.InitialScale < 0f)
-            Ability = false;
-        length = Stats.InitialScale / Stats.Capacity;
-        if (Stats.MinLimit < Stats.Reserve)
+        if (Stats.Health < 0f)
+            IsAlive = false;
+        HealthRatio = Stats.Health / Stats.MaxHealth;
+        if (Stats.Gauge < Stats.MaxGauge)
         {
-            float amount = Stats.Reserve * elapsed;
-            if (amount + Stats.MinLimit > Stats.Reserve)
-                amount = Stats.Reserve - Stats.MinLimit;
-            Stats.MinLimit += game.fz.ajk(amount, p.EasingMode.Linear);
+            float amount = Stats.MaxGauge * elapsed;
+            if (amount + Stats.Gauge > Stats.MaxGauge)
+                amount = Stats.MaxGauge - Stats.Gauge;
+            Stats.Gauge += game.tweener.Ease(amount, Tweener.EasingMode.Linear);
         }
-        Stats.DefaultDamping -= elapsed;
-        if (Stats.DefaultDamping < 0f)
+        Stats.AttackTimer -= elapsed;
+        if (Stats.AttackTimer < 0f)
         {
-            if (Stats.MinLimit >= Stats.Lifetime && game.gb.GetNearestDistance() < 1f)
+            if (Stats.Gauge >= Stats.AttackCost && game.encounter.GetLowestHealthRatio() < 1f)
             {
-                game.gb.ApplyToNearest(Stats.JumpForce);
-                Stats.MinLimit -= Stats.Lifetime;
-                distance += Stats.JumpForce * Stats.Multiplier + Stats.Bias;
+                game.encounter.HealMostHurt(Stats.AttackPower);
+                Stats.Gauge -= Stats.AttackCost;
+                Threat += Stats.AttackPower * Stats.ThreatMultiplier + Stats.ThreatBonus;
                 SetState(ContentLoader.MotionState.Attack);
             }
-            Stats.DefaultDamping = Stats.Damping;
+            Stats.AttackTimer = Stats.AttackInterval;
         }
     }
 
@@ -95,21 +95,21 @@ public sealed class SpawnerMinerals
         if (frame < 0)
             frame = 0;
         Rectangle dest = new Rectangle(0, 20, 240, 240);
-        game.el.Draw(game.em.BossAttackFrames[(int)ContentLoader.PartyRole.Healer, (int)motionState, frame], dest, Color.White);
+        game.spriteBatch.Draw(game.contentLoader.PartyMotionFrames[(int)ContentLoader.PartyRole.Healer, (int)motionState, frame], dest, Color.White);
     }
 
     /// <summary>
     /// Heals: the amount joins the pending healing.
     /// </summary>
-    public void Spawn(float amount)
+    public void Heal(float amount)
     {
-        Stats.Snapshot += amount;
+        Stats.PendingHealing += amount;
     }
 
     /// <summary>
     /// Stuns: no update for that many seconds.
     /// </summary>
-    public void lf(float seconds)
+    public void Stun(float seconds)
     {
         stunTimer = seconds;
     }
@@ -125,7 +125,7 @@ public sealed class SpawnerMinerals
         animationTimer -= elapsed;
         if (animationTimer < 0f)
         {
-            if (Ability)
+            if (IsAlive)
                 SetState(ContentLoader.MotionState.Idle);
             else if (motionState != ContentLoader.MotionState.Death)
                 SetState(ContentLoader.MotionState.Death);

@@ -11,24 +11,24 @@ internal sealed class StringMatcher
         Entries = new List<string>();
     }
 
-    public void AddEntry(string t)
+    public void AddEntry(string entry)
     {
-        Entries.Add(t);
+        Entries.Add(entry);
     }
 
     //Returns true if an entry reaches the given score
-    public bool FindByScore(long len, string toSearch)
+    public bool FindByScore(long targetScore, string toSearch)
     {
         for (int i = 0; i < Entries.Count; i++)
         {
-            long l = ComputeScore(Entries[i], toSearch);
-            if (l == len)
+            long score = ComputeScore(Entries[i], toSearch);
+            if (score == targetScore)
             {
                 Console.WriteLine("Found result: " + Entries[i]);
                 return true;
             }
         }
-        Console.WriteLine("No result with length: " + len + " found");
+        Console.WriteLine("No result with length: " + targetScore + " found");
         return false;
     }
     
@@ -47,47 +47,47 @@ internal sealed class StringMatcher
             return 0;
         }
 
-        int multiPlier = 0;
+        int wrappedLength = 0;
 
         //both strings are repeated up to the length of the longer one
-        if (inputString.Length > multiPlier)
+        if (inputString.Length > wrappedLength)
         {
-            multiPlier = inputString.Length;
+            wrappedLength = inputString.Length;
         }
-        if (stringToSearch.Length > multiPlier)
+        if (stringToSearch.Length > wrappedLength)
         {
-            multiPlier = stringToSearch.Length;
-        }
-
-        char[] wrappedTargetString = new char[multiPlier];
-        char[] wrappedInputString = new char[multiPlier];
-        char[] ctos = stringToSearch.ToCharArray();
-        char[] cinput = inputString.ToCharArray();
-
-
-        for (int i = 0; i < multiPlier; i++)
-        {
-            wrappedTargetString[i] = ctos[i % stringToSearch.Length];
-            wrappedInputString[i] = cinput[i % inputString.Length];
+            wrappedLength = stringToSearch.Length;
         }
 
-        string s = new string(wrappedTargetString);
-        string i2 = new string(wrappedInputString);
-        Console.Write("Trying to match:" + s.ToString() + " with target:" + i2.ToString() + " found");
+        char[] wrappedTargetString = new char[wrappedLength];
+        char[] wrappedInputString = new char[wrappedLength];
+        char[] targetChars = stringToSearch.ToCharArray();
+        char[] inputChars = inputString.ToCharArray();
+
+
+        for (int i = 0; i < wrappedLength; i++)
+        {
+            wrappedTargetString[i] = targetChars[i % stringToSearch.Length];
+            wrappedInputString[i] = inputChars[i % inputString.Length];
+        }
+
+        string wrappedTarget = new string(wrappedTargetString);
+        string wrappedInput = new string(wrappedInputString);
+        Console.Write("Trying to match:" + wrappedTarget.ToString() + " with target:" + wrappedInput.ToString() + " found");
 
         //figure dot product
-        long resultlen = 0;
-        for (int i = 0; i < multiPlier; i++)
+        long dotProduct = 0;
+        for (int i = 0; i < wrappedLength; i++)
         {
-            long f = wrappedTargetString[i];
-            long v = wrappedInputString[i];
+            long targetValue = wrappedTargetString[i];
+            long inputValue = wrappedInputString[i];
 
-            f *= f;
-            v *= v;
+            targetValue *= targetValue;
+            inputValue *= inputValue;
 
-            resultlen += f * v;
+            dotProduct += targetValue * inputValue;
         }
-        long end = resultlen;
+        long end = dotProduct;
         Console.WriteLine("Result: " + end);
         return end;
     }

@@ -8,8 +8,8 @@ public sealed class TexturedParticlePool
 {
     GameContext _gInst;
     ParticleData[] _Particles;
-    int[] _ActiveParticlesFlags;
-    int _ParticlesActive;
+    int[] _FreeSlots;
+    int _FreeSlotTop;
     int _MaxParticles = 512;
 
     /// <summary>
@@ -19,14 +19,14 @@ public sealed class TexturedParticlePool
     {
         _gInst = gInst;
         _Particles = new ParticleData[_MaxParticles];
-        _ActiveParticlesFlags = new int[_MaxParticles];
+        _FreeSlots = new int[_MaxParticles];
         for (int e = 0; e < _MaxParticles; e++)
         {
             _Particles[e] = new ParticleData();
             _Particles[e].isActive = false;
-            _ActiveParticlesFlags[e] = _MaxParticles - 1 - e;
+            _FreeSlots[e] = _MaxParticles - 1 - e;
         }
-        _ParticlesActive = _MaxParticles - 1;
+        _FreeSlotTop = _MaxParticles - 1;
     }
 
     /// <summary>
@@ -52,9 +52,9 @@ public sealed class TexturedParticlePool
                 p.position.X += p.velocity.X * p.speed * deltaTime;
                 p.position.Y += p.velocity.Y * p.speed * deltaTime;
                 // Generate a random Vector2 component.
-                Vector2 pp = new Vector2(_gInst.fu.Next(-25, 25), _gInst.fu.Next(-25, 25));
+                Vector2 trailMomentum = new Vector2(_gInst.random.Next(-25, 25), _gInst.random.Next(-25, 25));
                 // Add the new particle.
-                _gInst.er.AddDirectionalExpandingParticle(p.position, pp, _gInst.em.ParticleTexture, false, true, 0.1f, 1f, p.tint, 0f, 10f, 0.01f, 0f);
+                _gInst.particleEngine.AddDirectionalExpandingParticle(p.position, trailMomentum, _gInst.contentLoader.ParticleTexture, false, true, 0.1f, 1f, p.tint, 0f, 10f, 0.01f, 0f);
                 // Handle Kills
                 if ((p.position - p.target).Length() < 16)
                 {
@@ -73,7 +73,7 @@ public sealed class TexturedParticlePool
         {
             if (_Particles[i].isActive == true)
             {
-                _gInst.el.Draw(_Particles[i].texture, _Particles[i].position, Color.White);
+                _gInst.spriteBatch.Draw(_Particles[i].texture, _Particles[i].position, Color.White);
             }
         }
     }
@@ -91,17 +91,17 @@ public sealed class TexturedParticlePool
         int newParticleSlot = GetParticSlot();
         if (newParticleSlot != -1)
         {
-            Vector2 pp = endLocation - startLocation;
-            ParticleData pat = _Particles[newParticleSlot];
+            Vector2 direction = endLocation - startLocation;
+            ParticleData particle = _Particles[newParticleSlot];
             // Set Up some defaults.
-            pat.position = startLocation;
-            pat.origin = startLocation;
-            pat.target = endLocation;
-            pat.velocity = pp;
-            pat.speed = particleSpeed;
-            pat.isActive = true;
-            pat.tint = particleColor;
-            pat.texture = targetTexture;
+            particle.position = startLocation;
+            particle.origin = startLocation;
+            particle.target = endLocation;
+            particle.velocity = direction;
+            particle.speed = particleSpeed;
+            particle.isActive = true;
+            particle.tint = particleColor;
+            particle.texture = targetTexture;
         }
     }
 
@@ -119,16 +119,16 @@ public sealed class TexturedParticlePool
         int newParticleSlot = GetParticSlot();
         if (newParticleSlot != -1)
         {
-            ParticleData pat = _Particles[newParticleSlot];
+            ParticleData particle = _Particles[newParticleSlot];
             // Set Up some defaults.
-            pat.position = startLocation;
-            pat.origin = startLocation;
-            pat.target = endLocation;
-            pat.velocity = particleDirectionFacing;
-            pat.speed = particleSpeed;
-            pat.isActive = true;
-            pat.tint = particleColor;
-            pat.texture = targetTexture;
+            particle.position = startLocation;
+            particle.origin = startLocation;
+            particle.target = endLocation;
+            particle.velocity = particleDirectionFacing;
+            particle.speed = particleSpeed;
+            particle.isActive = true;
+            particle.tint = particleColor;
+            particle.texture = targetTexture;
         }
     }
 
@@ -138,17 +138,17 @@ public sealed class TexturedParticlePool
     private int GetParticSlot()
     {
         // Look For Next Active Slot
-        if (_ParticlesActive < 0)
+        if (_FreeSlotTop < 0)
         {
             return -1;
         }
         else
         {
             // Get the free slot at the end of the array.
-            int f = _ActiveParticlesFlags[_ParticlesActive];
-            _ParticlesActive -= 1;
+            int slot = _FreeSlots[_FreeSlotTop];
+            _FreeSlotTop -= 1;
 
-            return f;
+            return slot;
         }
     }
 
@@ -160,8 +160,8 @@ public sealed class TexturedParticlePool
     {
         _Particles[particleIndex].isActive = false;
         // Free slot above...
-        _ParticlesActive += 1;
+        _FreeSlotTop += 1;
         // Offer As A candidate...
-        _ActiveParticlesFlags[_ParticlesActive] = particleIndex;
+        _FreeSlots[_FreeSlotTop] = particleIndex;
     }
 }

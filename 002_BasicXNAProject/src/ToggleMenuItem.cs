@@ -21,9 +21,9 @@ sealed class ToggleMenuItem : SelectorMenuItem
         c.A = (byte)(255f * alpha);
 
         if(selectedIndex == 0)
-            game.SuperAlphaBlendDrawString(game.em.MainFont, position, Text + ":Enabled", c, scale);               
+            game.SuperAlphaBlendDrawString(game.contentLoader.MainFont, position, Text + ":Enabled", c, scale);               
         else
-            game.SuperAlphaBlendDrawString(game.em.MainFont, position, Text + ":Disabled", c, scale);
+            game.SuperAlphaBlendDrawString(game.contentLoader.MainFont, position, Text + ":Disabled", c, scale);
     }
 
     public override void OnSelectionChanged()

@@ -1,10 +1,10 @@
 using System;
 
 /// <summary>
-/// The tweener (GameContext.fz): ajk raises a value to the exponent of an easing curve, so Linear
+/// The tweener: Ease raises a value to the exponent of an easing curve, so Linear
 /// hands the value back unchanged.
 /// </summary>
-public sealed class p
+public sealed class Tweener
 {
     public enum EasingMode
     {
@@ -14,20 +14,20 @@ public sealed class p
         Hard
     }
 
-    public float xq = 1f;
+    public float abilityScale = 1f;
 
-    public float xy(EasingMode mode)
+    public float CurveExponent(EasingMode mode)
     {
         return (float)mode + 1f;
     }
 
-    public float ajk(float value, EasingMode mode)
+    public float Ease(float value, EasingMode mode)
     {
-        return (float)Math.Pow(value, xy(mode));
+        return (float)Math.Pow(value, CurveExponent(mode));
     }
 
-    public float ajl(float value)
+    public float EaseLinear(float value)
     {
-        return ajk(value, EasingMode.Linear);
+        return Ease(value, EasingMode.Linear);
     }
 }

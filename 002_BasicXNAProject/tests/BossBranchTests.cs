@@ -13,17 +13,17 @@ public class BossBranchTests
     /// </summary>
     internal static void Frame(GameContext game, float seconds, bool draw)
     {
-        game.ga.Update(seconds);
-        game.gb.Update(seconds);
-        game.sound.Update(seconds);
+        game.boss.Update(seconds);
+        game.encounter.Update(seconds);
+        game.texturedParticles.Update(seconds);
         if (!draw)
             return;
-        game.el.Begin();
-        game.ga.Draw();
-        game.gb.Draw();
-        game.ga.DrawAbilityIcons();
-        game.sound.Draw();
-        game.el.End();
+        game.spriteBatch.Begin();
+        game.boss.Draw();
+        game.encounter.Draw();
+        game.boss.DrawAbilityIcons();
+        game.texturedParticles.Draw();
+        game.spriteBatch.End();
     }
 
     [Theory]
@@ -36,14 +36,14 @@ public class BossBranchTests
         GameDriver.Run((game, frame) =>
         {
             if (frame == 1)
-                game.es.playerName = "Tester";
-            if (!game.em.IsLoadComplete || game.em.IsBossLoading)
+                game.highScoreManager.playerName = "Tester";
+            if (!game.contentLoader.IsLoadComplete || game.contentLoader.IsBossLoading)
                 return false;
             try
             {
                 if (boss >= 0)
                 {
-                    BasicXNAProject.MonsterStats stats = game.ga.GetStats();
+                    BasicXNAProject.MonsterStats stats = game.boss.GetStats();
                     // Archweld's hard-mode rage comes at 30% health; the party still finishes it.
                     bool rage = hard && boss == (int)BossController.BossId.Archweld;
                     if (rage)
@@ -51,7 +51,7 @@ public class BossBranchTests
                     int frames = 60 * (int)Math.Max(6f, stats.SpecialAbilityCoolTime + stats.SpecialAbilityLength + 1f);
                     for (int i = 0; i < frames; i++)
                         Frame(game, 1f / 60f, i % 3 == 0);
-                    for (int i = 0; rage && !game.ga.IsDead(); i++)
+                    for (int i = 0; rage && !game.boss.IsDead(); i++)
                     {
                         if (i == 60 * 300)
                             throw new Exception("the party never finishes the raging Archweld");
@@ -69,14 +69,14 @@ public class BossBranchTests
             }
             if (++boss == 12)
                 return true;
-            game.gg = boss;
-            game.gq = hard;
+            game.selectedBoss = boss;
+            game.hardMode = hard;
             if (hard)
-                game.ga.SelectHardMonsters();
+                game.boss.SelectHardMonsters();
             // CaptainSkyplunder's skulls fly for 8 seconds before its ability, Maurader's potions for 3.
-            game.ga.Monsters[boss].SpecialAbilityCoolTime = boss == (int)BossController.BossId.CaptainSkyplunder ? 8.5f : 3.5f;
+            game.boss.Monsters[boss].SpecialAbilityCoolTime = boss == (int)BossController.BossId.CaptainSkyplunder ? 8.5f : 3.5f;
             game.titleMenu.SetOpen(false);
-            game.doLoadStore();
+            game.doStartFight();
             return false;
         });
         Assert.Null(failure);

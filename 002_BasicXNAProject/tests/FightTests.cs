@@ -26,8 +26,8 @@ public class FightTests
         Assert.True(GameDriver.Run((game, frame) =>
         {
             if (frame == 1)
-                game.es.playerName = "Tester";
-            if (!game.em.IsLoadComplete || !game.titleMenu.IsOpen)
+                game.highScoreManager.playerName = "Tester";
+            if (!game.contentLoader.IsLoadComplete || !game.titleMenu.IsOpen)
                 return false;
             checks(game);
             return true;
@@ -43,31 +43,31 @@ public class FightTests
         bool done = GameDriver.Run((game, frame) =>
         {
             if (frame == 1)
-                game.es.playerName = "Tester";
-            if (state == 0 && game.em.IsLoadComplete && game.titleMenu.IsOpen)
+                game.highScoreManager.playerName = "Tester";
+            if (state == 0 && game.contentLoader.IsLoadComplete && game.titleMenu.IsOpen)
             {
-                game.gg = (int)BossId.WrenchBot;
+                game.selectedBoss = (int)BossId.WrenchBot;
                 game.titleMenu.SetOpen(false);
-                game.doLoadStore();
-                game.ga.GetStats().mrHealth = 200f;
+                game.doStartFight();
+                game.boss.GetStats().mrHealth = 200f;
                 state = 1;
             }
             else if (state == 1 && game.endMenu.IsOpen)
             {
-                fightTime = game.ga.FightTime;
-                bossDead = game.ga.IsDead();
-                best = game.gk.GetThisPlayerSaveData().mrBestBossKillTime[0];
+                fightTime = game.boss.FightTime;
+                bossDead = game.boss.IsDead();
+                best = game.saveGameManager.GetThisPlayerSaveData().mrBestBossKillTime[0];
                 // FightAgain, and this time the tank falls.
                 game.endMenu.SetOpen(false);
-                game.doLoadStore();
-                game.gb.Jumpers[0].ChargeSpecial(100000f);
+                game.doStartFight();
+                game.encounter.Tanks[0].TakeDamage(100000f);
                 state = 2;
             }
             else if (state == 2 && game.endMenu.IsOpen)
             {
-                bossDeadAfterLoss = game.ga.IsDead();
-                tankAlive = game.gb.HasActiveJumper();
-                bestAfterLoss = game.gk.GetThisPlayerSaveData().mrBestBossKillTime[0];
+                bossDeadAfterLoss = game.boss.IsDead();
+                tankAlive = game.encounter.HasLivingTank();
+                bestAfterLoss = game.saveGameManager.GetThisPlayerSaveData().mrBestBossKillTime[0];
                 return true;
             }
             return false;
@@ -110,7 +110,7 @@ public class FightTests
         {
             AtTitle(game =>
             {
-                BossController boss = game.ga;
+                BossController boss = game.boss;
                 // Maurader's ability shields it for a second.
                 boss.Monsters[(int)BossId.Maurader].SpecialAbilityCoolTime = 0.1f;
                 boss.SelectMonster((int)BossId.Maurader);
@@ -129,22 +129,22 @@ public class FightTests
                 Assert.Equal(boss.GetStats().MaxHealth - 10f, boss.GetStats().mrHealth);
 
                 // With boss 11 chosen and a member busy, hits are multiplied by its tweak scalar.
-                game.gg = (int)BossId.SteamVillains;
-                boss.SelectMonster(game.gg);
-                game.gb.Jumpers[0].OrbitTimer = 1f;
+                game.selectedBoss = (int)BossId.SteamVillains;
+                boss.SelectMonster(game.selectedBoss);
+                game.encounter.Tanks[0].ActivityTimer = 1f;
                 boss.TakeDamage(100f);
                 Assert.Equal(boss.GetStats().MaxHealth - 100f * boss.GetStats().SpecialAbilityTweakScalar, boss.GetStats().mrHealth);
-                game.gb.Jumpers[0].OrbitTimer = 0f;
-                game.gg = 0;
+                game.encounter.Tanks[0].ActivityTimer = 0f;
+                game.selectedBoss = 0;
 
                 // A slower kill leaves the best time; a faster one takes its place; the dead boss is not killed again.
-                SaveData save = game.gk.GetThisPlayerSaveData();
+                SaveData save = game.saveGameManager.GetThisPlayerSaveData();
                 save.mrBestBossKillTime[0] = 4f;
                 boss.SelectMonster(0);
                 boss.FightTime = 5f;
                 boss.TakeDamage(100000f);
                 Assert.True(boss.IsDead());
-                Assert.Contains(boss.GetStats().Name, game.gf);
+                Assert.Contains(boss.GetStats().Name, game.statusLine);
                 Assert.Equal(4f, save.mrBestBossKillTime[0]);
                 boss.SelectMonster(0);
                 Assert.False(boss.IsDead());
@@ -157,7 +157,7 @@ public class FightTests
                 Assert.Equal(3f, save.mrBestBossKillTime[0]);
 
                 // In hard mode the time goes to the hard table and to the score server.
-                game.gq = true;
+                game.hardMode = true;
                 boss.SelectMonster(0);
                 boss.FightTime = 12.5f;
                 boss.TakeDamage(100000f);
@@ -182,7 +182,7 @@ public class FightTests
     {
         AtTitle(game =>
         {
-            BossController boss = game.ga;
+            BossController boss = game.boss;
             ContentLoader.MotionState Motion() => Field<ContentLoader.MotionState>(boss, "currentMotion");
 
             // SetAnimState: a locked animation keeps its place unless interrupted; Attack never replaces the ability.
@@ -199,33 +199,33 @@ public class FightTests
             boss.SetAnimState(ContentLoader.MotionState.Hit, true);
             Assert.Equal(ContentLoader.MotionState.Hit, Motion());
 
-            // Retargeting: a member must beat the held target's threat; the console line goes to gf.
-            Encounter party = game.gb;
+            // Retargeting: a member must beat the held target's threat; the console line goes to statusLine.
+            Encounter party = game.encounter;
             party.Reset();
             boss.SelectMonster(0);
-            party.Walkers[0].speed = 100f;
+            party.DamageDealers[0].Threat = 100f;
             boss.Update(0.01f);
-            Assert.Contains("DPS", game.gf);
-            party.Riders[0].distance = 200f;
+            Assert.Contains("DPS", game.statusLine);
+            party.Healers[0].Threat = 200f;
             boss.Update(0.01f);
-            Assert.Contains("support", game.gf);
-            party.Jumpers[0].Score = 200f;
+            Assert.Contains("support", game.statusLine);
+            party.Tanks[0].Threat = 200f;
             boss.Update(0.01f);
-            Assert.Contains("support", game.gf);
-            party.Jumpers[0].Score = 300f;
+            Assert.Contains("support", game.statusLine);
+            party.Tanks[0].Threat = 300f;
             boss.Update(0.01f);
-            Assert.Contains("tank", game.gf);
+            Assert.Contains("tank", game.statusLine);
 
             // The swing lands on the tank alone, four times as hard while another member is the target.
             float damage = boss.GetStats().Damage;
-            party.Walkers[0].speed = 1000f;
+            party.DamageDealers[0].Threat = 1000f;
             boss.Update(boss.GetStats().SwingTime + 0.01f);
-            Assert.Equal(4f * damage, party.Jumpers[0].Stats.Cache);
-            Assert.Equal(0f, party.Walkers[0].tuning.Cache);
-            Assert.Equal(0f, party.Riders[0].Stats.Cache);
-            party.Jumpers[0].Score = 5000f;
+            Assert.Equal(4f * damage, party.Tanks[0].Stats.PendingDamage);
+            Assert.Equal(0f, party.DamageDealers[0].tuning.PendingDamage);
+            Assert.Equal(0f, party.Healers[0].Stats.PendingDamage);
+            party.Tanks[0].Threat = 5000f;
             boss.Update(boss.GetStats().SwingTime + 0.01f);
-            Assert.Equal(5f * damage, party.Jumpers[0].Stats.Cache);
+            Assert.Equal(5f * damage, party.Tanks[0].Stats.PendingDamage);
 
             // The ability: its cool-down runs down, it starts, runs its length, ends, and the cool-down reloads.
             MonsterStats stats = boss.Monsters[(int)BossId.Scavenger];

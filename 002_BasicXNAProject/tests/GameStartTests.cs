@@ -8,8 +8,8 @@ public class GameStartTests
         bool reached = GameDriver.Run((game, frame) =>
         {
             if (frame == 1)
-                game.es.playerName = "Tester";
-            return game.em.IsLoadComplete && game.titleMenu.IsOpen;
+                game.highScoreManager.playerName = "Tester";
+            return game.contentLoader.IsLoadComplete && game.titleMenu.IsOpen;
         });
 
         Assert.True(reached);

@@ -31,7 +31,7 @@ public class HelperTests
         bool done = GameDriver.Run((game, frame) =>
         {
             if (frame == 1)
-                game.es.playerName = "Tester";
+                game.highScoreManager.playerName = "Tester";
             seen = game;
             if (game.titleMenu.IsOpen)
                 Sdl.Quit();
@@ -39,7 +39,7 @@ public class HelperTests
         });
 
         Assert.False(done);
-        Assert.True(seen.es.stopRequested);
+        Assert.True(seen.highScoreManager.stopRequested);
         string[] lines = File.ReadAllLines("debug.log").Where(line => line.Length > 0).ToArray();
         Assert.Equal("IxmeNia", lines[0]);
         Assert.Contains("Records loaded: 1", lines);
@@ -55,9 +55,9 @@ public class HelperTests
         Assert.Contains("33" + StringTable.GetString(409033986) + "1650", log);
         Assert.Equal(33, table.entries.Length);
         Assert.All(table.entries, entry => Assert.Equal((50, false), (entry.priority, entry.isEnabled)));
-        table.cu(ResourceTable.ResourceKind.SkullHoarder, false);
+        table.SetLocked(ResourceTable.ResourceKind.SkullHoarder, false);
         Assert.Equal(new[] { (int)ResourceTable.ResourceKind.Crate }, Enumerable.Range(0, 33).Where(i => table.entries[i].isEnabled));
-        table.cu(ResourceTable.ResourceKind.SkullHoarder, true);
+        table.SetLocked(ResourceTable.ResourceKind.SkullHoarder, true);
         Assert.DoesNotContain(table.entries, entry => entry.isEnabled);
     }
 

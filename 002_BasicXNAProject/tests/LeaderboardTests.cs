@@ -18,8 +18,8 @@ public class LeaderboardTests
         bool emptyEnterChanged = true;
         bool done = GameDriver.Run((game, frame) =>
         {
-            HighScoreManager es = game.es;
-            if (!game.em.IsLoadComplete)
+            HighScoreManager es = game.highScoreManager;
+            if (!game.contentLoader.IsLoadComplete)
                 return false;
             if (typed == null)
             {
@@ -34,7 +34,7 @@ public class LeaderboardTests
             }
             if (!game.titleMenu.IsOpen)
                 return false;
-            active = game.gk.mActivePlayerGamertag;
+            active = game.saveGameManager.mActivePlayerGamertag;
             es.playerName = string.Empty;
             es.LoadPlayerName();
             loaded = es.playerName;
@@ -67,29 +67,29 @@ public class LeaderboardTests
             done = GameDriver.Run((game, frame) =>
             {
                 if (frame == 1)
-                    game.es.playerName = "Tester";
+                    game.highScoreManager.playerName = "Tester";
                 if (!game.titleMenu.IsOpen)
                     return false;
-                SaveData mine = game.gk.GetThisPlayerSaveData();
+                SaveData mine = game.saveGameManager.GetThisPlayerSaveData();
                 if (mine.mrBestBossKillTime[5] != 10f)
                 {
                     mine.mrBestBossKillTimeHard[4] = 44.25f;
                     mine.mrBestBossKillTime[5] = 10f;
-                    game.es.RequestSync();
+                    game.highScoreManager.RequestSync();
                 }
-                if (game.gk.GetSaveData("Rival") == null)
+                if (game.saveGameManager.GetSaveData("Rival") == null)
                     return false;
-                rival = game.gk.GetSaveData("Rival").mrBestBossKillTimeHard[4];
+                rival = game.saveGameManager.GetSaveData("Rival").mrBestBossKillTimeHard[4];
 
                 Environment.SetEnvironmentVariable("SCORES_URL", "http://127.0.0.1:1");
-                game.es.ResetStore();
+                game.highScoreManager.ResetStore();
                 TextWriter console = Console.Out;
                 StringWriter output = new StringWriter();
                 Console.SetOut(output);
-                game.es.SyncScores();
+                game.highScoreManager.SyncScores();
                 Console.SetOut(console);
                 log = output.ToString();
-                rivalWhileDown = game.gk.GetSaveData("Rival").mrBestBossKillTimeHard[4];
+                rivalWhileDown = game.saveGameManager.GetSaveData("Rival").mrBestBossKillTimeHard[4];
                 return true;
             });
         }

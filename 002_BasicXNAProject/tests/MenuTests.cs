@@ -79,7 +79,7 @@ static class Sdl
         return GameDriver.Run((game, frame) =>
         {
             if (frame == 1)
-                game.es.playerName = "Tester";
+                game.highScoreManager.playerName = "Tester";
             if (next < 0 && !game.titleMenu.IsOpen)
                 return false;
             next = Math.Max(next, 0);
@@ -208,7 +208,7 @@ public class MenuTests
     static bool DrawsItsString(GameContext game, MenuScreen menu)
     {
         Vector2 at = new Vector2(640, 360);
-        Func<string, Color[]> text = s => Drawn(game, () => game.SuperAlphaBlendDrawString(game.em.MainFont, at, s, Color.White, 1f));
+        Func<string, Color[]> text = s => Drawn(game, () => game.SuperAlphaBlendDrawString(game.contentLoader.MainFont, at, s, Color.White, 1f));
         ToggleMenuItem toggle = new ToggleMenuItem(menu, game, "T", false, null) { position = at };
         MenuStringSelectItem strings = new MenuStringSelectItem(menu, game, "S", false, null) { position = at };
         strings.addString("x");
@@ -232,9 +232,9 @@ public class MenuTests
         {
             game.GraphicsDevice.SetRenderTarget(target);
             game.GraphicsDevice.Clear(Color.Black);
-            game.el.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
+            game.spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             draw();
-            game.el.End();
+            game.spriteBatch.End();
             game.GraphicsDevice.SetRenderTarget(null);
             Color[] pixels = new Color[game.screenWidth * game.screenHeight];
             target.GetData(pixels);

@@ -33,23 +33,23 @@ public class ParticleTests
     {
         Assert.True(GameDriver.Run((game, frame) =>
         {
-            if (!game.em.IsLoadComplete)
+            if (!game.contentLoader.IsLoadComplete)
                 return false;
             PG2DParticleSystem system = new PG2DParticleSystem();
-            system.Init(1f, game.Content, game.el, 2);
-            int quick = system.AddParticle(Vector2.Zero, Vector2.Zero, game.em.ParticleTexture, false, false, 1f, 0.5f, Vector4.One);
-            int slow = system.AddParticle(Vector2.Zero, Vector2.Zero, game.em.ParticleTexture, false, false, 1f, 10f, Vector4.One);
+            system.Init(1f, game.Content, game.spriteBatch, 2);
+            int quick = system.AddParticle(Vector2.Zero, Vector2.Zero, game.contentLoader.ParticleTexture, false, false, 1f, 0.5f, Vector4.One);
+            int slow = system.AddParticle(Vector2.Zero, Vector2.Zero, game.contentLoader.ParticleTexture, false, false, 1f, 10f, Vector4.One);
             Assert.NotEqual(quick, slow);
             system.Update(0.6f, Vector2.Zero);
             Assert.Equal(1, system.getNumUsedParticles());
             Assert.True(system.maParticle[slow].mbActive);
-            Assert.Equal(quick, system.AddParticle(Vector2.Zero, Vector2.Zero, game.em.ParticleTexture, false, false, 1f, 1f, Vector4.One));
+            Assert.Equal(quick, system.AddParticle(Vector2.Zero, Vector2.Zero, game.contentLoader.ParticleTexture, false, false, 1f, 1f, Vector4.One));
 
             // a threaded system: a render right after UpdateAsync waits for that update
             PG2DParticleSystem threaded = new PG2DParticleSystem();
-            threaded.InitWithThreading(game, 1f, game.Content, game.el, 100000, "particles");
+            threaded.InitWithThreading(game, 1f, game.Content, game.spriteBatch, 100000, "particles");
             for (int i = 0; i < 100000; i++)
-                threaded.AddParticle(Vector2.Zero, new Vector2(10f, 0f), game.em.ParticleTexture, false, false, 1f, 10f, Vector4.One);
+                threaded.AddParticle(Vector2.Zero, new Vector2(10f, 0f), game.contentLoader.ParticleTexture, false, false, 1f, 10f, Vector4.One);
             for (int i = 1; i <= 3; i++)
             {
                 threaded.UpdateAsync(0.1f);

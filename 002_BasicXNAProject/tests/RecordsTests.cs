@@ -27,8 +27,8 @@ public class RecordsTests
         bool done = GameDriver.Run((game, frame) =>
         {
             if (frame == 1)
-                game.es.playerName = "Tester";
-            SaveGameManager gk = game.gk;
+                game.highScoreManager.playerName = "Tester";
+            SaveGameManager gk = game.saveGameManager;
             if (!game.titleMenu.IsOpen || gk.mbSaveRequested || gk.mSavingThread != null || gk.mbLoadRequested)
                 return false;
             switch (phase++)
@@ -45,7 +45,7 @@ public class RecordsTests
                 case 2:
                     mine = gk.GetThisPlayerSaveData().mrBestBossKillTimeHard[2];
                     rival = gk.GetSaveData("Rival")?.mrBestBossKillTime[2];
-                    game.doResetGAME();
+                    game.doResetRecords();
                     return false;
                 case 3:
                     gk.RequestLoadGameData();
@@ -73,8 +73,8 @@ public class RecordsTests
         bool done = GameDriver.Run((game, frame) =>
         {
             if (frame == 1)
-                game.es.playerName = "Tester";
-            SaveGameManager gk = game.gk;
+                game.highScoreManager.playerName = "Tester";
+            SaveGameManager gk = game.saveGameManager;
             if (phase == 2) // the save started in phase 1 waits on the lock: ask again, then let it go
             {
                 gk.RequestSaveGameData();
@@ -114,17 +114,17 @@ public class RecordsTests
     {
         GameContext seen = null;
         bool done = Sdl.Script(game => seen = game,
-            Sdl.Do(() => seen.gk.GetThisPlayerSaveData().mrBestBossKillTimeHard[7] = 52.25f),
+            Sdl.Do(() => seen.saveGameManager.GetThisPlayerSaveData().mrBestBossKillTimeHard[7] = 52.25f),
             Sdl.Press(Keys.Up), Sdl.Press(Keys.Enter), () => false);
 
         Assert.False(done);
-        Assert.Null(seen.gk.mSavingThread);
-        Assert.True(seen.es.stopRequested);
+        Assert.Null(seen.saveGameManager.mSavingThread);
+        Assert.True(seen.highScoreManager.stopRequested);
         string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\GamerData.memo";
         using (Stream file = File.OpenRead(path))
         {
             var saved = (List<SaveGameManager.GamerSaveData>)new XmlSerializer(typeof(List<SaveGameManager.GamerSaveData>)).Deserialize(file);
-            Assert.Equal(52.25f, saved.Single(s => s.mGamerTag == seen.gk.mActivePlayerGamertag).mSaveData.mrBestBossKillTimeHard[7]);
+            Assert.Equal(52.25f, saved.Single(s => s.mGamerTag == seen.saveGameManager.mActivePlayerGamertag).mSaveData.mrBestBossKillTimeHard[7]);
         }
     }
 

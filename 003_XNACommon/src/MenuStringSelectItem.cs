@@ -41,11 +41,11 @@ namespace XNACommon
             //draw the string thats selected on this item
             if (selectedIndex == 0)
             {
-                game.SuperAlphaBlendDrawString(game.em.MainFont, position, Text + ": " + mStrings[selectedIndex], C, scale);
+                game.SuperAlphaBlendDrawString(game.contentLoader.MainFont, position, Text + ": " + mStrings[selectedIndex], C, scale);
             }
             else
             {
-                game.SuperAlphaBlendDrawString(game.em.MainFont, position, Text + ": " + mStrings[selectedIndex], C, scale);
+                game.SuperAlphaBlendDrawString(game.contentLoader.MainFont, position, Text + ": " + mStrings[selectedIndex], C, scale);
             }
         }
 

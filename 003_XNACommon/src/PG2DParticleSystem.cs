@@ -188,14 +188,14 @@ namespace XNACommon
                     maParticle[i].mPos.X += mCamMove.X;
                     maParticle[i].mPos.Y += mCamMove.Y;
                     // hack for fading particles
-                    float dummy = maParticle[i].mrAlpha + maParticle[i].mrBaseAlpha;
-                    if (dummy <= 0.0f)
+                    float alpha = maParticle[i].mrAlpha + maParticle[i].mrBaseAlpha;
+                    if (alpha <= 0.0f)
                         maParticle[i].mbActive = false;
                     // cap the alpha
-                    if (dummy > 255.0f)
-                        dummy = 255.0f;
+                    if (alpha > 255.0f)
+                        alpha = 255.0f;
                     // divide the alpha by 255 so we use it in the color
-                    maParticle[i].mColor.W = dummy / 255.0f;
+                    maParticle[i].mColor.W = alpha / 255.0f;
                     // create new color
                     maParticle[i].mDrawColor = new Color(maParticle[i].mColor);
                     // if it's dead

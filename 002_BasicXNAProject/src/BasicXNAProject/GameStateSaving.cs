@@ -143,7 +143,7 @@ namespace BasicXNAProject
         public void SetActivePlayer(PlayerIndex lActivePlayerIndex)
         {
             mActivePlayerIndex = lActivePlayerIndex;
-            mActivePlayerGamertag = mGame.es.playerName;
+            mActivePlayerGamertag = mGame.highScoreManager.playerName;
         }
 
         public struct BossRankingListItem
@@ -387,7 +387,7 @@ namespace BasicXNAProject
 
                 lock (mSaveMutex)
                 {
-                    mGame.es.SaveIfDirty();
+                    mGame.highScoreManager.SaveIfDirty();
 
                     System.Console.Write("S ");
 
