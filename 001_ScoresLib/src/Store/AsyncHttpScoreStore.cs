@@ -47,10 +47,10 @@ namespace ScoresLib.Store
             }
         }
 
-        private void putInner(string boardName, Score score)
+        private void putInner(string boardId, Score score)
         {
             string url = string.Format("{0}/score?boardId={1}&userId={2}&value={3}&friendlyName={4}&apikey={5}",
-                this.ServerUrl, Uri.EscapeDataString(boardName), Uri.EscapeDataString(score.UserId), score.Value,
+                this.ServerUrl, Uri.EscapeDataString(boardId), Uri.EscapeDataString(score.UserId), score.Value,
                 Uri.EscapeDataString(score.FriendlyName), Uri.EscapeDataString(APIKey));
             var req = WebRequest.Create(url);
             req.ContentLength = 0;
@@ -101,8 +101,7 @@ namespace ScoresLib.Store
             var lboard = iterator.Current;
             if (lboard.GetAttribute("boardid", "") != board.BoardId) return;
             board.BoardName = lboard.GetAttribute("boardname", "");
-            var scoreIt = lboard.Select("scores/score");
-            foreach (XPathNavigator score in scoreIt)
+            foreach (XPathNavigator score in lboard.Select("scores/score"))
             {
                 board.Add(new Score
                 {

@@ -65,8 +65,7 @@ namespace ScoresLib.Store
         public LeaderBoard GetBoard(string boardId, int pageNo, int count)
         {
             var board = new LeaderBoard();
-            var metaColName = "metadata";
-            var metaCol = _server["LeaderBoardData"][metaColName];
+            var metaCol = _server["LeaderBoardData"]["metadata"];
             var md = metaCol.FindOneAs<BsonDocument>(Query.EQ("_id", boardId));
             if (md == null)
                 return null;
@@ -87,8 +86,7 @@ namespace ScoresLib.Store
                 int ranking = doc["Ranking"].AsInt32;
                 string value = doc["Value"].AsString;
 
-                var score = new Score() { UserId = userid, FriendlyName = friendlyname, Ranking = ranking, Value = value };
-                board.Add(score);
+                board.Add(new Score() { UserId = userid, FriendlyName = friendlyname, Ranking = ranking, Value = value });
             }
             board.Count = (int)col.Count();
 
@@ -98,8 +96,7 @@ namespace ScoresLib.Store
         public LeaderBoardCollection GetBoards()
         {
             var boards = new LeaderBoardCollection();
-            var metaColName = "metadata";
-            var metaCol = _server["LeaderBoardData"][metaColName];
+            var metaCol = _server["LeaderBoardData"]["metadata"];
 
             var docs = metaCol.FindAllAs<BsonDocument>();
 

@@ -48,8 +48,7 @@ namespace ScoresLib.Store
             {
                 while (reader.Read())
                 {
-                    var score = readScore(reader);
-                    lb.Add(score);
+                    lb.Add(readScore(reader));
                 }
             }
 
@@ -72,8 +71,7 @@ namespace ScoresLib.Store
             var friendlyname = (string)reader["FriendlyName"];
             string value = (string)reader["Value"];
             long ranking = (long)reader["Rank"];
-            Score score = new Score() { UserId = userid, FriendlyName = friendlyname, Value = value, Ranking = (int)ranking };
-            return score;
+            return new Score() { UserId = userid, FriendlyName = friendlyname, Value = value, Ranking = (int)ranking };
         }
 
         public LeaderBoardCollection GetBoards ()
