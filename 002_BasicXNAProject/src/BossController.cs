@@ -250,8 +250,7 @@ public sealed class BossController
         // on a zero-length tick. BaronVonSmog and Maurader get 0.3 volume instead of 0.15.
         if (this.BossMusic == null && this.game.contentLoader.BossSounds[this.MonsterIndex, 9, 0] != null)
         {
-            SoundEffect e = this.game.contentLoader.BossSounds[this.MonsterIndex, 9, 0];
-            this.BossMusic = e.CreateInstance();
+            this.BossMusic = this.game.contentLoader.BossSounds[this.MonsterIndex, 9, 0].CreateInstance();
             this.BossMusic.IsLooped = true;
             this.BossMusic.Volume = 0.15f;
             if (this.MonsterIndex == (int)BossId.BaronVonSmog)
@@ -951,8 +950,7 @@ public sealed class BossController
                             if (board.tiles[tileX, tileY].kind == Tile.TileType.HealingPotion)
                             {
                                 FloatingText potion = new FloatingText();
-                                Vector2 pos = board.tiles[tileX, tileY].Position + new Vector2(36f);
-                                potion.pos = pos;
+                                potion.pos = board.tiles[tileX, tileY].Position + new Vector2(36f);
                                 potion.mrTimeUntilEnd = 0.5f + (float)this.game.random.NextDouble() * 0.5f;
                                 potion.mrMaxLifetime = potion.mrTimeUntilEnd;
                                 this.mhPotions.Add(potion);
@@ -1166,7 +1164,7 @@ public sealed class BossController
     {
         // When game.encounter.HasActivity() is true and game.selectedBoss is SteamVillains, damage is scaled by the
         // SpecialAbilityTweakScalar from game.boss.GetStats().
-        if (this.game.encounter.HasActivity() && this.game.selectedBoss == 11)
+        if (this.game.encounter.HasActivity() && this.game.selectedBoss == (int)BossId.SteamVillains)
         {
             damage *= this.game.boss.GetStats().SpecialAbilityTweakScalar;
         }
@@ -1273,7 +1271,7 @@ public sealed class BossController
         // The boss slides in one pixel per tick from 1280 and stops at 950 after 330 ticks.
         // HasEntered is true only once that rest point is reached, and UpdateAttackEffects gates
         // two bursts on it.
-        float x = 1280 - this.mnTotalFrames;
+        float x = this.game.screenWidth - this.mnTotalFrames;
         float restingX = 950f;
         this.HasEntered = false;
         if (x < restingX)

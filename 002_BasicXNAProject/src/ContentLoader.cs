@@ -363,8 +363,7 @@ public sealed class ContentLoader
 	{
 		IsSequencePlaying = true;
 		var timerState = new SequenceTimerState();
-		TimerCallback callback = OnSequenceTimerTick;
-		var timer = new Timer(callback, timerState, 1000, 1000);
+		var timer = new Timer(OnSequenceTimerTick, timerState, 1000, 1000);
 		timerState.SequenceTimer = timer;
 		LoadIntroTextures();
 		LoadTitleAssets();
@@ -381,8 +380,8 @@ public sealed class ContentLoader
 	{
 		StatusText = StringTable.GetString(409029584);
 		IsLoadingIntro = true;
-		IntroFrames = new Texture2D[33];
-		for (int index = 0; index < 33; index++)
+		IntroFrames = new Texture2D[(int)IntroStuff.NumIntroStuff];
+		for (int index = 0; index < (int)IntroStuff.NumIntroStuff; index++)
 		{
 			string frameName = ((IntroStuff)index).ToString();
 			IntroFrames[index] = game.Content.Load<Texture2D>(StringTable.GetString(409029578) + frameName);
@@ -564,7 +563,7 @@ public sealed class ContentLoader
 			SkyplunderFrames[3] = game.Content.Load<Texture2D>(StringTable.GetString(409041937));
 			SkyplunderBurstTexture = game.Content.Load<Texture2D>(StringTable.GetString(409041974));
 		}
-		if ((int)currentBoss == 0)
+		if (currentBoss == BossId.WrenchBot)
 		{
 			WrenchBotFlashTexture = game.Content.Load<Texture2D>(StringTable.GetString(409041966));
 			BossPhaseFrames[2] = game.Content.Load<Texture2D>(StringTable.GetString(409042127));
@@ -616,12 +615,11 @@ public sealed class ContentLoader
 			Console.Out.WriteLine(StringTable.GetString(409042739));
 			BossLoadThread = new Thread(LoadBossAssets) { IsBackground = true };
 			BossLoadThread.Start();
-			GameContext context = game;
 			if (abortHandler == null)
 			{
 				abortHandler = OnExitingAbortBossLoad;
 			}
-			context.Exiting += abortHandler;
+			game.Exiting += abortHandler;
 			return;
 		}
 	}
@@ -634,12 +632,11 @@ public sealed class ContentLoader
 			Console.Out.WriteLine(StringTable.GetString(409042910));
 			RosterLoadThread = new Thread(LoadRosterAssets) { IsBackground = true };
 			RosterLoadThread.Start();
-			GameContext context = game;
 			if (abortHandler == null)
 			{
 				abortHandler = OnExitingAbortRosterLoad;
 			}
-			context.Exiting += abortHandler;
+			game.Exiting += abortHandler;
 		}
 	}
 
@@ -679,7 +676,7 @@ public sealed class ContentLoader
 		RoomTexture = game.Content.Load<Texture2D>(StringTable.GetString(409041220));
 		RoomAltTexture = game.Content.Load<Texture2D>(StringTable.GetString(409041277));
 		StatusText = StringTable.GetString(409041170);
-		MenuOptionImages = new Texture2D[5];
+		MenuOptionImages = new Texture2D[(int)MenuOption.NumMenuOptions];
 		MenuOptionImages[0] = game.Content.Load<Texture2D>(StringTable.GetString(409041207) + MenuOption.StoryMode);
 		MenuOptionImages[1] = game.Content.Load<Texture2D>(StringTable.GetString(409041207) + MenuOption.AdventureLog);
 		MenuOptionImages[2] = game.Content.Load<Texture2D>(StringTable.GetString(409041207) + MenuOption.SteamHeroMode);
@@ -789,7 +786,7 @@ public sealed class ContentLoader
 			CaptainSkyplunderSound = game.Content.Load<SoundEffect>(StringTable.GetString(409036052) + bossIndex + StringTable.GetString(409036033));
 			BossSpecialSounds[6] = game.Content.Load<SoundEffect>(StringTable.GetString(409036090));
 		}
-		if ((int)boss == 0)
+		if (boss == BossId.WrenchBot)
 		{
 			BossSpecialSounds[0] = game.Content.Load<SoundEffect>(StringTable.GetString(409036240));
 			WrenchBotVoice = new SoundEffect[4];
@@ -832,8 +829,7 @@ public sealed class ContentLoader
 		for (step = 0; step < 5; step++)
 		{
 			string stepPath = StringTable.GetString(409036052) + bossIndex + StringTable.GetString(409039711) + step;
-			int slot = step;
-			BossSounds[(int)boss, 3, slot] = game.Content.Load<SoundEffect>(stepPath);
+			BossSounds[(int)boss, 3, step] = game.Content.Load<SoundEffect>(stepPath);
 		}
 	}
 

@@ -133,10 +133,10 @@ public sealed class GameContext : Game
         streakParticles = new PG2DParticleSystem();
         smokeParticles = new PG2DParticleSystem();
         particleEngine = new PG2DParticleSystem();
-        tintedParticles.InitWithThreading(this, GraphicsDevice.Viewport.AspectRatio, Content, spriteBatch, 1024, "eo");
-        streakParticles.InitWithThreading(this, GraphicsDevice.Viewport.AspectRatio, Content, spriteBatch, 1024, "ep");
-        smokeParticles.InitWithThreading(this, GraphicsDevice.Viewport.AspectRatio, Content, spriteBatch, 1024, "eq");
-        particleEngine.InitWithThreading(this, GraphicsDevice.Viewport.AspectRatio, Content, spriteBatch, 2048, "er");
+        tintedParticles.InitWithThreading(this, GraphicsDevice.Viewport.AspectRatio, Content, spriteBatch, 1024, "tintedParticles");
+        streakParticles.InitWithThreading(this, GraphicsDevice.Viewport.AspectRatio, Content, spriteBatch, 1024, "streakParticles");
+        smokeParticles.InitWithThreading(this, GraphicsDevice.Viewport.AspectRatio, Content, spriteBatch, 1024, "smokeParticles");
+        particleEngine.InitWithThreading(this, GraphicsDevice.Viewport.AspectRatio, Content, spriteBatch, 2048, "particleEngine");
         titleMenu.LoadContent();
         endMenu.LoadContent();
         contentLoader.StartSequenceThread();

@@ -73,8 +73,7 @@ public sealed class MenuScreen
     }
     public void AddItem(string name)
     {
-        MenuItem entry = new MenuItem(this, game, name, menuEntries.Count() == 0);
-        menuEntries.Add(entry);
+        menuEntries.Add(new MenuItem(this, game, name, menuEntries.Count() == 0));
         assignPositions();
     }
     internal void AddMenuItem(MenuItem entry)
@@ -84,8 +83,7 @@ public sealed class MenuScreen
     }
     public void AddToggleItem(string name)
     {
-        MenuItem entry = new ToggleMenuItem(this, game, name, menuEntries.Count() == 0, null);
-        menuEntries.Add(entry);
+        menuEntries.Add(new ToggleMenuItem(this, game, name, menuEntries.Count() == 0, null));
         assignPositions();
     }
     public void FadeIn(float duration, GameContext.Callback callback)
@@ -270,9 +268,9 @@ public sealed class MenuScreen
             titlePosition = new Vector2(drawUntilX, drawY - 70);
             foreach (MenuItem entry in menuEntries)
             {
-                drawUntilX += (int)((entry.Text.Length / 2) * ItemSpacing);
+                drawUntilX += (entry.Text.Length / 2) * ItemSpacing;
                 entry.SetPosition(new Vector2(drawUntilX, drawY));
-                drawUntilX += (int)((entry.Text.Length / 2) * ItemSpacing);
+                drawUntilX += (entry.Text.Length / 2) * ItemSpacing;
             }
         }
     }

@@ -55,7 +55,7 @@ public sealed class ParticlePool
                 {
                     Release(i);
                 }
-                if (_Particles[i].Position.X >= 0 && _Particles[i].Position.Y >= 0 && _Particles[i].Position.X <= 1280 && _Particles[i].Position.Y <= 720 && !(_gameInstance.gameRunning > 0) && (_CurrentTime + i) % 4 == 0)
+                if (_Particles[i].Position.X >= 0 && _Particles[i].Position.Y >= 0 && _Particles[i].Position.X <= _gameInstance.screenWidth && _Particles[i].Position.Y <= _gameInstance.screenHeight && !(_gameInstance.gameRunning > 0) && (_CurrentTime + i) % 4 == 0)
                 {
                     // Generate a random Vector2 component.
                     Vector2 trailMomentum = new Vector2(_gameInstance.random.Next(-25, 25), _gameInstance.random.Next(-25, 25));

@@ -67,7 +67,6 @@ public sealed class Player
             HealthRatio = 0f;
             return;
         }
-        float gained = 0f;
         if (elapsed == 0f && stunTimer > 0f)
             Stats.Update(1f / 60f);
         else
@@ -80,8 +79,7 @@ public sealed class Player
             float amount = Stats.MaxGauge * elapsed;
             if (amount + Stats.Gauge > Stats.MaxGauge)
                 amount = Stats.MaxGauge - Stats.Gauge;
-            gained = game.tweener.Ease(amount, Tweener.EasingMode.Linear);
-            Stats.Gauge += gained;
+            Stats.Gauge += game.tweener.Ease(amount, Tweener.EasingMode.Linear);
             if (Stats.Gauge > Stats.MaxGauge)
                 throw new Exception(StringTable.GetString(409034210));
         }
@@ -134,11 +132,11 @@ public sealed class Player
             frame = 2;
         if (frame < 0)
             frame = 0;
-        int row = 2;
+        int row = (int)ContentLoader.PartyRole.Tank;
         int state = (int)motionState;
         Rectangle dest = new Rectangle((int)(baseX + swayOffset / 8f), 340, 240, 240);
         if (game.boss.IsDead())
-            game.spriteBatch.Draw(game.contentLoader.PartyMemberThumbnails[2], dest, Color.White);
+            game.spriteBatch.Draw(game.contentLoader.PartyMemberThumbnails[(int)ContentLoader.PartyRole.Tank], dest, Color.White);
         else
             game.spriteBatch.Draw(game.contentLoader.PartyMotionFrames[row, state, frame], dest, Color.White);
         if (stunTimer > 0f)

@@ -44,10 +44,10 @@ public sealed partial class ResourceTable
 		this.AddRecord(ResourceKind.Checkpoint, StringTable.GetString(409031396), StringTable.GetString(409031323), 50);
 		this.AddRecord(ResourceKind.Goal, StringTable.GetString(409031328), StringTable.GetString(409034076), 50);
 		int totalPriority = 0;
-		for (int i = 0; i < 33; i++)
+		for (int i = 0; i < this.entries.Length; i++)
 		{
 			totalPriority += this.entries[i].priority;
 		}
-		Console.WriteLine(StringTable.GetString(409034104) + 33 + StringTable.GetString(409033986) + totalPriority);
+		Console.WriteLine(StringTable.GetString(409034104) + this.entries.Length + StringTable.GetString(409033986) + totalPriority);
 	}
 }

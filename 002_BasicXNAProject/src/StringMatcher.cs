@@ -73,7 +73,7 @@ internal sealed class StringMatcher
 
         string wrappedTarget = new string(wrappedTargetString);
         string wrappedInput = new string(wrappedInputString);
-        Console.Write("Trying to match:" + wrappedTarget.ToString() + " with target:" + wrappedInput.ToString() + " found");
+        Console.Write("Trying to match:" + wrappedTarget + " with target:" + wrappedInput + " found");
 
         //figure dot product
         long dotProduct = 0;

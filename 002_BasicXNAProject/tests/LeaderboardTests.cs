@@ -18,26 +18,26 @@ public class LeaderboardTests
         bool emptyEnterChanged = true;
         bool done = GameDriver.Run((game, frame) =>
         {
-            HighScoreManager es = game.highScoreManager;
+            HighScoreManager highScores = game.highScoreManager;
             if (!game.contentLoader.IsLoadComplete)
                 return false;
             if (typed == null)
             {
-                es.ProcessKeys(new KeyboardState(Keys.Enter));
-                emptyEnterChanged = es.isDirty || es.playerName != string.Empty;
+                highScores.ProcessKeys(new KeyboardState(Keys.Enter));
+                emptyEnterChanged = highScores.isDirty || highScores.playerName != string.Empty;
                 Keys[][] presses = { new[] { Keys.LeftShift, Keys.A }, new[] { Keys.N }, new[] { Keys.LeftShift, Keys.N }, new[] { Keys.Space }, new[] { Keys.D7 }, new[] { Keys.X }, new[] { Keys.Back } };
                 foreach (Keys[] keys in presses.Concat(Enumerable.Repeat(new[] { Keys.B }, 14)))
-                    es.ProcessKeys(new KeyboardState(keys));
-                es.ProcessKeys(new KeyboardState(Keys.Enter));
-                typed = es.playerName;
+                    highScores.ProcessKeys(new KeyboardState(keys));
+                highScores.ProcessKeys(new KeyboardState(Keys.Enter));
+                typed = highScores.playerName;
                 return false;
             }
             if (!game.titleMenu.IsOpen)
                 return false;
             active = game.saveGameManager.mActivePlayerGamertag;
-            es.playerName = string.Empty;
-            es.LoadPlayerName();
-            loaded = es.playerName;
+            highScores.playerName = string.Empty;
+            highScores.LoadPlayerName();
+            loaded = highScores.playerName;
             return true;
         });
 

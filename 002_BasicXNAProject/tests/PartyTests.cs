@@ -8,7 +8,7 @@ using Xunit;
 public class PartyTests
 {
     [Fact]
-    public void PendingDamageAndHealingFlowIntoHealthAtCapacityPerSecondUpToCapacity()
+    public void PendingDamageAndHealingFlowIntoHealthAtMaxHealthPerSecondUpToMaxHealth()
     {
         TuningValues health = new TuningValues { MaxHealth = 100f, Health = 100f, PendingDamage = 150f, PendingHealing = 30f };
         health.Update(1f);

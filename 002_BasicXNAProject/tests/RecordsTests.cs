@@ -28,31 +28,31 @@ public class RecordsTests
         {
             if (frame == 1)
                 game.highScoreManager.playerName = "Tester";
-            SaveGameManager gk = game.saveGameManager;
-            if (!game.titleMenu.IsOpen || gk.mbSaveRequested || gk.mSavingThread != null || gk.mbLoadRequested)
+            SaveGameManager records = game.saveGameManager;
+            if (!game.titleMenu.IsOpen || records.mbSaveRequested || records.mSavingThread != null || records.mbLoadRequested)
                 return false;
             switch (phase++)
             {
                 case 0:
-                    gk.GetThisPlayerSaveData().mrBestBossKillTimeHard[2] = 41.5f;
-                    gk.AddSaveData("Rival").mrBestBossKillTime[2] = 30f;
-                    gk.RequestSaveGameData();
+                    records.GetThisPlayerSaveData().mrBestBossKillTimeHard[2] = 41.5f;
+                    records.AddSaveData("Rival").mrBestBossKillTime[2] = 30f;
+                    records.RequestSaveGameData();
                     return false;
                 case 1:
-                    gk.ResetData();
-                    gk.RequestLoadGameData();
+                    records.ResetData();
+                    records.RequestLoadGameData();
                     return false;
                 case 2:
-                    mine = gk.GetThisPlayerSaveData().mrBestBossKillTimeHard[2];
-                    rival = gk.GetSaveData("Rival")?.mrBestBossKillTime[2];
+                    mine = records.GetThisPlayerSaveData().mrBestBossKillTimeHard[2];
+                    rival = records.GetSaveData("Rival")?.mrBestBossKillTime[2];
                     game.doResetRecords();
                     return false;
                 case 3:
-                    gk.RequestLoadGameData();
+                    records.RequestLoadGameData();
                     return false;
                 default:
-                    afterReset = gk.GetThisPlayerSaveData().mrBestBossKillTimeHard[2];
-                    rivalAfterReset = gk.GetSaveData("Rival")?.mrBestBossKillTime[2];
+                    afterReset = records.GetThisPlayerSaveData().mrBestBossKillTimeHard[2];
+                    rivalAfterReset = records.GetSaveData("Rival")?.mrBestBossKillTime[2];
                     return true;
             }
         });
@@ -74,33 +74,33 @@ public class RecordsTests
         {
             if (frame == 1)
                 game.highScoreManager.playerName = "Tester";
-            SaveGameManager gk = game.saveGameManager;
+            SaveGameManager records = game.saveGameManager;
             if (phase == 2) // the save started in phase 1 waits on the lock: ask again, then let it go
             {
-                gk.RequestSaveGameData();
-                System.Threading.Monitor.Exit(gk.mSaveMutex);
+                records.RequestSaveGameData();
+                System.Threading.Monitor.Exit(records.mSaveMutex);
                 phase++;
             }
-            if (!game.titleMenu.IsOpen || gk.mbSaveRequested || gk.mSavingThread != null || gk.mbLoadRequested)
+            if (!game.titleMenu.IsOpen || records.mbSaveRequested || records.mSavingThread != null || records.mbLoadRequested)
                 return false;
             switch (phase++)
             {
                 case 0:
-                    gk.GetThisPlayerSaveData().mrBestBossKillTimeHard[2] = 41.5f;
-                    gk.RequestSaveGameData();
+                    records.GetThisPlayerSaveData().mrBestBossKillTimeHard[2] = 41.5f;
+                    records.RequestSaveGameData();
                     return false;
                 case 1:
-                    gk.GetThisPlayerSaveData().mrBestBossKillTimeHard[2] = 50f;
-                    System.Threading.Monitor.Enter(gk.mSaveMutex);
-                    gk.RequestSaveGameData();
-                    gk.Update();
+                    records.GetThisPlayerSaveData().mrBestBossKillTimeHard[2] = 50f;
+                    System.Threading.Monitor.Enter(records.mSaveMutex);
+                    records.RequestSaveGameData();
+                    records.Update();
                     return false;
                 default:
                     // each save first copies the file it replaces to .bak: a second save leaves the first one's 50 there
                     string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\GamerData.memo.bak";
                     using (Stream file = File.OpenRead(path))
                         kept = (List<SaveGameManager.GamerSaveData>)new XmlSerializer(typeof(List<SaveGameManager.GamerSaveData>)).Deserialize(file);
-                    tag = gk.mActivePlayerGamertag;
+                    tag = records.mActivePlayerGamertag;
                     return true;
             }
         });

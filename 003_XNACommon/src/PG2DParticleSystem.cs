@@ -283,8 +283,7 @@ namespace XNACommon
                 // wait until it's finished
                 while (mbUpdateIsProcessing)
                 {
-                    TimeSpan dummy = new TimeSpan(100);
-                    System.Threading.Thread.Sleep(dummy);
+                    System.Threading.Thread.Sleep(new TimeSpan(100));
                 };
                 
             }
@@ -440,9 +439,7 @@ namespace XNACommon
         public int AddParticle(Vector2 lPos, Vector2 lMom, Texture2D lTexture, bool lbGravity, bool lbFriction, float lrScale, float lrLifeSpan, Vector4 lColor)
         {
             int lSlot = GetFreeParticleSlot();
-            Vector3 lP = new Vector3(lPos, 0);
-            Vector3 lM = new Vector3(lMom, 0);
-            maParticle[lSlot].Activate(lP, lM, lbGravity, lbFriction, lrLifeSpan, lTexture, lrScale);
+            maParticle[lSlot].Activate(new Vector3(lPos, 0), new Vector3(lMom, 0), lbGravity, lbFriction, lrLifeSpan, lTexture, lrScale);
             maParticle[lSlot].mColor = lColor;
             mnLastPart = lSlot;
             return lSlot;
@@ -516,8 +513,7 @@ namespace XNACommon
                 {
                     float rx = (float)mRand.NextDouble();
                     float ry = (float)mRand.NextDouble();
-                    Vector3 v = new Vector3(minX + ((maxX - minX) * rx), minY + ((maxY - minY) * ry), 0);
-                    lPart.mMomentum = v;
+                    lPart.mMomentum = new Vector3(minX + ((maxX - minX) * rx), minY + ((maxY - minY) * ry), 0);
                     lPart.mrFriction = 1.0f;
                 }
             }

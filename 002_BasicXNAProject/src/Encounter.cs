@@ -37,8 +37,8 @@ public sealed class Encounter
             if (context.boss.smoothedTankShare < 0.5f)
             {
                 if (context.contentLoader.TitleCardTexture != null)
-                    context.texturedParticles.Spawn(new Microsoft.Xna.Framework.Vector2(640 - context.contentLoader.TitleCardTexture.Width/2, 36f),
-                        new Microsoft.Xna.Framework.Vector2(640 - context.contentLoader.TitleCardTexture.Width/2, 36f) + new
+                    context.texturedParticles.Spawn(new Microsoft.Xna.Framework.Vector2(context.screenWidth / 2 - context.contentLoader.TitleCardTexture.Width/2, 36f),
+                        new Microsoft.Xna.Framework.Vector2(context.screenWidth / 2 - context.contentLoader.TitleCardTexture.Width/2, 36f) + new
                             Microsoft.Xna.Framework.Vector2(0, 128), 1f, Microsoft.Xna.Framework.Vector4.One,
                         context.contentLoader.TitleCardTexture);
                 Countdown = 10;
@@ -46,8 +46,8 @@ public sealed class Encounter
             else if (Tanks[0].HealthRatio < 0.2f)
             {
                 if (context.contentLoader.TitleCardAltTexture != null)
-                    context.texturedParticles.Spawn(new Microsoft.Xna.Framework.Vector2(640 - context.contentLoader.TitleCardAltTexture.Width/2, 36f),
-                        new Microsoft.Xna.Framework.Vector2(640 - context.contentLoader.TitleCardAltTexture.Width/2, 36f) + new
+                    context.texturedParticles.Spawn(new Microsoft.Xna.Framework.Vector2(context.screenWidth / 2 - context.contentLoader.TitleCardAltTexture.Width/2, 36f),
+                        new Microsoft.Xna.Framework.Vector2(context.screenWidth / 2 - context.contentLoader.TitleCardAltTexture.Width/2, 36f) + new
                             Microsoft.Xna.Framework.Vector2(0, 128), 1f, Microsoft.Xna.Framework.Vector4.One,
                         context.contentLoader.TitleCardAltTexture);
                 Countdown = 10;
@@ -55,8 +55,8 @@ public sealed class Encounter
             else if (context.encounter.GetLowestHealthRatio() == 1f)
             {
                 if (context.contentLoader.TitleCardBackTexture != null)
-                    context.texturedParticles.Spawn(new Microsoft.Xna.Framework.Vector2(640 - context.contentLoader.TitleCardBackTexture.Width/2, 36f),
-                        new Microsoft.Xna.Framework.Vector2(640 - context.contentLoader.TitleCardBackTexture.Width/2, 36f) + new
+                    context.texturedParticles.Spawn(new Microsoft.Xna.Framework.Vector2(context.screenWidth / 2 - context.contentLoader.TitleCardBackTexture.Width/2, 36f),
+                        new Microsoft.Xna.Framework.Vector2(context.screenWidth / 2 - context.contentLoader.TitleCardBackTexture.Width/2, 36f) + new
                             Microsoft.Xna.Framework.Vector2(0, 128), 1f, Microsoft.Xna.Framework.Vector4.One,
                         context.contentLoader.TitleCardBackTexture);
                 Countdown = 10;
